@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no state or behaviour beyond its empty constructor.
+/// </summary>
+public class TextureManager
+{
+    public TextureManager()
+    {
+
+    }
+}
