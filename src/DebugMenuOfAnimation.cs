@@ -28,7 +28,7 @@ public class DebugMenuOfAnimation : DebugMenu
 			// Only one character is kept; the old one is destroyed before the new one is made.
 			if(mCharacter != null)
 				GameObject.Destroy(mCharacter);
-			mCharacter	= (GameObject)Instantiate(Resources.Load("Prefabs/Characters/ch004"));
+			mCharacter	= (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Characters/ch004"));
 			mPath		= "Animations/ch004";
 			// Must run after mCharacter is assigned, since the clips are added to that object's
 			// animation component.
@@ -39,7 +39,7 @@ public class DebugMenuOfAnimation : DebugMenu
 		{
 			if(mCharacter != null)
 				GameObject.Destroy(mCharacter);
-			mCharacter	= (GameObject)Instantiate(Resources.Load("Prefabs/Characters/ch005"));
+			mCharacter	= (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Characters/ch005"));
 			mPath		= "Animations/ch005";
 			AddAnimations();
 		}
@@ -48,7 +48,7 @@ public class DebugMenuOfAnimation : DebugMenu
 		{
 			if(mCharacter != null)
 				GameObject.Destroy(mCharacter);
-			mCharacter	= (GameObject)(Instantiate(Resources.Load("Prefabs/Characters/ch006")));
+			mCharacter	= (GameObject)(GameObject.Instantiate(Resources.Load("Prefabs/Characters/ch006")));
 			mPath		= "Animations/ch006";
 			AddAnimations();
 		}

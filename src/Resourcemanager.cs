@@ -631,6 +631,11 @@ public class ResourceManager : Framework
         }
     }
 
+    public void LoadAudio(string audioFilename, OnLoadAudioFinishCallBack doCallBack)
+    {
+        FrameworkManager.Instance.StartCoroutine(OnLoadAudio(audioFilename, doCallBack));
+    }
+
     private IEnumerator OnLoadAudio(string audioFilename, OnLoadAudioFinishCallBack doCallBack)
 	{
 		// Audio assets in a bundle are named "ogg_" plus the last path segment. For example,

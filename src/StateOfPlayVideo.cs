@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using CommonDefine;
 using UnityEngine.UI;
 using JsonFx.Json;
 

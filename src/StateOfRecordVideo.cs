@@ -1,5 +1,4 @@
 using UnityEngine;
-using CommonDefine;
 using JsonFx.Json;
 /// <summary>
 /// Recording state; leaving it always hides the caption object.

@@ -10,15 +10,15 @@ public class StateOfUfo : State
 	{
 	}
 
-	public override void OnEnter ()
+	public override void OnEnter (State previousState)
 	{
 	}
 
-	public override void OnExit ()
+	public override void OnExit (State nextState)
 	{
 	}
 
-	public override void PlayAnimation (string userId, int animationId, int characterId)
+	public override void PlayAnimation (string characterId, string animationid, string animationpkgid, int type)
 	{
 	}
 

@@ -289,7 +289,7 @@ public class StateOfVrEditor : State
 		FrameworkManager.Instance.UnRegisterUpdate (onUpdate);
 		FrameworkManager.Instance.RegisterUpdate (onUpdate);
 		FrameworkManager.Instance.mStickerFramework.onStickerChange ();
-		XcodeToUnity.OnState (StateMachine.StateName.VR_EDITOR_MODE);
+		XcodeToUnity.OnState ((int)StateMachine.StateName.VR_EDITOR_MODE);
 		XcodeToUnity.OnUnity3dReady ();
 		Application.targetFrameRate = 30;
 		isReady = true;

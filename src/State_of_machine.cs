@@ -551,6 +551,7 @@ public class StateMachine : Framework
         AddState(new StateOfVrPlayMode());
         AddState(new StateOfVrEditor());
         AddState(new StateOfAddTag());
+        AddState(new StateOfUfo());
     }
 
     public State getState(StateName state)

@@ -50,14 +50,14 @@ public class TagManager : Framework {
 		
 		
 		ButtonControl button = root.GetComponentInChildren<ButtonControl>();
-		// Clicks reach the host only in VR play mode while in Edit screen mode; otherwise they do
-		// nothing.
+		// Clicks reach the host only in VR play mode while in the Cardboard screen mode, where the
+		// gaze clicks the button; otherwise they do nothing.
 		button.mClickDelegate = delegate(ButtonControl control)
 		{ 
 			if(FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME.Equals(StateMachine.StateName.VRPLAY_MODE))
 			{
 				StateOfVrPlayMode state = (StateOfVrPlayMode)FrameworkManager.Instance.mStateMachine.CurrentState;
-				if(state.mVrScreenMode == StateOfVrPlayMode.VrScreenMode.Edit)
+				if(state.mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_CARDBOARD)
 				{
 					XcodeToUnity.OnTagClick(state.mKeepPostId, control.transform.parent.name);
 				}

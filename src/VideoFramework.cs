@@ -4,8 +4,6 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using UnityStandardAssets.ImageEffects;
-using SOLVONIXMod;
-using SOLVONIX;
 
 
 /// <summary>
@@ -2316,7 +2314,7 @@ public class VideoFramework : Framework
         mAnimationChoice.Clear();
     }
 
-    public void setChoice(Character character, bool isChoice)
+    public void setChoice(Character character, bool isChoice = true)
     {
         Dictionary<string, string> animationChoice = new Dictionary<string, string>();
         animationChoice.Add(ResourceManager.ID, character.mAnimationId);

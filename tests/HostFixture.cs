@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using UnityEngine;
+using Xunit;
+using com.bravenix.moment.framework.unity;
+
+/// <summary>
+/// A started program for one test: a fresh temporary data folder (empty, or a copy of the host's
+/// sample folder), HostScene.Start on it, the callbacks it made and the errors it logged.
+/// </summary>
+public sealed class HostFixture : IDisposable
+{
+	public readonly string Folder;
+	public readonly List<string> Errors = new List<string>();
+
+	public HostFixture() : this(false) { }
+
+	public HostFixture(bool sample)
+	{
+		Folder = Path.Combine(Path.GetTempPath(), "hosttest-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Folder);
+		if (sample)
+			Copy(Path.Combine(RepoRoot(), "stubs", "Host", "sample"), Folder);
+		Debug.Logged += OnLogged;
+		HostScene.Start(Folder);
+	}
+
+	void OnLogged(string type, string message)
+	{
+		if (type == "error")
+			Errors.Add(message);
+	}
+
+	public string PackageFolder { get { return Path.Combine(Folder, "packages"); } }
+
+	public void Send(string method, string json) { HostScene.Send(method, json); }
+
+	// args: a dictionary or an anonymous object, sent as JSON.
+	public void Send(string method, object args) { HostScene.Send(method, JsonSerializer.Serialize(args)); }
+
+	public void Step(int frames = 1) { HostScene.Step(frames); }
+
+	public void Touch(string phase, float x, float y, int finger = 0) { HostScene.Touch(phase, x, y, finger); }
+
+	// The recorded callbacks to the Android app with that name, oldest first.
+	public List<UnityToAndroid.Call> Calls(string name)
+	{
+		return UnityToAndroid.Calls.FindAll(c => c.Name == name);
+	}
+
+	// Steps until a callback with that name comes back (or maxFrames pass); true if it came.
+	public bool StepUntil(string name, int maxFrames = 300)
+	{
+		int before = Calls(name).Count;
+		for (int i = 0; i < maxFrames && Calls(name).Count == before; i++)
+			HostScene.Step(1);
+		return Calls(name).Count > before;
+	}
+
+	public void AssertNoErrors()
+	{
+		Assert.True(Errors.Count == 0, "errors logged:\n" + string.Join("\n", Errors));
+	}
+
+	public void Dispose()
+	{
+		Debug.Logged -= OnLogged;
+		Player.Reset();
+		UnityToAndroid.Reset();
+		try { Directory.Delete(Folder, true); } catch (IOException) { }
+	}
+
+	static string RepoRoot()
+	{
+		string dir = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(dir, "Game.sln")))
+			dir = Path.GetDirectoryName(dir);
+		return dir;
+	}
+
+	static void Copy(string from, string to)
+	{
+		foreach (string d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+			Directory.CreateDirectory(Path.Combine(to, Path.GetRelativePath(from, d)));
+		foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+			File.Copy(f, Path.Combine(to, Path.GetRelativePath(from, f)), true);
+	}
+}
