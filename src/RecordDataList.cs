@@ -401,6 +401,11 @@ public class RecordDataList
 
         IDictionary<string, object> rootjson = new Dictionary<string, object>();
         mIsDraft = isDraft;
+        // Another folder gets its own copy of every resource: the table is rebuilt by the clips.
+        if (!mResource.mResourceFolder.Equals(path.Replace("\\", "/").Replace("//", "/")))
+        {
+            mResource.Clear();
+        }
         mResource.SetReourceFolder(path);
         
         rootjson.Add("tf", mTotalFrame);

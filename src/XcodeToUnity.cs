@@ -114,6 +114,14 @@ public class XcodeToUnity: MonoBehaviour {
     {
         // The most recently awakened component becomes the shared instance.
         _Instance = this;
+        // ExecuteList runs the commands that take one JSON string by name.
+        foreach (System.Reflection.MethodInfo m in GetType().GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly))
+        {
+            if (m.ReturnType == typeof(void) && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(string))
+            {
+                mFuncMap[m.Name] = (cmd)Delegate.CreateDelegate(typeof(cmd), this, m);
+            }
+        }
         ErrorHandle.init();
         Screen.fullScreen = false;
         Log.E("XcodeToUnity awak!!");

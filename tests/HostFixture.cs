@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Text.Json;
 using UnityEngine;
 using Xunit;
@@ -17,12 +18,18 @@ public sealed class HostFixture : IDisposable
 
 	public HostFixture() : this(false) { }
 
-	public HostFixture(bool sample)
+	public HostFixture(bool sample) : this(sample ? Path.Combine(RepoRoot(), "stubs", "Host", "sample") : null) { }
+
+	// tests/data/<name> as copied to the test output.
+	public static string Data(string name) { return Path.Combine(AppContext.BaseDirectory, "data", name); }
+
+	// Starts on a copy of that data folder (null: an empty folder).
+	public HostFixture(string copyFrom)
 	{
 		Folder = Path.Combine(Path.GetTempPath(), "hosttest-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Folder);
-		if (sample)
-			Copy(Path.Combine(RepoRoot(), "stubs", "Host", "sample"), Folder);
+		if (copyFrom != null)
+			Copy(copyFrom, Folder);
 		Debug.Logged += OnLogged;
 		HostScene.Start(Folder);
 	}
@@ -69,15 +76,16 @@ public sealed class HostFixture : IDisposable
 		Debug.Logged -= OnLogged;
 		Player.Reset();
 		UnityToAndroid.Reset();
+		// Character.changeFace reads the face file on a worker thread (makeFaceMd5), which a missing
+		// file kills: let such threads finish before the folder goes.
+		System.Threading.Thread.Sleep(100);
 		try { Directory.Delete(Folder, true); } catch (IOException) { }
 	}
 
-	static string RepoRoot()
+	// The build may put the binaries anywhere (--artifacts-path): found from this file's place.
+	static string RepoRoot([CallerFilePath] string file = "")
 	{
-		string dir = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(dir, "Game.sln")))
-			dir = Path.GetDirectoryName(dir);
-		return dir;
+		return Path.GetDirectoryName(Path.GetDirectoryName(file));
 	}
 
 	static void Copy(string from, string to)

@@ -29,7 +29,8 @@ public static class HostScene
 		new GameObject(Receiver).AddComponent<XcodeToUnity>();
 		GameObject screen = new GameObject("ScreenRender");
 		screen.AddComponent<MeshFilter>();
-		screen.AddComponent<MeshRenderer>();
+		// The scene gives it a material; the merge editor puts its render texture on it.
+		screen.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Texture"));
 		GameObject events = new GameObject("EventSystem");
 		events.AddComponent<EventSystem>();
 		events.AddComponent<TouchInputModule>();
@@ -47,11 +48,12 @@ public static class HostScene
 			foreach (KeyValuePair<string, JsonElement> p in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(extra)))
 				init[p.Key] = p.Value;
 		}
-		// The code joins file names straight onto these, so each ends with '/'.
-		init["dbpath"] = Folder(root, "db");
-		init["packagepath"] = Folder(root, "packages");
+		// The code joins file names straight onto the package folder, so it ends with '/'; it puts
+		// its own '/' after the custom scene folder (StateData compares paths built that way).
+		init["dbpath"] = Folder(root, "db") + "/";
+		init["packagepath"] = Folder(root, "packages") + "/";
 		init["custom_scene_path"] = Folder(root, "custom_scene");
-		init["auto_save_path"] = Folder(root, "autosave");
+		init["auto_save_path"] = Folder(root, "autosave") + "/";
 		init["class"] = AndroidClass;
 		Send("InitResourceManager", JsonSerializer.Serialize(init));
 
@@ -65,7 +67,7 @@ public static class HostScene
 	{
 		string path = Path.Combine(root, name);
 		Directory.CreateDirectory(path);
-		return path + "/";
+		return path;
 	}
 
 	static bool Called(string name)

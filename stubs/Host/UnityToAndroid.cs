@@ -28,9 +28,9 @@ namespace com.bravenix.moment.framework.unity
 		// characterId -> {"ids":..,"pkgids":..} as refreshAccessoryStatus last told.
 		static Dictionary<string, string> sEquipItems = new Dictionary<string, string>();
 
-		// The video background: file and frame range from OnPlayVideo / OnSeekVideo, the frame shown.
+		// The video background: file and range end from OnPlayVideo / OnSeekVideo, the frame shown.
 		static string sVideoFile;
-		static int sVideoBegin, sVideoEnd, sVideoFrame;
+		static int sVideoEnd, sVideoFrame;
 		static bool sVideoPlaying, sVideoPaused, sSeekReady;
 
 		// The export: frames expected (startVideoRecord), last frame added, stopped.
@@ -51,7 +51,7 @@ namespace com.bravenix.moment.framework.unity
 			VideoInfos.Clear();
 			sEquipItems.Clear();
 			sVideoFile = null;
-			sVideoBegin = sVideoEnd = sVideoFrame = 0;
+			sVideoEnd = sVideoFrame = 0;
 			sVideoPlaying = sVideoPaused = sSeekReady = false;
 			sRecording = sRecordStopped = false;
 			sRecordMaxFrame = sRecordFrame = 0;
@@ -73,7 +73,8 @@ namespace com.bravenix.moment.framework.unity
 
 		#region Database
 
-		// <dbpath>/<db>, made from db/schema.sql when absent.
+		// <dbpath>/<db>, made from db/schema.sql when absent, then filled from <dbpath>/<db name>.sql
+		// when the data folder has one (the rows the app ships).
 		static SqliteConnection Open(string db)
 		{
 			string file = Path.Combine(FrameworkManager.DB_FOLDER ?? string.Empty, db);
@@ -87,6 +88,11 @@ namespace com.bravenix.moment.framework.unity
 			if (created)
 			{
 				Run(connection, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "db", "schema.sql")));
+				string seed = Path.ChangeExtension(file, ".sql");
+				if (File.Exists(seed))
+				{
+					Run(connection, File.ReadAllText(seed));
+				}
 			}
 			return connection;
 		}
@@ -245,7 +251,6 @@ namespace com.bravenix.moment.framework.unity
 		{
 			Record("OnPlayVideo", videofile, beginFrame, endFrame, currentFrame, needSend, isMakeVideo);
 			sVideoFile = videofile;
-			sVideoBegin = beginFrame;
 			sVideoEnd = endFrame;
 			sVideoFrame = currentFrame;
 			sVideoPlaying = false;
@@ -268,7 +273,6 @@ namespace com.bravenix.moment.framework.unity
 		public static void OnSeekVideo(int begin, int end)
 		{
 			Record("OnSeekVideo", begin, end);
-			sVideoBegin = begin;
 			sVideoEnd = end;
 			sVideoFrame = begin;
 			sSeekReady = true;
@@ -286,22 +290,15 @@ namespace com.bravenix.moment.framework.unity
 			return sVideoEnd;
 		}
 
-		// The frame now in the video texture: the asked one while making a video, else one more
-		// frame while playing and not paused, back to the range's begin after its end.
+		// The frame now in the video texture: the asked one (VBGControl counts the frames and goes
+		// back to the range's begin itself) while making a video, or while playing and not paused;
+		// else the one shown before.
 		public static int OnUpdateVideoTexture(int seekTime, bool isRecord, bool isPause, bool isMakeVideo)
 		{
 			Record("OnUpdateVideoTexture", seekTime, isRecord, isPause, isMakeVideo);
-			if (isMakeVideo)
+			if (isMakeVideo || (sVideoPlaying && !isPause && !sVideoPaused))
 			{
 				sVideoFrame = seekTime;
-			}
-			else if (sVideoPlaying && !isPause && !sVideoPaused)
-			{
-				sVideoFrame++;
-				if (sVideoEnd > sVideoBegin && sVideoFrame >= sVideoEnd)
-				{
-					sVideoFrame = sVideoBegin;
-				}
 			}
 			return sVideoFrame;
 		}
@@ -315,7 +312,6 @@ namespace com.bravenix.moment.framework.unity
 		public static void onUpdateVideoInfo(int left, int top, int width, int height, int videowidth, int videoheight, int begin, long end)
 		{
 			Record("onUpdateVideoInfo", left, top, width, height, videowidth, videoheight, begin, end);
-			sVideoBegin = begin;
 			sVideoEnd = (int)end;
 		}
 

@@ -37,7 +37,7 @@ namespace UnityEngine
 		// Unity's built-in layers, then the project's own from 8 on.
 		static readonly string[] sNames = {
 			"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
-			"Hide", "photo", "Second", "vr", "left", "right"
+			"Hide", "photo", "Second", "vr", "left", "right", "SecondCamera"
 		};
 
 		public int value;

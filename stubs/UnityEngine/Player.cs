@@ -55,6 +55,7 @@ namespace UnityEngine
 						d.target.DestroyNow();
 				}
 			}
+			Input.EndFrame();
 		}
 
 		internal static void ScheduleDestroy(Object obj, float t)
@@ -83,6 +84,7 @@ namespace UnityEngine
 			Input.Reset();
 			Screen.Reset();
 			Application.Reset();
+			RenderTexture.Reset();
 		}
 
 		// UnitySendMessage from the host: method with the string argument on the named object.
