@@ -401,10 +401,11 @@ public class RecordDataList
 
         IDictionary<string, object> rootjson = new Dictionary<string, object>();
         mIsDraft = isDraft;
-        // Another folder gets its own copy of every resource: the table is rebuilt by the clips.
+        // Another folder gets its own copy of every resource file: the clips fill the slots again.
         if (!mResource.mResourceFolder.Equals(path.Replace("\\", "/").Replace("//", "/")))
         {
-            mResource.Clear();
+            mResource.mResourceImage.Clear();
+            mResource.mSourceFile.Clear();
         }
         mResource.SetReourceFolder(path);
         

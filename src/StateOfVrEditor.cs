@@ -1309,6 +1309,9 @@ public class StateOfVrEditor : State
 	public override void onReset ()
 	{
 		FrameworkManager.Instance.mStickerFramework.clear ();
+		// setVrScene puts the sphere under the scene root, which the merge editor may have made
+		// before this state was ever entered.
+		vrScene = GameObject.Find ("vrScene");
 		FrameworkManager.Instance.mVideoFramework.setVrScene (ErrorHandle.getErrorScenePath (ErrorHandle.mVrDefaultPic), VR_BGMODEL.VR_SPHERE, 2048, 1024);
 	}
 

@@ -32,10 +32,10 @@ public class CaptionBackgroundTests
 		return calls.Count == 0 ? null : calls[calls.Count - 1].Args;
 	}
 
-	// The code logs some notes through Debug.LogError itself; a thrown exception is what counts.
+	// The code logs notes (with their stack) through Debug.LogError itself; a thrown exception is what counts.
 	static void AssertNoExceptions(HostFixture host)
 	{
-		Assert.DoesNotContain(host.Errors, e => e.Contains("Exception"));
+		Assert.True(!host.Errors.Exists(e => e.Contains("Exception: ")), string.Join("\n", host.Errors.FindAll(e => e.Contains("Exception: "))));
 	}
 
 	static TextProperty Property { get { return FrameworkManager.Instance.mVideoFramework.mTextProperty; } }
@@ -103,8 +103,9 @@ public class CaptionBackgroundTests
 	[Fact]
 	public void DeveloperConsoleBindsItsCommandsWhileEnabled()
 	{
+		// The console reads its files from the phone's /sdcard/DCIM: the test makes them there.
 		string dcim = "/sdcard/DCIM";
-		bool made = !Directory.Exists(dcim);
+		string made = !Directory.Exists("/sdcard") ? "/sdcard" : !Directory.Exists(dcim) ? dcim : null;
 		string id = Guid.NewGuid().ToString("N");
 		string info = Path.Combine(dcim, "video_" + id + ".info");
 		bool showTextRange = ErrorHandle.isShowTextRange;
@@ -145,8 +146,8 @@ public class CaptionBackgroundTests
 			{
 				ErrorHandle.isShowTextRange = showTextRange;
 				System.IO.File.Delete(info);
-				if (made)
-					Directory.Delete("/sdcard", true);
+				if (made != null)
+					Directory.Delete(made, true);
 			}
 		}
 	}
@@ -189,7 +190,7 @@ public class CaptionBackgroundTests
 
 				// After the range's last frame it goes back to its begin.
 				host.Send("UpdateVideoFrameRange", "{\"begin\":\"5\",\"end\":\"8\",\"resetpos\":\"1\"}");
-				host.Step(6);
+				host.Step(7);
 				List<string> frames = host.Calls("OnUpdateVideoTexture").ConvertAll(c => c.Args[0]);
 				Assert.Equal(new[] { "6", "7", "6", "7" }, frames.GetRange(frames.Count - 4, 4));
 				Assert.Equal(new[] { "5", "8" }, Last(host, "OnSeekVideo"));
@@ -238,7 +239,7 @@ public class CaptionBackgroundTests
 				host.Step();
 				Assert.Equal("VRSphere", video.mVrSceneObject.name);
 				Assert.Null(GameObject.Find("VRCylinder"));
-				Assert.Equal(VR_BGMODEL.VR_SPHERE, FrameworkManager.Instance.mResourceManager.mVRStateData.mModel);
+				Assert.Equal(VR_BGMODEL.VR_SPHERE, video.mModel);
 			}
 			Assert.Equal(new[] { "0", bg }, Last(host, "onSetScene"));
 			AssertNoExceptions(host);

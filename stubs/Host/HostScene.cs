@@ -17,7 +17,8 @@ public static class HostScene
 	/// <summary>
 	/// Starts the program on a data folder (db/, packages/, custom_scene/, autosave/, made when
 	/// missing) and returns once OnUnity3dReady came back. An init.json in the folder holds further
-	/// InitResourceManager keys the Android app sends (default_character_model, default_animation, ...).
+	/// InitResourceManager keys the Android app sends (default_character_model, default_animation, ...);
+	/// a videoinfo.json the post information of its VR videos.
 	/// </summary>
 	public static void Start(string dataFolder)
 	{
@@ -48,12 +49,21 @@ public static class HostScene
 			foreach (KeyValuePair<string, JsonElement> p in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(extra)))
 				init[p.Key] = p.Value;
 		}
+		// What the app knows of each VR video (videoid -> {"isvr":..,"scene_angle":..}), for onGetVideoInfo.
+		string infos = Path.Combine(root, "videoinfo.json");
+		if (File.Exists(infos))
+		{
+			foreach (KeyValuePair<string, JsonElement> p in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(infos)))
+				UnityToAndroid.VideoInfos[p.Key] = p.Value.GetRawText();
+		}
 		// The code joins file names straight onto the package folder, so it ends with '/'; it puts
 		// its own '/' after the custom scene folder (StateData compares paths built that way).
 		init["dbpath"] = Folder(root, "db") + "/";
 		init["packagepath"] = Folder(root, "packages") + "/";
 		init["custom_scene_path"] = Folder(root, "custom_scene");
 		init["auto_save_path"] = Folder(root, "autosave") + "/";
+		// The app's cache: the export's merged sound goes there.
+		init["catch_folder"] = Folder(root, "catch");
 		init["class"] = AndroidClass;
 		Send("InitResourceManager", JsonSerializer.Serialize(init));
 

@@ -261,6 +261,7 @@ namespace com.bravenix.moment.framework.unity
 		{
 			Record("OnStartPlayVideo");
 			sVideoPlaying = true;
+			sVideoPaused = false;
 		}
 
 		public static bool OnCheckVideoBackGroundReady()

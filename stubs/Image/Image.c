@@ -12,6 +12,8 @@ static FILE *sExport = NULL;
 static int sState = STATE_IDLE;
 static int sWidth = 0;
 static int sHeight = 0;
+static int sMaxFrames = 0;
+static int sFrames = 0;
 static unsigned char *sBlank = NULL;
 static size_t sBlankSize = 0;
 
@@ -38,10 +40,13 @@ static void closeExport(void)
 	}
 }
 
-/* Opens an export into filename; the frames follow raw, width*height*4 bytes each. */
+/* Opens an export of maxFrames frames (0: open-ended) into filename; the frames follow raw,
+   width*height*4 bytes each, and the export is finished once it holds maxFrames. */
 int start(const char *filename, const char *soundfile, int maxFrames)
 {
 	closeExport();
+	sMaxFrames = maxFrames;
+	sFrames = 0;
 	sExport = fopen(filename, "wb");
 	sState = sExport != NULL ? STATE_RECORDING : STATE_IDLE;
 	return sExport != NULL;
@@ -56,6 +61,11 @@ static int appendFrame(const unsigned char *bytes, int width, int height)
 		return 0;
 	sWidth = width;
 	sHeight = height;
+	if (++sFrames == sMaxFrames)
+	{
+		closeExport();
+		sState = STATE_FINISHED;
+	}
 	return 1;
 }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI (Graphic, RawImage, Canvas) and EventSystems (EventSystem, input modules): state only, nothing drawn.
+// Stand-in for Unity's UI (Graphic, RawImage, Canvas) and EventSystems (EventSystem, input modules, EventTrigger): state only, nothing drawn.
 using System;
 using System.Collections.Generic;
 
@@ -26,6 +26,25 @@ namespace UnityEngine.EventSystems
 
 	public class TouchInputModule : BaseInputModule
 	{
+	}
+
+	// The calls wired in the editor for a UI object's pointer events: each names a method of the
+	// object's scripts, which the event is sent to (as the editor-set listeners are called).
+	public class EventTrigger : MonoBehaviour
+	{
+		public string pointerEnter;
+		public string pointerExit;
+		public string pointerClick;
+
+		public void OnPointerEnter() { Call(pointerEnter); }
+		public void OnPointerExit() { Call(pointerExit); }
+		public void OnPointerClick() { Call(pointerClick); }
+
+		void Call(string method)
+		{
+			if (!string.IsNullOrEmpty(method))
+				gameObject.SendMessage(method, null, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	public class StandaloneInputModule : BaseInputModule

@@ -4,10 +4,54 @@ using UnityEngine.EventSystems;
 
 public class GazeInputModule : BaseInputModule
 {
-    /// <summary>The object under the gaze of the main camera, or null.</summary>
+    GameObject mCurrent;
+
+    /// <summary>The object under the gaze when the module last processed, or null.</summary>
     public GameObject GetCurrentGameObject()
     {
-        return GazeTarget(Camera.main);
+        return mCurrent;
+    }
+
+    // Each frame: the gaze leaves and enters objects, and a screen tap (the trigger) clicks the one
+    // under it. The events go to the EventTrigger of the object or of its nearest parent.
+    public override void Process()
+    {
+        GameObject target = GazeTarget(Camera.main);
+        if (target != mCurrent)
+        {
+            EventTrigger left = Handler(mCurrent);
+            mCurrent = target;
+            if (left != null)
+            {
+                left.OnPointerExit();
+            }
+            EventTrigger entered = Handler(target);
+            if (entered != null)
+            {
+                entered.OnPointerEnter();
+            }
+        }
+        EventTrigger pressed = Handler(mCurrent);
+        if (pressed != null && Input.GetMouseButtonDown(0))
+        {
+            pressed.OnPointerClick();
+        }
+    }
+
+    // Leaving the module (disabled or switched off with its object) ends the gaze on its object.
+    void OnDisable()
+    {
+        EventTrigger left = Handler(mCurrent);
+        mCurrent = null;
+        if (left != null)
+        {
+            left.OnPointerExit();
+        }
+    }
+
+    static EventTrigger Handler(GameObject go)
+    {
+        return go != null ? go.GetComponentInParent<EventTrigger>() : null;
     }
 
     // The nearest collider on the camera's visible layers along its forward ray from its centre.

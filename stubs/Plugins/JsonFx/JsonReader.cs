@@ -22,10 +22,47 @@ namespace JsonFx.Json
                 return null;
             }
             JsonDocumentOptions options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
-            using (JsonDocument document = JsonDocument.Parse(value, options))
+            using (JsonDocument document = JsonDocument.Parse(DoubleQuoted(value), options))
             {
                 return Read(document.RootElement);
             }
+        }
+
+        // JsonFx also reads strings in single quotes (callers send "{'state':'5'}"): they become double-quoted.
+        static string DoubleQuoted(string value)
+        {
+            if (value.IndexOf('\'') < 0)
+            {
+                return value;
+            }
+            System.Text.StringBuilder text = new System.Text.StringBuilder(value.Length);
+            char quote = '\0';
+            for (int i = 0; i < value.Length; i++)
+            {
+                char c = value[i];
+                if (quote != '\0' && c == '\\' && i + 1 < value.Length)
+                {
+                    i++;
+                    text.Append(quote == '\'' && value[i] == '\'' ? "'" : "\\" + value[i]);
+                    continue;
+                }
+                if (quote == '\0' && (c == '"' || c == '\''))
+                {
+                    quote = c;
+                    c = '"';
+                }
+                else if (quote != '\0' && c == quote)
+                {
+                    quote = '\0';
+                    c = '"';
+                }
+                else if (quote == '\'' && c == '"')
+                {
+                    text.Append('\\');
+                }
+                text.Append(c);
+            }
+            return text.ToString();
         }
 
         /// <summary>Reads the text as above, then converts it to T (arrays, string-keyed dictionaries, strings, numbers).</summary>
