@@ -132,7 +132,7 @@ public class StateOfPlayVideo : State
                 // A single pass freezes time and re-runs the first property so the scene rests on
                 // the opening frame.
                 Time.timeScale = 0.0f;
-                propertys[0][0].Execute();
+                propertys[frames[0]][0].Execute();
                 XcodeToUnity.OnPlayVideoEnd(FrameworkManager.Instance.mVideoFramework.mRecordDataList.mResource.mResourceFolder);
                 break;
             }

@@ -83,7 +83,7 @@ public class ExportTests
 			string output = Path.Combine(host.Folder, "vr.raw");
 			host.Send("MakeRecordVideo", new { path = output });
 			host.Step(3);
-			Assert.NotNull(GameObject.Find("CardboardMain(Clone)/Head/Main Camera/SICamera(Clone)/3Cam_Front"));
+			Assert.NotNull(GameObject.Find("CardboardMain(Clone)/SICamera(Clone)/3Cam_Front"));
 			Assert.True(host.StepUntil("stopVideoRecord", 300));
 			host.Step(2);
 

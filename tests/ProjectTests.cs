@@ -80,6 +80,7 @@ public class ProjectTests
 	public void AutosaveIsOpenedOnTheNextStartUnlessReset()
 	{
 		string saved = Path.Combine(Path.GetTempPath(), "projecttest-" + Guid.NewGuid().ToString("N"));
+		string frames;
 		try
 		{
 			using (HostFixture host = new HostFixture(true))
@@ -87,15 +88,22 @@ public class ProjectTests
 				OpenNew(host);
 				PlaceAndRecord(host);
 				Assert.True(File.Exists(Path.Combine(host.Folder, "autosave", "frs43.data")));
+				frames = ClipInfo(host).GetProperty("TotalFrame").GetString();
 				CopyFolder(host.Folder, saved);
 			}
 			using (HostFixture host = new HostFixture(saved))
 			{
 				// The host learns at start that there is something to reset.
 				Assert.Equal(new[] { "true", "false" }, host.Calls("onResetState")[0].Args);
+				// The VR editor starts a new project of its own: the autosave is not for it.
+				OpenNew(host, "1");
+				Assert.Equal("17", Last(host, "OnState")[0]);
+				Assert.Equal(StateMachine.StateName.VR_EDITOR_MODE, Current);
+				Assert.Equal(0, Video.mRecordDataList.Count);
 				OpenNew(host);
+				Assert.Equal(StateMachine.StateName.UIMERGE_MODE, Current);
 				Assert.Equal(1, ClipInfo(host).GetProperty("array").GetArrayLength());
-				Assert.Equal("20", ClipInfo(host).GetProperty("TotalFrame").GetString());
+				Assert.Equal(frames, ClipInfo(host).GetProperty("TotalFrame").GetString());
 				Assert.Single(FrameworkManager.Instance.mStickerFramework.sortedStickers);
 				AssertNoExceptions(host);
 			}
@@ -153,9 +161,13 @@ public class ProjectTests
 			host.Send("GetResetState", "{\"isvr\":\"0\"}");
 			Assert.Equal(new[] { "true", "false" }, Last(host, "onResetState"));
 			host.Send("Reset", "{\"isvr\":\"0\"}");
+			Assert.Equal(new[] { "false", "false" }, Last(host, "onResetState"));
 			host.Step(10);
 			Assert.Empty(FrameworkManager.Instance.mStickerFramework.sortedStickers);
 			Assert.Equal(0, Video.mRecordDataList.Count);
+			// Opened again, the reset project is a new one with nothing to reset.
+			OpenNew(host);
+			Assert.Equal(0, ClipInfo(host).GetProperty("array").GetArrayLength());
 			host.Send("GetResetState", "{\"isvr\":\"0\"}");
 			Assert.Equal(new[] { "false", "false" }, Last(host, "onResetState"));
 
@@ -272,12 +284,12 @@ public class ProjectTests
 			host.Send("PlayAnimation", new { characterId = "", model = "", pkgid = "default", id = "idle01", type = "anim_single" });
 			host.Step(10);
 			host.Send("StartRecordProcess", "{}");
-			host.Step(3);
+			// The clip's thumbnail is being captured: the pause waits for it to be written.
 			Assert.True(Video.mIsCapture);
 			host.Send("SetUpdateFramePause", "{\"pause\":\"1\"}");
 			Assert.Equal(30, Application.targetFrameRate);
-			// The paused rate is kept for when the capture ends.
-			Assert.Equal(5, Video.mFrameRate);
+			Assert.True(host.StepUntil("OnCaptureImageFinish"));
+			Assert.Equal(5, Application.targetFrameRate);
 			AssertNoExceptions(host);
 		}
 	}

@@ -202,26 +202,31 @@ namespace UnityEngine
 		}
 
 		// Active scene object by name, or by "a/b" path ("/a/b": a is a root).
+		// The path's first name must be an active object; below it the path is followed as
+		// Transform.Find does, so the object found may itself be inactive (as in Unity).
 		public static GameObject Find(string name)
 		{
 			string[] parts = name.Split('/');
 			bool fromRoot = name.StartsWith("/");
 			foreach (GameObject go in Scene.Objects)
 			{
-				if (!go.mDestroyed && go.activeInHierarchy && MatchesPath(go, parts, fromRoot))
+				Transform top;
+				if (!go.mDestroyed && MatchesPath(go, parts, fromRoot, out top) && top.mGameObject.activeInHierarchy)
 					return go;
 			}
 			return null;
 		}
 
-		static bool MatchesPath(GameObject go, string[] parts, bool fromRoot)
+		static bool MatchesPath(GameObject go, string[] parts, bool fromRoot, out Transform top)
 		{
 			Transform t = go.mTransform;
+			top = t;
 			int first = fromRoot ? 1 : 0;
 			for (int i = parts.Length - 1; i >= first; i--)
 			{
 				if (t == null || t.mGameObject.name != parts[i])
 					return false;
+				top = t;
 				t = t.mParent;
 			}
 			return !fromRoot || t == null;
