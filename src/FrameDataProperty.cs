@@ -949,10 +949,11 @@ public class FrameDataProperty
         }
 
         /// <summary>
-        /// Reads only "sid"; mFrame keeps the frame set in the constructor.
+        /// Reads the saved frame and "sid".
         /// </summary>
         public void ReadJson(ref IDictionary<string, object> json, RecordDataList list, RecordData data)
         {
+            base.ReadJson(ref json, list, data);
             stickerId = json["sid"].ToString();
             mIsReady = true;
         }
@@ -988,10 +989,11 @@ public class FrameDataProperty
         }
 
         /// <summary>
-        /// Reads only "sid"; mFrame keeps the frame set in the constructor.
+        /// Reads the saved frame and "sid".
         /// </summary>
         public void ReadJson(ref IDictionary<string, object> json, RecordDataList list, RecordData data)
         {
+            base.ReadJson(ref json, list, data);
             stickerId = json["sid"].ToString();
         }
 

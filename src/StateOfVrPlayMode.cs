@@ -26,7 +26,7 @@ public class StateOfVrPlayMode : State
 	public Camera mVrEditCamera;
 	private Camera mVrLeftCamera;
 	private Camera mVrRightCamera;
-	public string mPlayPostId;
+	public string mPlayPostId = string.Empty;
 	public int mCurrentVideoIdIndex;
 	public List<string> mVrIdList = new List<string>();
     private CardboardReticle mReticle;

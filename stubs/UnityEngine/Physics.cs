@@ -26,6 +26,10 @@ namespace UnityEngine
 		{
 			hit = default(RaycastHit);
 			Transform t = transform;
+			// A box scaled to nothing on an axis (a button shrunk away) has no surface to hit.
+			Vector3 scale = t.lossyScale;
+			if (scale.x == 0f || scale.y == 0f || scale.z == 0f)
+				return false;
 			Vector3 o = t.InverseTransformPoint(ray.origin);
 			Vector3 d = t.InverseTransformPoint(ray.origin + ray.direction) - o;
 			Vector3 min = center - size * 0.5f, max = center + size * 0.5f;
