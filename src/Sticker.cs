@@ -518,7 +518,7 @@ public class Sticker
 						// one names the position. The other character plays the same clip as the
 						// passive mirror.
 						var str = characterId.Split ('_') [1];
-						Character.Position position = Character.ParserPosition (str);
+						Character.Position position = (Character.Position)System.Enum.Parse (typeof(Character.Position), str);
 						Character c = null;
 						Character c2 = null;
 								c = characters [position];

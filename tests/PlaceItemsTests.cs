@@ -181,6 +181,10 @@ public class PlaceItemsTests
 			Assert.Same(star.mGameObject.transform, star.GameObject.transform.parent);
 			Assert.True(star.IsVisible);
 			Assert.True(star.GameObject.GetComponent<Animation>().IsPlaying("twinkle"));
+			// Its RotateWithMouse turns it with a finger moving anywhere (here on nothing).
+			Quaternion turn = star.GameObject.transform.localRotation;
+			Drag(host, new Vector3(20, 1260, 0), new Vector3(120, 1260, 0));
+			Assert.NotEqual(turn, star.GameObject.transform.localRotation);
 
 			Play(host, "m1", "mov01", "anim_asset_fmo");
 			Character movie = Stickers.GetSicker("m1").focusCharacter;
@@ -211,6 +215,62 @@ public class PlaceItemsTests
 			Play(host, "s1", "ghost", "anim_single");
 			Assert.True(Stickers.GetSicker("s1").focusCharacter.mGameObject.GetComponent<Animation>().IsPlaying("idle01"));
 			Assert.Contains(host.Errors, e => e.Contains("Resource not found: ghost"));
+		}
+	}
+
+	[Fact]
+	public void TouchesHoldDragPinchAndHitTheFlipAndTrashButtons()
+	{
+		using (HostFixture host = OpenProject())
+		{
+			Play(host, "s1", "idle01", "anim_single");
+			Sticker s = Stickers.GetSicker("s1");
+			Character c = s.focusCharacter;
+			Vector3 at = OnScreen(c);
+
+			Drag(host, at, at, 20);
+			Assert.Equal("s1_RIGHT", Last(host, "onLongClick"));
+			Assert.Empty(host.Calls("onSingleClick"));
+
+			Drag(host, new Vector3(20, 1260, 0), new Vector3(20, 1260, 0));
+			Assert.Equal("", Last(host, "onTouchDown"));
+			Assert.Equal("", Last(host, "onSingleClick"));
+
+			// A drag moves the sticker after the finger (no tap); two fingers going apart enlarge it.
+			Vector3 to = at + new Vector3(-80, -60, 0);
+			Drag(host, at, to);
+			Assert.True(OnScreen(c).x < at.x - 20 && OnScreen(c).y < at.y - 20);
+			Assert.Single(host.Calls("onSingleClick"));
+			float ratio = c.mScaleRatio;
+			host.Touch("began", to.x, to.y, 0);
+			host.Step();
+			host.Touch("began", to.x, to.y - 100, 1);
+			host.Step();
+			for (int i = 1; i <= 3; i++)
+			{
+				host.Touch("moved", to.x, to.y + 20 * i, 0);
+				host.Touch("moved", to.x, to.y - 100 - 20 * i, 1);
+				host.Step();
+			}
+			host.Touch("ended", to.x, to.y + 60, 0);
+			host.Touch("ended", to.x, to.y - 160, 1);
+			host.Step();
+			Assert.Equal(ratio + 80 * 0.0025f, c.mScaleRatio, 3);
+
+			// Dropped on the flip button the sticker flips; dropped on the trash the host is asked to
+			// remove it, and removes it or (delete 0) keeps it.
+			GameObject trash = GameObject.Find("trash_button");
+			Drag(host, OnScreen(c), OnScreen(trash.transform.Find("filp_button").position), 10);
+			Assert.True(s.mFlip);
+			Drag(host, OnScreen(c), OnScreen(trash.transform.position), 10);
+			Assert.Equal("s1", Last(host, "onRemoveSticker"));
+			host.Send("RemoveSticker", new { strickid = "s1", delete = "0" });
+			Assert.Same(s, Stickers.GetSicker("s1"));
+			host.Send("RemoveSticker", new { strickid = "s1", delete = "1" });
+			Assert.Null(Stickers.GetSicker("s1"));
+			host.Step(10);
+			Assert.Equal(Vector3.zero, trash.transform.localScale);
+			host.AssertNoErrors();
 		}
 	}
 }

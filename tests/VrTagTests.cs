@@ -158,12 +158,19 @@ public class VrTagTests
 			Assert.Same(vr, Camera.main);
 			Assert.True(Cardboard.SDK.VRModeEnabled);
 			Assert.True(GameObject.Find("EventSystem").GetComponent<GazeInputModule>().enabled);
+			// The back button is passed on to the app in the headset and full-screen views only.
+			Input.SetKeyDown(KeyCode.Escape);
+			host.Step(1);
+			Assert.Single(host.Calls("onVrBack"));
 
 			host.Send("leaveVRMode", "{}");
 			Assert.Equal(VR_SCREEN_MODE.VR_SCREEN_MODE_HOME, Player.mVrScreenMode);
 			Assert.Same(FrameworkManager.Instance.mSceneManager.mSecondCamera.targetTexture, vr.targetTexture);
 			Assert.False(GameObject.Find("EventSystem").GetComponent<GazeInputModule>().enabled);
 			Assert.Equal(StateMachine.StateName.VRPLAY_MODE, Current);
+			Input.SetKeyDown(KeyCode.Escape);
+			host.Step(1);
+			Assert.Single(host.Calls("onVrBack"));
 
 			host.Send("setVrOrientation", new { orientation = "3" });
 			Assert.Equal(ScreenOrientation.LandscapeRight, FrameworkManager.Instance.mVideoFramework.mUIOrientation);

@@ -6,7 +6,7 @@ using UnityEngine;
 public static class Program
 {
 	// dotnet run --project stubs/Host -- <data folder>
-	// Input lines: "Method {json}", "touch began|moved|ended x y [finger]", "gyro x y z", "wait N"; '#' starts a comment.
+	// Input lines: "Method {json}", "touch began|moved|ended x y [finger]", "gyro x y z", "key Escape", "wait N"; '#' starts a comment.
 	public static int Main(string[] args)
 	{
 		if (args.Length < 1)
@@ -26,6 +26,11 @@ public static class Program
 			if (words[0] == "wait")
 			{
 				HostScene.Step(int.Parse(words[1]));
+			}
+			else if (words[0] == "key")
+			{
+				// A key for the next frame: Escape is the device's back button.
+				Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
 			}
 			else if (words[0] == "gyro")
 			{

@@ -65,6 +65,7 @@ namespace UnityEngine
 		static Touch[] sTouches = new Touch[0];
 		static DeviceOrientation sOrientation = DeviceOrientation.Portrait;
 		static readonly Gyroscope sGyro = new Gyroscope();
+		static KeyCode sKeyDown = KeyCode.None;
 
 		public static Touch[] touches { get { return (Touch[])sTouches.Clone(); } }
 		public static int touchCount { get { return sTouches.Length; } }
@@ -93,9 +94,9 @@ namespace UnityEngine
 			throw new ArgumentException("Input Axis " + axisName + " is not setup.");
 		}
 
-		// The device has no keyboard.
-		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		// The device has no keyboard; its back button is Escape, pressed for one frame by the host.
+		public static bool GetKey(KeyCode key) { return key != KeyCode.None && key == sKeyDown; }
+		public static bool GetKeyDown(KeyCode key) { return key != KeyCode.None && key == sKeyDown; }
 
 		// Stand-in only: the touches of the coming frame. A finger that was down already gets its move
 		// as deltaPosition; fingers not named keep their state. No touches at all lifts every finger.
@@ -122,12 +123,15 @@ namespace UnityEngine
 			sTouches = next.ToArray();
 		}
 
+		// Stand-in only: a key pressed in the coming frame.
+		public static void SetKeyDown(KeyCode key) { sKeyDown = key; }
 		public static void SetDeviceOrientation(DeviceOrientation o) { sOrientation = o; }
 		public static void SetGyroAttitude(Quaternion q) { sGyro.attitude = q; }
 
 		// Called by the Player after each frame: ended fingers lift, the others hold still.
 		internal static void EndFrame()
 		{
+			sKeyDown = KeyCode.None;
 			List<Touch> next = new List<Touch>();
 			foreach (Touch old in sTouches)
 			{
@@ -144,6 +148,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			sTouches = new Touch[0];
+			sKeyDown = KeyCode.None;
 			sOrientation = DeviceOrientation.Portrait;
 			sGyro.enabled = false;
 			sGyro.attitude = Quaternion.identity;
