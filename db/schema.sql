@@ -30,10 +30,7 @@ CREATE TABLE animation_passive (
 -- resources2.db
 CREATE TABLE scenes (
 	id INTEGER PRIMARY KEY,
-	name TEXT,
 	prefab_name TEXT NOT NULL,
-	icon TEXT,
-	is_new INTEGER NOT NULL DEFAULT 0,
 	info INTEGER
 );
 

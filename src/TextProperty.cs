@@ -139,7 +139,7 @@ public class TextProperty
         json.Add("text", mText);
         json.Add("attrib", mTextAttrib);
         json.Add("file", mFilePath);
-        json.Add("pos", string.Empty + mPos.x + "," + mPos.y + "," + mPos.z);
+        json.Add("pos", Utility.Vector3ToString(mPos));
         json.Add("visible", mIsVisible ? "1" : "0");
         json.Add("width", string.Empty + mTextBounds.x);
         json.Add("height", string.Empty + mTextBounds.y);
@@ -165,8 +165,7 @@ public class TextProperty
         mText = json["text"].ToString();
         mTextAttrib = json["attrib"].ToString();
         mFilePath = json["file"].ToString();
-        string[] pos = json["pos"].ToString().Split(',');
-        mPos = new Vector3(float.Parse(pos[0]), float.Parse(pos[1]), float.Parse(pos[2]));
+        mPos = Utility.ParserToVector3(json["pos"].ToString());
         mIsVisible = json["visible"].ToString().Equals("1");
         mTextBounds = new Vector2(float.Parse(json["width"].ToString()), float.Parse(json["height"].ToString()));
         mFrameAddress = new Dictionary<int, List<float>>();

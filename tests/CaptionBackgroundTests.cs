@@ -18,25 +18,7 @@ public class CaptionBackgroundTests
 		return host;
 	}
 
-	static void OpenProject(HostFixture host, string isvr = "0")
-	{
-		host.Send("SetWorkFolder", new { folder = "", draft = "0", isvr = isvr });
-		Assert.True(host.StepUntil("OnState"));
-	}
-
 	static string File(HostFixture host, string name) { return Path.Combine(host.Folder, name); }
-
-	static string[] Last(HostFixture host, string name)
-	{
-		List<UnityToAndroid.Call> calls = host.Calls(name);
-		return calls.Count == 0 ? null : calls[calls.Count - 1].Args;
-	}
-
-	// The code logs notes (with their stack) through Debug.LogError itself; a thrown exception is what counts.
-	static void AssertNoExceptions(HostFixture host)
-	{
-		Assert.True(!host.Errors.Exists(e => e.Contains("Exception: ")), string.Join("\n", host.Errors.FindAll(e => e.Contains("Exception: "))));
-	}
 
 	static TextProperty Property { get { return FrameworkManager.Instance.mVideoFramework.mTextProperty; } }
 
@@ -50,7 +32,7 @@ public class CaptionBackgroundTests
 	{
 		using (HostFixture host = Start())
 		{
-			OpenProject(host);
+			host.OpenNew();
 			host.Send("SetTextWithFilename", new { filename = File(host, "text.png"), text_attrib = "{\"size\":20}", caption = "hello", width = "200", height = "50" });
 			host.Step();
 			GameObject text = Property.mTextObject;
@@ -71,7 +53,7 @@ public class CaptionBackgroundTests
 			host.Step(3);
 			JsonElement clip = JsonDocument.Parse(System.IO.File.ReadAllText(Path.Combine(host.Folder, "autosave", "frs43.data"))).RootElement.GetProperty("rs")[0];
 			Assert.Contains(clip.GetProperty("pys").EnumerateArray(), p => p.GetProperty("key").GetString() == "st" && p.GetProperty("t").GetString() == "plain words");
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -80,12 +62,12 @@ public class CaptionBackgroundTests
 	{
 		using (HostFixture host = Start())
 		{
-			OpenProject(host);
+			host.OpenNew();
 			host.Send("SetTextWithFilename", Typed("plain words"));
 			host.Calls("onSetSubTitle").Clear();
 			host.Send("SetWorkFolder", new { folder = "", draft = "0", isvr = "0" });
 			Assert.True(host.StepUntil("onCreateSubTitle"));
-			string[] create = Last(host, "onCreateSubTitle");
+			string[] create = host.Last("onCreateSubTitle");
 			Assert.Equal("plain words", create[0]);
 			// Not shown while the host has not drawn it.
 			host.Step(10);
@@ -94,9 +76,9 @@ public class CaptionBackgroundTests
 			System.IO.File.Copy(File(host, "text.png"), create[1]);
 			host.Send("SetTextReady", new { file = create[1], width = "120", height = "30" });
 			Assert.True(host.StepUntil("onSetSubTitle"));
-			Assert.Equal("plain words", Last(host, "onSetSubTitle")[0]);
+			Assert.Equal("plain words", host.Last("onSetSubTitle")[0]);
 			Assert.Equal(new Vector2(120, 30), Property.mTextBounds);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -113,7 +95,7 @@ public class CaptionBackgroundTests
 		{
 			try
 			{
-				OpenProject(host);
+				host.OpenNew();
 				host.Send("SetDebug", "{\"debug\":\"1\"}");
 				host.Send("SetTextWithFilename", Typed("state"));
 				Assert.DoesNotContain(host.Errors, e => e.StartsWith("current state ="));
@@ -126,21 +108,21 @@ public class CaptionBackgroundTests
 				Assert.Equal(!showTextRange, ErrorHandle.isShowTextRange);
 
 				host.Send("SetTextWithFilename", Typed("mask show"));
-				Assert.Equal("/sdcard/DCIM/mask.png", Last(host, "onCopy")[0]);
+				Assert.Equal("/sdcard/DCIM/mask.png", host.Last("onCopy")[0]);
 				host.Send("SetTextWithFilename", Typed("mask hide"));
-				Assert.Equal("", Last(host, "onCopy")[0]);
+				Assert.Equal("", host.Last("onCopy")[0]);
 
 				Directory.CreateDirectory(dcim);
 				System.IO.File.WriteAllText(info, JsonSerializer.Serialize(new { file = File(host, "bg.mp4"), top = "0", left = "0", width = "640", height = "640", videowidth = "640", videoheight = "640", begin = "0", end = "0" }));
 				host.Send("SetTextWithFilename", Typed("viode " + id));
 				Assert.True(host.StepUntil("OnPlayVideo"));
-				Assert.Equal(File(host, "bg.mp4"), Last(host, "OnPlayVideo")[0]);
+				Assert.Equal(File(host, "bg.mp4"), host.Last("OnPlayVideo")[0]);
 
 				host.Send("SetTextWithFilename", Typed("enable false"));
 				int copies = host.Calls("onCopy").Count;
 				host.Send("SetTextWithFilename", Typed("mask show"));
 				Assert.Equal(copies, host.Calls("onCopy").Count);
-				AssertNoExceptions(host);
+				host.AssertNoExceptions();
 			}
 			finally
 			{
@@ -160,19 +142,19 @@ public class CaptionBackgroundTests
 		{
 			try
 			{
-				OpenProject(host);
+				host.OpenNew();
 				SceneManager scene = FrameworkManager.Instance.mSceneManager;
 				host.Send("SetBackGraound", new { bgpath = File(host, "bg.png") });
-				Assert.Equal(new[] { "0", File(host, "bg.png") }, Last(host, "onSetScene"));
+				Assert.Equal(new[] { "0", File(host, "bg.png") }, host.Last("onSetScene"));
 				Assert.Equal(4, scene.mCustomSceneRender.material.mainTexture.width);
 
 				// The range is cut to the longest record: 10 + 30.
 				host.Send("SetMaxRecordFrame", "{\"maxframe\":\"30\"}");
 				host.Send("setBackgroundInfo", new { file = File(host, "bg.mp4"), top = "0", left = "0", width = "640", height = "640", videowidth = "640", videoheight = "640", begin = "10", end = "400" });
 				Assert.True(host.StepUntil("OnStartPlayVideo"));
-				Assert.Equal(new[] { File(host, "bg.mp4"), "10", "40", "10" }, Last(host, "OnPlayVideo")[..4]);
+				Assert.Equal(new[] { File(host, "bg.mp4"), "10", "40", "10" }, host.Last("OnPlayVideo")[..4]);
 				host.Step(3);
-				Assert.Equal("13", Last(host, "OnUpdateVideoTexture")[0]);
+				Assert.Equal("13", host.Last("OnUpdateVideoTexture")[0]);
 				Assert.Equal(13, scene.mVbgControl.getFrameCount());
 
 				host.Send("FramePause", "{}");
@@ -181,22 +163,22 @@ public class CaptionBackgroundTests
 				Assert.Equal(updates, host.Calls("OnUpdateVideoTexture").Count);
 				host.Send("FrameResume", "{}");
 				host.Step();
-				Assert.Equal("14", Last(host, "OnUpdateVideoTexture")[0]);
+				Assert.Equal("14", host.Last("OnUpdateVideoTexture")[0]);
 
 				host.Send("SetVideoBackGroundPos", "{\"vbgpos\":\"20\"}");
 				host.Step(2);
-				Assert.Equal(new[] { "20", "40" }, Last(host, "OnSeekVideo"));
-				Assert.Equal("21", Last(host, "OnUpdateVideoTexture")[0]);
+				Assert.Equal(new[] { "20", "40" }, host.Last("OnSeekVideo"));
+				Assert.Equal("21", host.Last("OnUpdateVideoTexture")[0]);
 
 				// After the range's last frame it goes back to its begin.
 				host.Send("UpdateVideoFrameRange", "{\"begin\":\"5\",\"end\":\"8\",\"resetpos\":\"1\"}");
 				host.Step(7);
 				List<string> frames = host.Calls("OnUpdateVideoTexture").ConvertAll(c => c.Args[0]);
 				Assert.Equal(new[] { "6", "7", "6", "7" }, frames.GetRange(frames.Count - 4, 4));
-				Assert.Equal(new[] { "5", "8" }, Last(host, "OnSeekVideo"));
+				Assert.Equal(new[] { "5", "8" }, host.Last("OnSeekVideo"));
 
 				host.Send("SetBackgroundMask", new { file = File(host, "mask.png") });
-				Assert.Equal(File(host, "mask.png"), Last(host, "onCopy")[0]);
+				Assert.Equal(File(host, "mask.png"), host.Last("onCopy")[0]);
 				Assert.True(scene.mSceneMaskObject.activeSelf);
 				host.Send("SetBackgroundMask", "{\"file\":\"\"}");
 				Assert.False(scene.mSceneMaskObject.activeSelf);
@@ -206,7 +188,7 @@ public class CaptionBackgroundTests
 				host.Step(3);
 				Assert.False(scene.isVbg);
 				Assert.Equal(updates, host.Calls("OnUpdateVideoTexture").Count);
-				AssertNoExceptions(host);
+				host.AssertNoExceptions();
 			}
 			finally
 			{
@@ -220,7 +202,7 @@ public class CaptionBackgroundTests
 	{
 		using (HostFixture host = Start())
 		{
-			OpenProject(host, "1");
+			host.OpenNew("1");
 			VideoFramework video = FrameworkManager.Instance.mVideoFramework;
 			string bg = File(host, "bg.png");
 			host.Send("SetBackGraound", new { bgpath = bg, vrbgtype = "2", width = "2048", height = "1024" });
@@ -241,8 +223,8 @@ public class CaptionBackgroundTests
 				Assert.Null(GameObject.Find("VRCylinder"));
 				Assert.Equal(VR_BGMODEL.VR_SPHERE, video.mModel);
 			}
-			Assert.Equal(new[] { "0", bg }, Last(host, "onSetScene"));
-			AssertNoExceptions(host);
+			Assert.Equal(new[] { "0", bg }, host.Last("onSetScene"));
+			host.AssertNoExceptions();
 		}
 	}
 }

@@ -19,8 +19,7 @@ public class ClipTests
 	static HostFixture Open()
 	{
 		HostFixture host = new HostFixture(HostFixture.Data("clips"));
-		host.Send("SetWorkFolder", new { folder = "", draft = "0" });
-		Assert.True(host.StepUntil("OnState"));
+		host.OpenNew();
 		host.Send("PlayAnimation", new { characterId = Character, model = "", pkgid = "p1", id = "idle01", type = "anim_single" });
 		host.Step(10);
 		return host;
@@ -35,32 +34,18 @@ public class ClipTests
 		host.Step(2);
 	}
 
-	static string[] Last(HostFixture host, string name)
-	{
-		List<UnityToAndroid.Call> calls = host.Calls(name);
-		Assert.NotEmpty(calls);
-		return calls[calls.Count - 1].Args;
-	}
-
 	static int LastFrame(HostFixture host, string name)
 	{
-		return int.Parse(Last(host, name)[0]);
+		return int.Parse(host.Last(name)[0]);
 	}
 
 	// The clips of the last onGetVideoClipInfo: id, begin and end of each, in order.
 	static List<string[]> Clips(HostFixture host)
 	{
 		List<string[]> clips = new List<string[]>();
-		foreach (JsonElement clip in JsonDocument.Parse(Last(host, "onGetVideoClipInfo")[0]).RootElement.GetProperty("array").EnumerateArray())
+		foreach (JsonElement clip in JsonDocument.Parse(host.Last("onGetVideoClipInfo")[0]).RootElement.GetProperty("array").EnumerateArray())
 			clips.Add(new[] { clip.GetProperty("id").GetString(), clip.GetProperty("begin").GetString(), clip.GetProperty("end").GetString() });
 		return clips;
-	}
-
-	// The code logs its own notes through Debug.LogError; a thrown exception is what counts.
-	static void AssertNoExceptions(HostFixture host)
-	{
-		List<string> thrown = host.Errors.FindAll(e => e.Contains("Exception: "));
-		Assert.True(thrown.Count == 0, string.Join("\n", thrown));
 	}
 
 	[Fact]
@@ -70,7 +55,7 @@ public class ClipTests
 		{
 			host.Send("StartRecordProcess", "{}");
 			Assert.NotEmpty(host.Calls("clearMusic"));
-			Assert.Equal("0", Last(host, "onSetVideoVolume")[0]);
+			Assert.Equal("0", host.Last("onSetVideoVolume")[0]);
 			Assert.NotEmpty(host.Calls("onUpdateMaxRecordFrame"));
 			host.Step(10);
 			host.Send("Flip", new { characterId = Character });
@@ -95,7 +80,7 @@ public class ClipTests
 			host.Step(3);
 			Assert.Empty(Clips(host));
 			Assert.Equal(0, Video.mFrame);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -105,9 +90,9 @@ public class ClipTests
 		using (HostFixture host = Open())
 		{
 			host.Send("SetMaxRecordFrame", new { maxframe = 20 });
-			Assert.Equal("20", Last(host, "onUpdateMaxRecordFrame")[0]);
+			Assert.Equal("20", host.Last("onUpdateMaxRecordFrame")[0]);
 			host.Send("StartRecordProcess", "{}");
-			Assert.Equal("20", Last(host, "onUpdateMaxRecordFrame")[0]);
+			Assert.Equal("20", host.Last("onUpdateMaxRecordFrame")[0]);
 			host.Step(8);
 			host.Send("FramePause", "{}");
 			int paused = LastFrame(host, "onUpdateRecordFrame");
@@ -123,7 +108,7 @@ public class ClipTests
 			Assert.True(Video.mIsRecord);
 			host.Send("StopRecordProcess", "{}");
 			Assert.Equal("21", Clips(host)[0][2]);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -135,12 +120,12 @@ public class ClipTests
 			Record(host, 10);
 			host.Send("Flip", new { characterId = Character });
 			Record(host, 10);
-			int total = int.Parse(JsonDocument.Parse(Last(host, "onGetVideoClipInfo")[0]).RootElement.GetProperty("TotalFrame").GetString());
+			int total = int.Parse(JsonDocument.Parse(host.Last("onGetVideoClipInfo")[0]).RootElement.GetProperty("TotalFrame").GetString());
 			Sticker sticker = FrameworkManager.Instance.mStickerFramework.GetSicker("s1");
 			Assert.True(sticker.mFlip);
 
 			host.Send("PlayRecordData", new { loop = "1" });
-			Assert.Equal("11", Last(host, "OnState")[0]);
+			Assert.Equal("11", host.Last("OnState")[0]);
 			Assert.Equal(StateMachine.StateName.PLAY_VIDEO, Current);
 			Assert.True(host.StepUntil("onPlayVideoEnd", total + 10));
 			List<UnityToAndroid.Call> frames = host.Calls("OnUpdatePlayVideoFrame");
@@ -155,14 +140,14 @@ public class ClipTests
 			host.Step(5);
 			host.Send("RePlay", "{}");
 			host.Step(1);
-			Assert.Equal("0", Last(host, "OnUpdatePlayVideoFrame")[0]);
+			Assert.Equal("0", host.Last("OnUpdatePlayVideoFrame")[0]);
 
 			host.Send("StopPlayRecordData", "{}");
 			Assert.Equal(StateMachine.StateName.UIMERGE_MODE, Current);
 			Assert.True(host.StepUntil("OnState"));
-			Assert.Equal("13", Last(host, "OnState")[0]);
+			Assert.Equal("13", host.Last("OnState")[0]);
 			Assert.Equal(2, Video.mRecordDataList.Count);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -178,7 +163,7 @@ public class ClipTests
 			Assert.Single(host.Calls("onPlayVideoEnd"));
 			Assert.Equal(0f, Time.timeScale);
 			Assert.False(Video.mIsPlay);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -195,7 +180,7 @@ public class ClipTests
 
 			host.Send("EnterRecordEditor", "{}");
 			Assert.True(host.StepUntil("OnState"));
-			Assert.Equal("12", Last(host, "OnState")[0]);
+			Assert.Equal("12", host.Last("OnState")[0]);
 			host.Send("GetVideoRecordInfo", "{}");
 			Assert.Equal(2, Clips(host).Count);
 
@@ -214,13 +199,13 @@ public class ClipTests
 			host.Step(3);
 
 			host.Send("SetCurrentMovieClipArray", new { clip_ids = second + "," + first });
-			Assert.Equal(total, Last(host, "onGetTotalClipFrames")[0]);
+			Assert.Equal(total, host.Last("onGetTotalClipFrames")[0]);
 			Assert.NotEmpty(host.Calls("onLeaveEditClip"));
 			host.Send("LeaveRecordEditor", "{}");
 			Assert.Equal(new[] { second, first }, new[] { Clips(host)[0][0], Clips(host)[1][0] });
 			Assert.True(host.StepUntil("OnState"));
-			Assert.Equal("13", Last(host, "OnState")[0]);
-			AssertNoExceptions(host);
+			Assert.Equal("13", host.Last("OnState")[0]);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -244,7 +229,7 @@ public class ClipTests
 			for (int i = 0; i < before.Count; i++)
 				Assert.Equal(before[i], after[i]);
 			host.Step(10);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -264,29 +249,20 @@ public class ClipTests
 				host.Step(5);
 				host.Send("StopRecordProcess", "{}");
 				host.Step(2);
-				Copy(host.Folder, saved);
+				HostFixture.Copy(host.Folder, saved);
 			}
 			using (HostFixture host = new HostFixture(saved))
 			{
-				host.Send("SetWorkFolder", new { folder = "", draft = "0" });
-				Assert.True(host.StepUntil("OnState"));
+				host.OpenNew();
 				host.Step(5);
 				Assert.Equal(1, Video.mRecordDataList.Count);
 				Assert.Equal(flipFrame, Video.mRecordDataList.GetByIndex(0).mPropertys.Find(p => p.mKey == "fsp").mFrame);
-				AssertNoExceptions(host);
+				host.AssertNoExceptions();
 			}
 		}
 		finally
 		{
 			try { Directory.Delete(saved, true); } catch (IOException) { }
 		}
-	}
-
-	static void Copy(string from, string to)
-	{
-		foreach (string d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
-			Directory.CreateDirectory(Path.Combine(to, Path.GetRelativePath(from, d)));
-		foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-			File.Copy(f, Path.Combine(to, Path.GetRelativePath(from, f)), true);
 	}
 }

@@ -11,8 +11,8 @@ public class ExportTests
 	// starts playback and answers the clips' total frames.
 	static int RecordAndPlay(HostFixture host, string isvr, int frames)
 	{
-		host.Send("SetWorkFolder", new { folder = "", draft = "0", isvr = isvr });
-		host.Step(10);
+		host.OpenNew(isvr);
+		host.Step(5);
 		host.Send("StartRecordProcess", "{}");
 		host.Step(frames);
 		host.Send("StopRecordProcess", "{}");
@@ -28,12 +28,6 @@ public class ExportTests
 	static int Index(string name)
 	{
 		return UnityToAndroid.Calls.FindLastIndex(c => c.Name == name);
-	}
-
-	static void AssertNoExceptions(HostFixture host)
-	{
-		List<string> thrown = host.Errors.FindAll(e => e.Contains("Exception"));
-		Assert.True(thrown.Count == 0, string.Join("\n", thrown));
 	}
 
 	[Fact]
@@ -68,7 +62,7 @@ public class ExportTests
 			Assert.Equal(StateMachine.StateName.UIMERGE_MODE, FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME);
 			Assert.False(FrameworkManager.Instance.mVideoFramework.mIsMakeVideo);
 			Assert.Equal(1f, Time.timeScale);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -96,7 +90,7 @@ public class ExportTests
 			Assert.Null(GameObject.Find("SICamera(Clone)"));
 			Assert.Equal(angles, vrScene.transform.localEulerAngles);
 			Assert.False(FrameworkManager.Instance.mVideoFramework.mIsMakeVideo);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -124,7 +118,7 @@ public class ExportTests
 			Assert.Equal((long)frames * size, new FileInfo(output).Length);
 			Assert.Equal(StateMachine.StateName.PLAY_VIDEO, FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME);
 			Assert.Equal(1f, Time.timeScale);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 }

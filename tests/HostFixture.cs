@@ -66,9 +66,31 @@ public sealed class HostFixture : IDisposable
 		return Calls(name).Count > before;
 	}
 
+	// The arguments of the last callback with that name.
+	public string[] Last(string name)
+	{
+		List<UnityToAndroid.Call> calls = Calls(name);
+		Assert.NotEmpty(calls);
+		return calls[calls.Count - 1].Args;
+	}
+
+	// Opens a new project (SetWorkFolder without a folder) and waits for the editor's state.
+	public void OpenNew(string isvr = "0")
+	{
+		Send("SetWorkFolder", new { folder = "", draft = "0", isvr = isvr });
+		Assert.True(StepUntil("OnState"));
+	}
+
 	public void AssertNoErrors()
 	{
 		Assert.True(Errors.Count == 0, "errors logged:\n" + string.Join("\n", Errors));
+	}
+
+	// The code logs its own notes through Debug.LogError; a thrown exception is what counts.
+	public void AssertNoExceptions()
+	{
+		List<string> thrown = Errors.FindAll(e => e.Contains("Exception: "));
+		Assert.True(thrown.Count == 0, string.Join("\n", thrown));
 	}
 
 	public void Dispose()
@@ -88,7 +110,7 @@ public sealed class HostFixture : IDisposable
 		return Path.GetDirectoryName(Path.GetDirectoryName(file));
 	}
 
-	static void Copy(string from, string to)
+	public static void Copy(string from, string to)
 	{
 		foreach (string d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
 			Directory.CreateDirectory(Path.Combine(to, Path.GetRelativePath(from, d)));

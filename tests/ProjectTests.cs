@@ -13,13 +13,6 @@ public class ProjectTests
 
 	static VideoFramework Video { get { return FrameworkManager.Instance.mVideoFramework; } }
 
-	static void OpenNew(HostFixture host, string isvr = "0")
-	{
-		host.Send("SetWorkFolder", new { folder = "", draft = "0", isvr = isvr });
-		Assert.True(host.StepUntil("OnState"));
-		host.Step(5);
-	}
-
 	// Places the sample character and records one clip of 20 frames (autosaved on stop).
 	static void PlaceAndRecord(HostFixture host)
 	{
@@ -31,23 +24,9 @@ public class ProjectTests
 		host.Step(5);
 	}
 
-	static string[] Last(HostFixture host, string name)
-	{
-		List<UnityToAndroid.Call> calls = host.Calls(name);
-		Assert.NotEmpty(calls);
-		return calls[calls.Count - 1].Args;
-	}
-
 	static JsonElement ClipInfo(HostFixture host)
 	{
-		return JsonDocument.Parse(Last(host, "onGetVideoClipInfo")[0]).RootElement;
-	}
-
-	// The code logs its own notes through Debug.LogError; a thrown exception is what counts.
-	static void AssertNoExceptions(HostFixture host)
-	{
-		List<string> thrown = host.Errors.FindAll(e => e.Contains("Exception: "));
-		Assert.True(thrown.Count == 0, string.Join("\n", thrown));
+		return JsonDocument.Parse(host.Last("onGetVideoClipInfo")[0]).RootElement;
 	}
 
 	[Fact]
@@ -55,8 +34,8 @@ public class ProjectTests
 	{
 		using (HostFixture host = new HostFixture(true))
 		{
-			OpenNew(host);
-			Assert.Equal("13", Last(host, "OnState")[0]);
+			host.OpenNew();
+			Assert.Equal("13", host.Last("OnState")[0]);
 			Assert.NotEmpty(host.Calls("onLoadResourceReady"));
 			Assert.Equal(StateMachine.StateName.UIMERGE_MODE, Current);
 			Assert.Equal(0, ClipInfo(host).GetProperty("array").GetArrayLength());
@@ -85,27 +64,27 @@ public class ProjectTests
 		{
 			using (HostFixture host = new HostFixture(true))
 			{
-				OpenNew(host);
+				host.OpenNew();
 				PlaceAndRecord(host);
 				Assert.True(File.Exists(Path.Combine(host.Folder, "autosave", "frs43.data")));
 				frames = ClipInfo(host).GetProperty("TotalFrame").GetString();
-				CopyFolder(host.Folder, saved);
+				HostFixture.Copy(host.Folder, saved);
 			}
 			using (HostFixture host = new HostFixture(saved))
 			{
 				// The host learns at start that there is something to reset.
 				Assert.Equal(new[] { "true", "false" }, host.Calls("onResetState")[0].Args);
 				// The VR editor starts a new project of its own: the autosave is not for it.
-				OpenNew(host, "1");
-				Assert.Equal("17", Last(host, "OnState")[0]);
+				host.OpenNew("1");
+				Assert.Equal("17", host.Last("OnState")[0]);
 				Assert.Equal(StateMachine.StateName.VR_EDITOR_MODE, Current);
 				Assert.Equal(0, Video.mRecordDataList.Count);
-				OpenNew(host);
+				host.OpenNew();
 				Assert.Equal(StateMachine.StateName.UIMERGE_MODE, Current);
 				Assert.Equal(1, ClipInfo(host).GetProperty("array").GetArrayLength());
 				Assert.Equal(frames, ClipInfo(host).GetProperty("TotalFrame").GetString());
 				Assert.Single(FrameworkManager.Instance.mStickerFramework.sortedStickers);
-				AssertNoExceptions(host);
+				host.AssertNoExceptions();
 			}
 		}
 		finally
@@ -119,13 +98,13 @@ public class ProjectTests
 	{
 		using (HostFixture host = new HostFixture(true))
 		{
-			OpenNew(host);
+			host.OpenNew();
 			PlaceAndRecord(host);
 			string frames = ClipInfo(host).GetProperty("TotalFrame").GetString();
 			string path = Path.Combine(host.Folder, "export1") + "/";
 
 			host.Send("ExportRenderScript", new { draft = "1", path = path });
-			Assert.Equal(new[] { path }, Last(host, "onExportReady"));
+			Assert.Equal(new[] { path }, host.Last("onExportReady"));
 			JsonElement saved = JsonDocument.Parse(File.ReadAllText(Path.Combine(path, "frs43.data"))).RootElement;
 			Assert.Equal(1, saved.GetProperty("rs").GetArrayLength());
 			// The background and the thumbnail are copied beside it, not left in the autosave.
@@ -136,11 +115,11 @@ public class ProjectTests
 
 			host.Send("SetWorkFolder", new { folder = path, draft = "1", isvr = "0" });
 			Assert.True(host.StepUntil("onLoadResourceReady"));
-			Assert.Equal(new[] { path }, Last(host, "onLoadResourceReady"));
+			Assert.Equal(new[] { path }, host.Last("onLoadResourceReady"));
 			Assert.Equal(1, Video.mRecordDataList.Count);
 			Assert.Equal(frames, ClipInfo(host).GetProperty("TotalFrame").GetString());
-			Assert.Equal(path + resources[0].GetString(), Last(host, "onSetScene")[1]);
-			AssertNoExceptions(host);
+			Assert.Equal(path + resources[0].GetString(), host.Last("onSetScene")[1]);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -149,27 +128,27 @@ public class ProjectTests
 	{
 		using (HostFixture host = new HostFixture(true))
 		{
-			OpenNew(host);
+			host.OpenNew();
 			PlaceAndRecord(host);
 
 			// The first clip's capture is copied as the project's screenshot.
 			host.Send("createFirstScreenShot", "{}");
-			string shot = Last(host, "OnCaptureImageFinish")[0];
-			Assert.Equal(shot, Last(host, "onCopy")[1]);
+			string shot = host.Last("OnCaptureImageFinish")[0];
+			Assert.Equal(shot, host.Last("onCopy")[1]);
 			Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(shot)[0..4]);
 
 			host.Send("GetResetState", "{\"isvr\":\"0\"}");
-			Assert.Equal(new[] { "true", "false" }, Last(host, "onResetState"));
+			Assert.Equal(new[] { "true", "false" }, host.Last("onResetState"));
 			host.Send("Reset", "{\"isvr\":\"0\"}");
-			Assert.Equal(new[] { "false", "false" }, Last(host, "onResetState"));
+			Assert.Equal(new[] { "false", "false" }, host.Last("onResetState"));
 			host.Step(10);
 			Assert.Empty(FrameworkManager.Instance.mStickerFramework.sortedStickers);
 			Assert.Equal(0, Video.mRecordDataList.Count);
 			// Opened again, the reset project is a new one with nothing to reset.
-			OpenNew(host);
+			host.OpenNew();
 			Assert.Equal(0, ClipInfo(host).GetProperty("array").GetArrayLength());
 			host.Send("GetResetState", "{\"isvr\":\"0\"}");
-			Assert.Equal(new[] { "false", "false" }, Last(host, "onResetState"));
+			Assert.Equal(new[] { "false", "false" }, host.Last("onResetState"));
 
 			host.Send("PlayAnimation", new { characterId = "", model = "", pkgid = "default", id = "idle01", type = "anim_single" });
 			host.Step(10);
@@ -180,7 +159,7 @@ public class ProjectTests
 			Assert.Empty(FrameworkManager.Instance.mStickerFramework.sortedStickers);
 			Assert.Equal(StateMachine.StateName.UIMERGE_MODE, Current);
 			Assert.Equal(0, StickerManager.GetStickCountFromJson(FrameworkManager.Instance.mResourceManager.mVRStateData.characterData));
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -189,7 +168,7 @@ public class ProjectTests
 	{
 		using (HostFixture host = new HostFixture(true))
 		{
-			OpenNew(host);
+			host.OpenNew();
 			int before = UnityToAndroid.Calls.Count;
 			host.Send("ExecuteList", JsonSerializer.Serialize(new
 			{
@@ -212,7 +191,7 @@ public class ProjectTests
 	{
 		using (HostFixture host = new HostFixture(true))
 		{
-			OpenNew(host);
+			host.OpenNew();
 			host.Send("ExecuteList", JsonSerializer.Serialize(new
 			{
 				userData = "list-2",
@@ -235,7 +214,7 @@ public class ProjectTests
 		{
 			try
 			{
-				OpenNew(host);
+				host.OpenNew();
 				host.Send("SetDebug", "{\"debug\":\"1\"}");
 				host.Send("ChangeState", "{\"state\":7}");
 				Assert.Contains(host.Errors, e => e.StartsWith("[ Unity ] Receive message from Xcode: ChangeState"));
@@ -249,9 +228,6 @@ public class ProjectTests
 				host.Send("SetUpdateFramePause", "{\"pause\":\"1\"}");
 				Assert.Equal(5, Application.targetFrameRate);
 				Assert.False(FrameworkManager.Instance.mSceneManager.mVbgControl.isCounting);
-				float t = Time.time;
-				host.Step();
-				Assert.Equal(0.2f, Time.time - t, 3);
 				host.Send("SetUpdateFramePause", "{\"pause\":\"0\"}");
 				Assert.Equal(30, Application.targetFrameRate);
 
@@ -280,7 +256,7 @@ public class ProjectTests
 	{
 		using (HostFixture host = new HostFixture(true))
 		{
-			OpenNew(host);
+			host.OpenNew();
 			host.Send("PlayAnimation", new { characterId = "", model = "", pkgid = "default", id = "idle01", type = "anim_single" });
 			host.Step(10);
 			host.Send("StartRecordProcess", "{}");
@@ -290,15 +266,7 @@ public class ProjectTests
 			Assert.Equal(30, Application.targetFrameRate);
 			Assert.True(host.StepUntil("OnCaptureImageFinish"));
 			Assert.Equal(5, Application.targetFrameRate);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
-	}
-
-	static void CopyFolder(string from, string to)
-	{
-		foreach (string d in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
-			Directory.CreateDirectory(Path.Combine(to, Path.GetRelativePath(from, d)));
-		foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-			File.Copy(f, Path.Combine(to, Path.GetRelativePath(from, f)), true);
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -58,23 +57,9 @@ public class VrTagTests
 		host.Step(3);
 	}
 
-	static string[] Last(HostFixture host, string name)
-	{
-		List<UnityToAndroid.Call> calls = host.Calls(name);
-		Assert.NotEmpty(calls);
-		return calls[calls.Count - 1].Args;
-	}
-
 	static List<string> Played(HostFixture host)
 	{
 		return host.Calls("onPlayVRVideo").ConvertAll(c => c.Args[0]);
-	}
-
-	// The code logs its own notes through Debug.LogError; a thrown exception is what counts.
-	static void AssertNoExceptions(HostFixture host)
-	{
-		List<string> thrown = host.Errors.FindAll(e => e.Contains("Exception: "));
-		Assert.True(thrown.Count == 0, string.Join("\n", thrown));
 	}
 
 	const string Menu = "UIManager/Menu(Clone)/Canvas/";
@@ -85,8 +70,8 @@ public class VrTagTests
 		using (HostFixture host = Start())
 		{
 			EnterPlayer(host, "0");
-			Assert.Equal("15", Last(host, "OnState")[0]);
-			Assert.Equal(new[] { "v1" }, Last(host, "onGetVideoInfo"));
+			Assert.Equal("15", host.Last("OnState")[0]);
+			Assert.Equal(new[] { "v1" }, host.Last("onGetVideoInfo"));
 			Assert.Equal(new[] { "http://videos.invalid/vr/v1.mp4" }, Played(host));
 
 			// A tap with the gaze on nothing opens the menu of thumbnails.
@@ -98,7 +83,7 @@ public class VrTagTests
 			Assert.False(Player.mIsMenuOn);
 			Assert.Equal("http://videos.invalid/vr/v2.mp4", Played(host)[1]);
 			Assert.Equal(1, Player.mCurrentVideoIdIndex);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -136,7 +121,7 @@ public class VrTagTests
 			Tap(host);
 			Assert.Equal(2, host.Calls("onGetVRList").Count);
 			Assert.Equal("v9", GameObject.Find(Menu + "RawImage_1").GetComponent<VideoButton>().videoid);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -175,7 +160,7 @@ public class VrTagTests
 			host.Send("setVrOrientation", new { orientation = "3" });
 			Assert.Equal(ScreenOrientation.LandscapeRight, FrameworkManager.Instance.mVideoFramework.mUIOrientation);
 			host.Step(3);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -199,7 +184,7 @@ public class VrTagTests
 			Assert.Equal(VR_BGMODEL.VR_SPHERE, Player.mBackgroundModel);
 			Assert.NotNull(GameObject.Find("vrScene/VRSphere(Clone)"));
 			Assert.Null(GameObject.Find("vrScene/Cylinder_180(Clone)"));
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -217,7 +202,7 @@ public class VrTagTests
 			host.Step(2);
 			LookAt(host, "vrScene/t1/tag(Clone)");
 			Tap(host);
-			Assert.Equal(new[] { "v3", "t1" }, Last(host, "onTagClick"));
+			Assert.Equal(new[] { "v3", "t1" }, host.Last("onTagClick"));
 			Assert.False(Player.mIsMenuOn);
 
 			host.Send("setVRScreenMode", new { mode = "1" });
@@ -232,7 +217,7 @@ public class VrTagTests
 			host.Send("setTags", new { postid = "" });
 			host.Step(2);
 			Assert.Empty(GameObject.FindGameObjectsWithTag("tag"));
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -241,12 +226,11 @@ public class VrTagTests
 	{
 		using (HostFixture host = Start())
 		{
-			host.Send("SetWorkFolder", new { folder = "", draft = "0", isvr = "1" });
-			Assert.True(host.StepUntil("OnState"));
-			Assert.Equal("17", Last(host, "OnState")[0]);
+			host.OpenNew("1");
+			Assert.Equal("17", host.Last("OnState")[0]);
 			host.Send("PlayAnimation", new { characterId = "", model = "", pkgid = "default", id = "idle01", type = "anim_single" });
 			host.Step(10);
-			Assert.Equal("1", System.Text.Json.JsonDocument.Parse(Last(host, "onChangeSticker")[0]).RootElement.GetProperty("stickercount").GetString());
+			Assert.Equal("1", System.Text.Json.JsonDocument.Parse(host.Last("onChangeSticker")[0]).RootElement.GetProperty("stickercount").GetString());
 			Character c = FrameworkManager.Instance.mStickerFramework.GetFocusSticker().focusCharacter;
 			Assert.Equal("vrScene", c.GameObject.transform.root.name);
 
@@ -255,9 +239,9 @@ public class VrTagTests
 			host.Send("enterVREditor", "{}");
 			Assert.True(host.StepUntil("OnState"));
 			Assert.Equal(states + 1, host.Calls("OnState").Count);
-			Assert.Equal("17", Last(host, "OnState")[0]);
-			Assert.Equal("1", System.Text.Json.JsonDocument.Parse(Last(host, "onChangeSticker")[0]).RootElement.GetProperty("stickercount").GetString());
-			AssertNoExceptions(host);
+			Assert.Equal("17", host.Last("OnState")[0]);
+			Assert.Equal("1", System.Text.Json.JsonDocument.Parse(host.Last("onChangeSticker")[0]).RootElement.GetProperty("stickercount").GetString());
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -270,22 +254,21 @@ public class VrTagTests
 			Assert.Equal(VR_TEXTURE_EXPORT_QUALITY.VR_TEXTURE_1024_512, FrameworkManager.Instance.mVideoFramework.mVRExportTextureQuality);
 			host.Send("enterVREditor", "{}");
 			Assert.True(host.StepUntil("OnState"));
-			Assert.Equal("15", Last(host, "OnState")[0]);
+			Assert.Equal("15", host.Last("OnState")[0]);
 			host.Send("setVrSceneAngle", new { angle = "0", postid = "v1" });
 			host.Step(2);
 			Assert.NotNull(GameObject.Find("vrScene/VRLowSphere(Clone)"));
 			host.Send("setVrSceneAngle", new { angle = "100", postid = "v2" });
 			host.Step(2);
 			Assert.NotNull(GameObject.Find("vrScene/VRLowCylinder(Clone)"));
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
 	// The VR editor's preview of a blank clip, then the tag mode on it.
 	static void EnterTagMode(HostFixture host)
 	{
-		host.Send("SetWorkFolder", new { folder = "", draft = "0", isvr = "1" });
-		Assert.True(host.StepUntil("OnState"));
+		host.OpenNew("1");
 		host.Send("PlayRecordData", new { loop = "1" });
 		host.Step(5);
 		host.Send("enterAddTagMode", "{}");
@@ -310,20 +293,20 @@ public class VrTagTests
 		using (HostFixture host = Start())
 		{
 			EnterTagMode(host);
-			Assert.Equal("18", Last(host, "OnState")[0]);
+			Assert.Equal("18", host.Last("OnState")[0]);
 			// A tap on empty space shows the pre-tag there, its buttons on the other side.
 			Tap(host, 300, 640);
 			GameObject post = GameObject.Find("vrScene/pre_tag/pre_tag(Clone)/post_right");
 			Assert.Equal(LayerMask.NameToLayer("Default"), post.layer);
 			Assert.Equal(LayerMask.NameToLayer("Hide"), GameObject.Find("vrScene/pre_tag/pre_tag(Clone)/post_left").layer);
 			TapOn(host, "vrScene/pre_tag/pre_tag(Clone)/post_right");
-			string id = Last(host, "onClickPostFromTag")[0];
-			Assert.Equal(id, Json(Last(host, "onUpdateTagPosition"), "tagId"));
+			string id = host.Last("onClickPostFromTag")[0];
+			Assert.Equal(id, Json(host.Last("onUpdateTagPosition"), "tagId"));
 			Assert.Equal(LayerMask.NameToLayer("Hide"), post.layer);
 
 			// A tap on the tag clicks it; a drag onto the trash deletes it.
 			TapOn(host, "vrScene/" + id + "/touch_tag(Clone)");
-			Assert.Equal(new[] { id }, Last(host, "onTagClick"));
+			Assert.Equal(new[] { id }, host.Last("onTagClick"));
 			Vector3 tag = Camera.main.WorldToScreenPoint(GameObject.Find("vrScene/" + id + "/touch_tag(Clone)").transform.position);
 			host.Touch("began", tag.x, tag.y);
 			host.Step(12);
@@ -332,12 +315,12 @@ public class VrTagTests
 			host.Step(1);
 			host.Touch("ended", trash.x, trash.y);
 			host.Step(3);
-			Assert.Equal(new[] { id }, Last(host, "onRemoveTag"));
+			Assert.Equal(new[] { id }, host.Last("onRemoveTag"));
 			Assert.Null(GameObject.Find("vrScene/" + id));
 
 			host.Send("leaveAddTagMode", "{}");
 			Assert.Equal(StateMachine.StateName.PLAY_VIDEO, Current);
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -352,13 +335,13 @@ public class VrTagTests
 			host.Step(2);
 			host.Send("addTag", new { tagId = "tag1" });
 			host.Step(2);
-			string[] added = Last(host, "onUpdateTagPosition");
+			string[] added = host.Last("onUpdateTagPosition");
 			Assert.Equal("tag1", Json(added, "tagId"));
 			Assert.Equal("0,120,0", Json(added, "rot"));
 			// A drag turns it and reports where it went, as no click.
 			Drag(host, 360, 640, 360, 700);
 			Assert.Equal(2, host.Calls("onUpdateTagPosition").Count);
-			Assert.NotEqual("0,120,0", Json(Last(host, "onUpdateTagPosition"), "rot"));
+			Assert.NotEqual("0,120,0", Json(host.Last("onUpdateTagPosition"), "rot"));
 			Assert.Empty(host.Calls("onTagClick"));
 
 			// The web button of the pre-tag asks for a web link.
@@ -366,7 +349,7 @@ public class VrTagTests
 			host.Step(2);
 			Tap(host, 420, 640);
 			TapOn(host, "vrScene/pre_tag/pre_tag(Clone)/web_left");
-			string web = Last(host, "onClickWebFromTag")[0];
+			string web = host.Last("onClickWebFromTag")[0];
 			Assert.NotNull(GameObject.Find("vrScene/" + web));
 
 			// Removed by the host, a tag goes without a notice; set tags replace them all; clear empties.
@@ -381,7 +364,7 @@ public class VrTagTests
 			host.Send("clearTags", "{}");
 			host.Step(2);
 			Assert.Empty(GameObject.FindGameObjectsWithTag("tag"));
-			AssertNoExceptions(host);
+			host.AssertNoExceptions();
 		}
 	}
 }

@@ -11,7 +11,6 @@ public static class HostScene
 {
 	// The object the Android app's UnitySendMessage names.
 	public const string Receiver = "XcodeToUnity";
-	public const string AndroidClass = "com.bravenix.moment.framework.unity.UnityToAndroid";
 	const int MaxStartFrames = 300;
 
 	/// <summary>
@@ -64,7 +63,7 @@ public static class HostScene
 		init["auto_save_path"] = Folder(root, "autosave") + "/";
 		// The app's cache: the export's merged sound goes there.
 		init["catch_folder"] = Folder(root, "catch");
-		init["class"] = AndroidClass;
+		init["class"] = typeof(UnityToAndroid).FullName;
 		Send("InitResourceManager", JsonSerializer.Serialize(init));
 
 		for (int i = 0; i < MaxStartFrames && !Called("OnUnity3dReady"); i++)

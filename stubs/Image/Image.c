@@ -1,7 +1,5 @@
 /* Stand-in for the native "Image" library (DllImport("Image")): text files and the export's frames, kept raw, no encoder. */
 #include <stdio.h>
-#include <stdlib.h>
-#include <string.h>
 
 /* Record states for getRecordState. */
 #define STATE_IDLE 0
@@ -10,12 +8,8 @@
 
 static FILE *sExport = NULL;
 static int sState = STATE_IDLE;
-static int sWidth = 0;
-static int sHeight = 0;
 static int sMaxFrames = 0;
 static int sFrames = 0;
-static unsigned char *sBlank = NULL;
-static size_t sBlankSize = 0;
 
 void writeText(const char *filepath, const char *text)
 {
@@ -52,43 +46,19 @@ int start(const char *filename, const char *soundfile, int maxFrames)
 	return sExport != NULL;
 }
 
-static int appendFrame(const unsigned char *bytes, int width, int height)
+int addFramePoint(const unsigned char *array, int width, int height)
 {
 	if (sExport == NULL || width <= 0 || height <= 0)
 		return 0;
 	size_t size = (size_t)width * height * 4;
-	if (fwrite(bytes, 1, size, sExport) != size)
+	if (fwrite(array, 1, size, sExport) != size)
 		return 0;
-	sWidth = width;
-	sHeight = height;
 	if (++sFrames == sMaxFrames)
 	{
 		closeExport();
 		sState = STATE_FINISHED;
 	}
 	return 1;
-}
-
-int addFramePoint(const unsigned char *array, int width, int height)
-{
-	return appendFrame(array, width, height);
-}
-
-/* A blank frame of the last size. */
-int addGlFrame(void)
-{
-	if (sWidth <= 0 || sHeight <= 0)
-		return 0;
-	size_t size = (size_t)sWidth * sHeight * 4;
-	if (sBlankSize != size)
-	{
-		free(sBlank);
-		sBlank = calloc(size, 1);
-		sBlankSize = sBlank != NULL ? size : 0;
-	}
-	if (sBlank == NULL)
-		return 0;
-	return appendFrame(sBlank, sWidth, sHeight);
 }
 
 int stop(void)
@@ -98,11 +68,6 @@ int stop(void)
 	if (wasOpen)
 		sState = STATE_FINISHED;
 	return wasOpen;
-}
-
-int checkExportMovieFinish(void)
-{
-	return sState == STATE_FINISHED;
 }
 
 int getRecordState(void)
@@ -137,12 +102,6 @@ static int copyFile(const char *source, const char *target)
 	return ok;
 }
 
-/* No audio mixer: the sound, or else the music, becomes the output. */
-int mergeSound(const char *inMusic, const char *inSound, int inMaxFrame, const char *outSound)
-{
-	return copyFile(inSound, outSound) || copyFile(inMusic, outSound);
-}
-
 /* No muxer: the video becomes the output. */
 int videoMerge(const char *inSound, const char *inVideo, int maxFrame, const char *outFile)
 {
@@ -161,9 +120,7 @@ void encodeFile(const char *filename, const char *key, int length)
 {
 }
 
+/* Nothing is held between calls. */
 void releaseAllocMemory(void)
 {
-	free(sBlank);
-	sBlank = NULL;
-	sBlankSize = 0;
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Android bridge (AndroidJavaObject, AndroidJavaClass, AndroidJNI): a Java class name
+// Stand-in for Unity's Android bridge (AndroidJavaClass, AndroidJNI): a Java class name
 // is the full name of a .NET class, and CallStatic calls its public static method of that name.
 using System;
 using System.Collections.Generic;
@@ -7,15 +7,15 @@ using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaClass
 	{
 		readonly string mClassName;
 		Type mType;
 
-		internal AndroidJavaObject(string className)
+		public AndroidJavaClass(string className)
 		{
 			if (string.IsNullOrEmpty(className))
-				throw new ArgumentException("AndroidJavaObject: no class name");
+				throw new ArgumentException("AndroidJavaClass: no class name");
 			mClassName = className;
 		}
 
@@ -27,10 +27,6 @@ namespace UnityEngine
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
 			return (T)ConvertTo(Invoke(methodName, args), typeof(T));
-		}
-
-		public void Dispose()
-		{
 		}
 
 		// The class is looked up on first use, in every loaded assembly (nested Java classes use '$').
@@ -133,13 +129,6 @@ namespace UnityEngine
 			if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
 				return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
 			throw new InvalidCastException("can't pass " + value.GetType().Name + " as " + type.Name);
-		}
-	}
-
-	public class AndroidJavaClass : AndroidJavaObject
-	{
-		public AndroidJavaClass(string className) : base(className)
-		{
 		}
 	}
 

@@ -30,6 +30,14 @@ namespace UnityEngine
 			speed = 1f;
 		}
 
+		// Stopped and rewound.
+		internal void Halt()
+		{
+			enabled = false;
+			time = 0f;
+			mFadeSpeed = 0f;
+		}
+
 		internal AnimationState CopyFor(Animation owner)
 		{
 			AnimationState s = (AnimationState)MemberwiseClone();
@@ -127,7 +135,6 @@ namespace UnityEngine
 
 		// The default clip (Play() with no name).
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
 		public AnimationCullingType cullingType { get; set; } = AnimationCullingType.BasedOnRenderers;
 
 		// Setting it gives every state this wrap mode, as in Unity.
@@ -239,11 +246,8 @@ namespace UnityEngine
 		{
 			foreach (AnimationState s in mStates)
 			{
-				if (s == state)
-					continue;
-				s.enabled = false;
-				s.time = 0f;
-				s.mFadeSpeed = 0f;
+				if (s != state)
+					s.Halt();
 			}
 			state.enabled = true;
 			state.weight = 1f;
@@ -290,21 +294,7 @@ namespace UnityEngine
 		public void Stop()
 		{
 			foreach (AnimationState s in mStates)
-			{
-				s.enabled = false;
-				s.time = 0f;
-				s.mFadeSpeed = 0f;
-			}
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState s = Find(name);
-			if (s == null)
-				return;
-			s.enabled = false;
-			s.time = 0f;
-			s.mFadeSpeed = 0f;
+				s.Halt();
 		}
 
 		// Would apply the states' current times to the bones; there are no poses in the stand-in.
@@ -321,7 +311,8 @@ namespace UnityEngine
 
 		void Start()
 		{
-			if (playAutomatically && clip != null)
+			// playAutomatically, which nothing turns off.
+			if (clip != null)
 				Play();
 		}
 

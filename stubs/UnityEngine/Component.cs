@@ -61,11 +61,6 @@ namespace UnityEngine
 			mGameObject.SendMessage(methodName);
 		}
 
-		public void SendMessage(string methodName, object value)
-		{
-			mGameObject.SendMessage(methodName, value);
-		}
-
 		// Hook after Instantiate copied the fields: engine parts that hold their own state objects
 		// (clip lists, ...) make them their own here.
 		internal virtual void OnCloned(Component source)
@@ -84,7 +79,6 @@ namespace UnityEngine
 		bool mEnabled = true;
 		internal bool mAwoken;
 		internal bool mStarted;
-		internal bool mOnEnableCalled;
 
 		public bool enabled
 		{

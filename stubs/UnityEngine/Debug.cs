@@ -9,12 +9,8 @@ namespace UnityEngine
 		public static event Action<string, string> Logged;
 
 		public static void Log(object message) { Write("log", message); }
-		public static void Log(object message, Object context) { Write("log", message); }
 		public static void LogWarning(object message) { Write("warning", message); }
-		public static void LogWarning(object message, Object context) { Write("warning", message); }
 		public static void LogError(object message) { Write("error", message); }
-		public static void LogError(object message, Object context) { Write("error", message); }
-		public static void LogException(Exception e) { Write("error", e); }
 
 		static void Write(string type, object message)
 		{

@@ -94,11 +94,8 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type needed in new Type[] { r.m_Type0 })
-				{
-					if (needed != null && GetComponent(needed) == null)
-						AddComponent(needed);
-				}
+				if (GetComponent(r.m_Type0) == null)
+					AddComponent(r.m_Type0);
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);

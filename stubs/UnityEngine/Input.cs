@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input: touches, device orientation and gyro come from the host (stand-in-only setters).
+// Stand-in for Unity's Input: touches, keys and gyro come from the host (stand-in-only setters).
 using System;
 using System.Collections.Generic;
 
@@ -63,7 +63,6 @@ namespace UnityEngine
 	public class Input
 	{
 		static Touch[] sTouches = new Touch[0];
-		static DeviceOrientation sOrientation = DeviceOrientation.Portrait;
 		static readonly Gyroscope sGyro = new Gyroscope();
 		static KeyCode sKeyDown = KeyCode.None;
 
@@ -71,7 +70,8 @@ namespace UnityEngine
 		public static int touchCount { get { return sTouches.Length; } }
 		public static Touch GetTouch(int index) { return sTouches[index]; }
 
-		public static DeviceOrientation deviceOrientation { get { return sOrientation; } }
+		// Held upright, as the screen.
+		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Portrait; } }
 		public static Gyroscope gyro { get { return sGyro; } }
 
 		// The first touch also acts as mouse button 0, as on a device.
@@ -125,7 +125,6 @@ namespace UnityEngine
 
 		// Stand-in only: a key pressed in the coming frame.
 		public static void SetKeyDown(KeyCode key) { sKeyDown = key; }
-		public static void SetDeviceOrientation(DeviceOrientation o) { sOrientation = o; }
 		public static void SetGyroAttitude(Quaternion q) { sGyro.attitude = q; }
 
 		// Called by the Player after each frame: ended fingers lift, the others hold still.
@@ -149,7 +148,6 @@ namespace UnityEngine
 		{
 			sTouches = new Touch[0];
 			sKeyDown = KeyCode.None;
-			sOrientation = DeviceOrientation.Portrait;
 			sGyro.enabled = false;
 			sGyro.attitude = Quaternion.identity;
 		}

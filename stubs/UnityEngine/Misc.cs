@@ -17,7 +17,6 @@ namespace UnityEngine
 	{
 		public const int QUADS = 7;
 		static int sDepth;
-		static int sMode = -1;
 
 		public static void PushMatrix() { sDepth++; }
 		public static void PopMatrix()
@@ -26,8 +25,8 @@ namespace UnityEngine
 			sDepth--;
 		}
 		public static void LoadOrtho() { }
-		public static void Begin(int mode) { sMode = mode; }
-		public static void End() { sMode = -1; }
+		public static void Begin(int mode) { }
+		public static void End() { }
 		public static void TexCoord2(float x, float y) { }
 		public static void Vertex3(float x, float y, float z) { }
 	}
@@ -40,8 +39,6 @@ namespace UnityEngine
 			"Hide", "photo", "Second", "vr", "left", "right", "SecondCamera"
 		};
 
-		public int value;
-
 		public static int NameToLayer(string layerName)
 		{
 			if (string.IsNullOrEmpty(layerName)) return -1;
@@ -52,9 +49,6 @@ namespace UnityEngine
 		{
 			return layer >= 0 && layer < sNames.Length ? sNames[layer] : "";
 		}
-
-		public static implicit operator int(LayerMask m) { return m.value; }
-		public static implicit operator LayerMask(int v) { LayerMask m; m.value = v; return m; }
 	}
 
 	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
@@ -69,22 +63,14 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute
 	{
-		public AddComponentMenu(string menuName) { componentMenu = menuName; }
-		public string componentMenu { get; private set; }
+		public AddComponentMenu(string menuName) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-			m_Type2 = requiredComponent3;
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]

@@ -5,8 +5,6 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		static int sNextId = 1;
-		internal int mInstanceId = sNextId++;
 		internal bool mDestroyed;
 		string mName = "";
 
@@ -14,11 +12,6 @@ namespace UnityEngine
 		{
 			get { return mName; }
 			set { mName = value ?? ""; }
-		}
-
-		public int GetInstanceID()
-		{
-			return mInstanceId;
 		}
 
 		public override string ToString()
@@ -79,27 +72,21 @@ namespace UnityEngine
 		// Types holding buffers override it to copy them.
 		internal virtual Object CloneObject()
 		{
-			Object copy = (Object)MemberwiseClone();
-			copy.mInstanceId = sNextId++;
-			return copy;
+			return (Object)MemberwiseClone();
 		}
 
 		public static Object Instantiate(Object original)
 		{
-			if (IsNull(original))
-				throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject go = original as GameObject;
-			if (go != null)
-				return Cloner.InstantiateGameObject(go, null, null);
-			Component c = original as Component;
-			if (c != null)
-				return Cloner.InstantiateComponent(c, null, null);
-			Object copy = original.CloneObject();
-			copy.name = original.name + "(Clone)";
-			return copy;
+			return Clone(original, null, null);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			return Clone(original, position, rotation);
+		}
+
+		// Position and rotation apply to scene objects only.
+		static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (IsNull(original))
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -109,7 +96,9 @@ namespace UnityEngine
 			Component c = original as Component;
 			if (c != null)
 				return Cloner.InstantiateComponent(c, position, rotation);
-			return Instantiate(original);
+			Object copy = original.CloneObject();
+			copy.name = original.name + "(Clone)";
+			return copy;
 		}
 
 		public static T Instantiate<T>(T original) where T : Object

@@ -82,7 +82,6 @@ namespace UnityEngine
 			Resources.Clear();
 			Time.Reset();
 			Input.Reset();
-			Screen.Reset();
 			Application.Reset();
 			RenderTexture.Reset();
 		}
@@ -97,21 +96,6 @@ namespace UnityEngine
 				return;
 			}
 			go.SendMessage(method, arg);
-		}
-
-		public static void ApplicationPause(bool paused)
-		{
-			Lifecycle.CallActive("OnApplicationPause", paused);
-		}
-
-		public static void ApplicationFocus(bool focus)
-		{
-			Lifecycle.CallActive("OnApplicationFocus", focus);
-		}
-
-		public static void SetScreen(int w, int h)
-		{
-			Screen.Set(w, h);
 		}
 	}
 
@@ -135,15 +119,6 @@ namespace UnityEngine
 			{
 				if (b.mStarted && Runs(b))
 					Messages.Call(b, message);
-			}
-		}
-
-		internal static void CallActive(string message, object arg)
-		{
-			foreach (Behaviour b in Scene.Behaviours.ToArray())
-			{
-				if (b.mAwoken && !b.mDestroyed && b.mGameObject.activeInHierarchy)
-					Messages.Call(b, message, new object[] { arg });
 			}
 		}
 

@@ -221,13 +221,6 @@ namespace UnityEngine
 			{
 				return BuildPrefab(e, null);
 			}
-			else if (t == typeof(TextAsset))
-			{
-				TextAsset text = new TextAsset();
-				text.SetText(Str(e, "text"));
-				o = text;
-				done.Add("text");
-			}
 			else
 			{
 				o = Activator.CreateInstance(t, true);

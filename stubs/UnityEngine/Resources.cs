@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources, TextAsset and AssetBundle: JSON placeholders instead of packed assets.
+// Stand-in for UnityEngine.Resources and AssetBundle: JSON placeholders instead of packed assets.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,21 +77,6 @@ namespace UnityEngine
 		internal static void Clear()
 		{
 			sLoaded.Clear();
-		}
-	}
-
-	public class TextAsset : Object
-	{
-		string mText = "";
-
-		public string text
-		{
-			get { return mText; }
-		}
-
-		internal void SetText(string text)
-		{
-			mText = text ?? "";
 		}
 	}
 

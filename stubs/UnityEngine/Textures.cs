@@ -297,13 +297,8 @@ namespace UnityEngine
 			return true;
 		}
 
-		// The next render may not keep the old contents: the buffer is cleared.
-		public void DiscardContents()
-		{
-			DiscardContents(true, true);
-		}
-
-		// Only colour is kept in the buffer, so discarding depth alone changes nothing.
+		// The next render may not keep the old contents: the colour buffer is cleared. Only colour is
+		// kept in the buffer, so discarding depth alone changes nothing.
 		public void DiscardContents(bool discardColor, bool discardDepth)
 		{
 			if (mCreated && discardColor)
@@ -361,14 +356,6 @@ namespace UnityEngine
 		{
 			this.shader = shader;
 			name = "";
-		}
-
-		public Material(Material source)
-		{
-			if (source == null)
-				throw new ArgumentNullException("source");
-			CopyFrom(source);
-			name = source.name;
 		}
 
 		void CopyFrom(Material m)
@@ -463,9 +450,6 @@ namespace UnityEngine
 	{
 		Vector3[] mVertices = new Vector3[0];
 		Vector2[] mUv = new Vector2[0];
-		Vector3[] mNormals = new Vector3[0];
-		int[] mTriangles = new int[0];
-		internal Vector3 mBoundsMin, mBoundsMax;
 
 		public Vector3[] vertices
 		{
@@ -487,51 +471,13 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3[] normals
-		{
-			get { return (Vector3[])mNormals.Clone(); }
-		}
-
-		public int[] triangles
-		{
-			get { return (int[])mTriangles.Clone(); }
-			set { mTriangles = value == null ? new int[0] : (int[])value.Clone(); }
-		}
-
+		// Nothing is drawn or culled: normals and bounds are not kept.
 		public void RecalculateBounds()
 		{
-			if (mVertices.Length == 0)
-			{
-				mBoundsMin = mBoundsMax = Vector3.zero;
-				return;
-			}
-			Vector3 min = mVertices[0], max = mVertices[0];
-			foreach (Vector3 v in mVertices)
-			{
-				min = new Vector3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
-				max = new Vector3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
-			}
-			mBoundsMin = min;
-			mBoundsMax = max;
 		}
 
-		// Each vertex gets the normalised sum of the normals of the triangles that use it.
 		public void RecalculateNormals()
 		{
-			Vector3[] n = new Vector3[mVertices.Length];
-			for (int t = 0; t + 2 < mTriangles.Length; t += 3)
-			{
-				int a = mTriangles[t], b = mTriangles[t + 1], c = mTriangles[t + 2];
-				if (a >= n.Length || b >= n.Length || c >= n.Length)
-					continue;
-				Vector3 f = Vector3.Cross(mVertices[b] - mVertices[a], mVertices[c] - mVertices[a]);
-				n[a] += f;
-				n[b] += f;
-				n[c] += f;
-			}
-			for (int i = 0; i < n.Length; i++)
-				n[i] = n[i].normalized;
-			mNormals = n;
 		}
 
 		internal override Object CloneObject()
@@ -539,8 +485,6 @@ namespace UnityEngine
 			Mesh m = (Mesh)base.CloneObject();
 			m.mVertices = (Vector3[])mVertices.Clone();
 			m.mUv = (Vector2[])mUv.Clone();
-			m.mNormals = (Vector3[])mNormals.Clone();
-			m.mTriangles = (int[])mTriangles.Clone();
 			return m;
 		}
 	}

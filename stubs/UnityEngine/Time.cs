@@ -36,44 +36,28 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; internal set; } = 720;
-		public static int height { get; internal set; } = 1280;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+		// The device's screen, portrait.
+		public static int width { get { return 720; } }
+		public static int height { get { return 1280; } }
+		public static ScreenOrientation orientation { get { return ScreenOrientation.Portrait; } }
 		public static bool fullScreen { get; set; } = true;
-
-		// Player.SetScreen: the orientation follows the shape.
-		internal static void Set(int w, int h)
-		{
-			width = w;
-			height = h;
-			orientation = w > h ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
-		}
-
-		internal static void Reset()
-		{
-			Set(720, 1280);
-			fullScreen = true;
-		}
 	}
 
 	public static class Application
 	{
 		// -1: the platform's default rate (the Player steps 1/30 s then).
 		public static int targetFrameRate { get; set; } = -1;
-		public static string dataPath { get; internal set; } = Path.Combine(AppContext.BaseDirectory, "Data");
-		public static string loadedLevelName { get; private set; } = "";
+		public static string dataPath { get; } = Path.Combine(AppContext.BaseDirectory, "Data");
 
-		// There are no engine scenes: loading a level only records its name.
+		// There are no engine scenes: loading a level only logs its name.
 		public static void LoadLevel(string name)
 		{
-			loadedLevelName = name;
 			Debug.Log("LoadLevel " + name + " (no engine scenes in the stand-in)");
 		}
 
 		internal static void Reset()
 		{
 			targetFrameRate = -1;
-			loadedLevelName = "";
 		}
 	}
 }

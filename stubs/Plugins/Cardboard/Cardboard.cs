@@ -108,13 +108,11 @@ public class Cardboard : MonoBehaviour
     }
 }
 
-/// <summary>The phone as the SDK drives it: whether its UI layer (alignment marker, settings and back buttons) is shown.</summary>
+/// <summary>The phone as the SDK drives it.</summary>
 public class BaseVRDevice
 {
-    public bool UILayerEnabled { get; private set; }
-
+    /// <summary>Shows or hides the SDK's UI layer (alignment marker, settings and back buttons); nothing is drawn, so nothing changes.</summary>
     public void SetUILayerEnabled(bool enabled)
     {
-        UILayerEnabled = enabled;
     }
 }
