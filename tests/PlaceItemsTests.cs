@@ -110,6 +110,11 @@ public class PlaceItemsTests
 			AnimationState lash = c.mBones["lash"].GetComponent<Animation>()["Take 001"];
 			Assert.Equal(73.66f / 84.63f, lash.normalizedTime, 3);
 			Assert.Equal(0f, lash.speed);
+			// AutoRotation turns the effect once Space is pressed.
+			float y = spark.transform.localEulerAngles.y;
+			Input.SetKeyDown(KeyCode.Space);
+			host.Step(3);
+			Assert.NotEqual(y, spark.transform.localEulerAngles.y);
 			host.AssertNoErrors();
 		}
 	}

@@ -87,6 +87,12 @@ public static class HostScene
 	// UnitySendMessage(Receiver, method, json).
 	public static void Send(string method, string json)
 	{
+		// The app keeps the face it gives a character, and answers onInitFaceData with it.
+		if (method == "ChangeCharacterFace")
+		{
+			JsonElement face = JsonDocument.Parse(json).RootElement;
+			UnityToAndroid.Faces[face.GetProperty("characterId").ToString()] = face.GetProperty("facedata").ToString();
+		}
 		Player.SendMessage(Receiver, method, json);
 	}
 

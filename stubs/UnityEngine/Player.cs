@@ -38,6 +38,7 @@ namespace UnityEngine
 					Messages.Call(b, "Start");
 				}
 			}
+			Lifecycle.CallStarted("FixedUpdate");
 			Lifecycle.CallStarted("Update");
 			Coroutines.Resume(false);
 			Lifecycle.CallStarted("LateUpdate");
