@@ -59,6 +59,10 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
+		// The host app went to the background or came back; it lost or got the focus.
+		public static void ApplicationPause(bool paused) { Lifecycle.CallStarted("OnApplicationPause", paused); }
+		public static void ApplicationFocus(bool focused) { Lifecycle.CallStarted("OnApplicationFocus", focused); }
+
 		internal static void ScheduleDestroy(Object obj, float t)
 		{
 			PendingDestroy d;
@@ -114,12 +118,12 @@ namespace UnityEngine
 			return !b.mDestroyed && b.enabled && b.mGameObject.activeInHierarchy;
 		}
 
-		internal static void CallStarted(string message)
+		internal static void CallStarted(string message, params object[] args)
 		{
 			foreach (Behaviour b in Scene.Behaviours.ToArray())
 			{
 				if (b.mStarted && Runs(b))
-					Messages.Call(b, message);
+					Messages.Call(b, message, args);
 			}
 		}
 
