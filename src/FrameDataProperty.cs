@@ -1499,6 +1499,7 @@ public class FrameDataProperty
                         // the export holds every face it refers to.
                         if (!System.IO.File.Exists((resource.mResourceFolder + "/" + oldpath)))
                         {
+                            string source = System.IO.Path.IsPathRooted(oldpath) ? oldpath : resource.mLastFolder + "/" + oldpath;
                             string md5;
                             if (charactersket[j].ContainsKey("facemd5"))
                             {
@@ -1509,7 +1510,7 @@ public class FrameDataProperty
                                 // When no "facemd5" is saved, the content hash is worked out from
                                 // the file at its original path. That file must exist, or
                                 // ReadAllBytes throws.
-                                byte[] data0 = System.IO.File.ReadAllBytes(oldpath);
+                                byte[] data0 = System.IO.File.ReadAllBytes(source);
                                 md5 = Utility.Md5Sum(data0);
                             }
 
@@ -1525,7 +1526,7 @@ public class FrameDataProperty
                             if (!System.IO.File.Exists(newpath))
                             {
                                 Log.E("copy path to " + newpath);
-                                XcodeToUnity.OnCopy(oldpath, newpath);
+                                XcodeToUnity.OnCopy(source, newpath);
                             }
                             oldpath = filename;
                         }

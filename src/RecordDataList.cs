@@ -407,6 +407,7 @@ public class RecordDataList
             mResource.mResourceImage.Clear();
             mResource.mSourceFile.Clear();
         }
+        mResource.mLastFolder = mResource.mResourceFolder;
         mResource.SetReourceFolder(path);
         
         rootjson.Add("tf", mTotalFrame);
@@ -614,6 +615,8 @@ public class RecordDataList
         public Dictionary<int, int> mFaceType = new Dictionary<int, int>();
         public Dictionary<string, int> mCollections = new Dictionary<string, int>();
         public string mresourcefolder = string.Empty;
+        // The folder of the last save or load, where the face names kept without a folder are.
+        public string mLastFolder = string.Empty;
         public Dictionary<string, int> mCustomBackground = new Dictionary<string, int>();
 
         /// <summary>

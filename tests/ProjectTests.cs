@@ -112,6 +112,8 @@ public class ProjectTests
 			Assert.Equal(2, resources.GetArrayLength());
 			foreach (JsonElement r in resources.EnumerateArray())
 				Assert.True(File.Exists(Path.Combine(path, r.GetString())), r.GetString());
+			// So is the face, which the autosave before left under a bare name.
+			Assert.True(File.Exists(Path.Combine(path, FacePath(saved))), FacePath(saved));
 
 			host.Send("SetWorkFolder", new { folder = path, draft = "1", isvr = "0" });
 			Assert.True(host.StepUntil("onLoadResourceReady"));
@@ -119,8 +121,20 @@ public class ProjectTests
 			Assert.Equal(1, Video.mRecordDataList.Count);
 			Assert.Equal(frames, ClipInfo(host).GetProperty("TotalFrame").GetString());
 			Assert.Equal(path + resources[0].GetString(), host.Last("onSetScene")[1]);
+
+			// Saved again elsewhere, the face is copied from the opened folder.
+			string path2 = Path.Combine(host.Folder, "export2") + "/";
+			host.Send("ExportRenderScript", new { draft = "1", path = path2 });
+			string face = FacePath(JsonDocument.Parse(File.ReadAllText(Path.Combine(path2, "frs43.data"))).RootElement);
+			Assert.True(File.Exists(Path.Combine(path2, face)), face);
 			host.AssertNoExceptions();
 		}
+	}
+
+	static string FacePath(JsonElement saved)
+	{
+		return saved.GetProperty("rs")[0].GetProperty("pys")[0].GetProperty("sticks")[0]
+			.GetProperty("characterDatas")[0].GetProperty("facepath").GetString();
 	}
 
 	[Fact]
