@@ -6,7 +6,7 @@ using UnityEngine;
 public static class Program
 {
 	// dotnet run --project stubs/Host -- <data folder>
-	// Input lines: "Method {json}", "touch began|moved|ended x y [finger]", "gyro x y z", "key Escape", "pause|focus true|false", "wait N"; '#' starts a comment.
+	// Input lines: "Method {json}", "touch began|moved|ended x y [finger]", "gyro x y z", "key Escape", "orientation LandscapeLeft", "pause|focus true|false", "wait N"; '#' starts a comment.
 	public static int Main(string[] args)
 	{
 		if (args.Length < 1)
@@ -36,6 +36,11 @@ public static class Program
 			{
 				// The device's attitude (the head pose in VR) as Euler angles in degrees.
 				Input.SetGyroAttitude(Quaternion.Euler(Number(words[1]), Number(words[2]), Number(words[3])));
+			}
+			else if (words[0] == "orientation")
+			{
+				// How the device is held: Portrait, LandscapeLeft, LandscapeRight, ...
+				Input.SetDeviceOrientation((DeviceOrientation)Enum.Parse(typeof(DeviceOrientation), words[1], true));
 			}
 			else if (words[0] == "pause" || words[0] == "focus")
 			{

@@ -65,13 +65,13 @@ namespace UnityEngine
 		static Touch[] sTouches = new Touch[0];
 		static readonly Gyroscope sGyro = new Gyroscope();
 		static KeyCode sKeyDown = KeyCode.None;
+		static DeviceOrientation sOrientation = DeviceOrientation.Portrait;
 
 		public static Touch[] touches { get { return (Touch[])sTouches.Clone(); } }
 		public static int touchCount { get { return sTouches.Length; } }
 		public static Touch GetTouch(int index) { return sTouches[index]; }
 
-		// Held upright, as the screen.
-		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Portrait; } }
+		public static DeviceOrientation deviceOrientation { get { return sOrientation; } }
 		public static Gyroscope gyro { get { return sGyro; } }
 
 		// The first touch also acts as mouse button 0, as on a device.
@@ -125,6 +125,7 @@ namespace UnityEngine
 
 		// Stand-in only: a key pressed in the coming frame.
 		public static void SetKeyDown(KeyCode key) { sKeyDown = key; }
+		public static void SetDeviceOrientation(DeviceOrientation o) { sOrientation = o; }
 		public static void SetGyroAttitude(Quaternion q) { sGyro.attitude = q; }
 
 		// Called by the Player after each frame: ended fingers lift, the others hold still.
@@ -148,6 +149,7 @@ namespace UnityEngine
 		{
 			sTouches = new Touch[0];
 			sKeyDown = KeyCode.None;
+			sOrientation = DeviceOrientation.Portrait;
 			sGyro.enabled = false;
 			sGyro.attitude = Quaternion.identity;
 		}
