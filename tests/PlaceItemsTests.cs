@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -23,11 +22,6 @@ public class PlaceItemsTests
 	{
 		host.Send("PlayAnimation", new { characterId = characterId, model = "ch01", pkgid = pkgid, id = id, type = type });
 		host.Step(3);
-	}
-
-	static string Last(HostFixture host, string name)
-	{
-		return host.Calls(name).Last().Args[0];
 	}
 
 	// Where a point of the scene shows on the device screen (the second camera's picture fills it).
@@ -63,9 +57,9 @@ public class PlaceItemsTests
 		using (HostFixture host = OpenProject())
 		{
 			Play(host, "s1", "dance01", "anim_single");
-			Assert.Equal("s1_RIGHT", Last(host, "onFocusCharacter"));
-			Assert.Contains("\"stickercount\":\"1\"", Last(host, "onChangeSticker"));
-			Assert.Contains("{\"id\":\"dance01\",\"pkgid\":\"p\",\"characterId\":\"s1_RIGHT\"}", Last(host, "onAnimationChoiceState"));
+			Assert.Equal("s1_RIGHT", host.Last("onFocusCharacter")[0]);
+			Assert.Contains("\"stickercount\":\"1\"", host.Last("onChangeSticker")[0]);
+			Assert.Contains("{\"id\":\"dance01\",\"pkgid\":\"p\",\"characterId\":\"s1_RIGHT\"}", host.Last("onAnimationChoiceState")[0]);
 			Character c = Stickers.GetSicker("s1").focusCharacter;
 			Assert.Same(c.mGameObject, GameObject.Find("character_s1_RIGHT"));
 			Assert.True(c.IsVisible);
@@ -74,8 +68,8 @@ public class PlaceItemsTests
 			Assert.True(c.mGameObject.transform.localScale.x < 0);
 
 			Drag(host, OnScreen(c), OnScreen(c));
-			Assert.Equal("character_s1_RIGHT", Last(host, "onTouchDown"));
-			Assert.Equal("s1_RIGHT", Last(host, "onSingleClick"));
+			Assert.Equal("character_s1_RIGHT", host.Last("onTouchDown")[0]);
+			Assert.Equal("s1_RIGHT", host.Last("onSingleClick")[0]);
 
 			host.Send("Flip", new { characterId = "s1_RIGHT" });
 			Assert.True(Stickers.GetSicker("s1").mFlip);
@@ -85,7 +79,7 @@ public class PlaceItemsTests
 			host.Step();
 			Assert.Null(Stickers.GetSicker("s1"));
 			Assert.Null(GameObject.Find("character_s1_RIGHT"));
-			Assert.Contains("\"stickercount\":\"0\"", Last(host, "onChangeSticker"));
+			Assert.Contains("\"stickercount\":\"0\"", host.Last("onChangeSticker")[0]);
 			host.AssertNoErrors();
 		}
 	}
@@ -129,7 +123,7 @@ public class PlaceItemsTests
 			Assert.True(env.IsVisible);
 			Assert.True(env.mGameObject.GetComponent<Animation>().IsPlaying("rain01"));
 			Assert.True(FrameworkManager.Instance.mResourceManager.mStateData.mEnvVisible);
-			Assert.Contains("{\"id\":\"rain01\",\"pkgid\":\"p\",\"characterId\":\"env_RIGHT\"}", Last(host, "onAnimationChoiceState"));
+			Assert.Contains("{\"id\":\"rain01\",\"pkgid\":\"p\",\"characterId\":\"env_RIGHT\"}", host.Last("onAnimationChoiceState")[0]);
 			// The same env again hides it and forgets it.
 			Play(host, "", "rain01", "anim_env");
 			Assert.False(env.IsVisible);
@@ -203,7 +197,7 @@ public class PlaceItemsTests
 			Character image = Stickers.GetSicker("i1").focusCharacter;
 			Assert.Same(Utility.unlitTextureShader, image.GameObject.GetComponent<MeshRenderer>().material.shader);
 			Assert.Equal(2, image.GameObject.GetComponent<MeshRenderer>().material.mainTexture.width);
-			Assert.Contains("\"stickercount\":\"3\"", Last(host, "onChangeSticker"));
+			Assert.Contains("\"stickercount\":\"3\"", host.Last("onChangeSticker")[0]);
 			host.AssertNoErrors();
 		}
 	}
@@ -214,7 +208,7 @@ public class PlaceItemsTests
 		using (HostFixture host = OpenProject())
 		{
 			Play(host, "x1", "nope", "anim_other");
-			Assert.Equal("p/nope/nope.assetbundle", Last(host, "onLoadAssetbundleFailed"));
+			Assert.Equal("p/nope/nope.assetbundle", host.Last("onLoadAssetbundleFailed")[0]);
 
 			// A character's missing animation leaves it in its idle animation.
 			Play(host, "s1", "ghost", "anim_single");
@@ -234,12 +228,12 @@ public class PlaceItemsTests
 			Vector3 at = OnScreen(c);
 
 			Drag(host, at, at, 20);
-			Assert.Equal("s1_RIGHT", Last(host, "onLongClick"));
+			Assert.Equal("s1_RIGHT", host.Last("onLongClick")[0]);
 			Assert.Empty(host.Calls("onSingleClick"));
 
 			Drag(host, new Vector3(20, 1260, 0), new Vector3(20, 1260, 0));
-			Assert.Equal("", Last(host, "onTouchDown"));
-			Assert.Equal("", Last(host, "onSingleClick"));
+			Assert.Equal("", host.Last("onTouchDown")[0]);
+			Assert.Equal("", host.Last("onSingleClick")[0]);
 
 			// A drag moves the sticker after the finger (no tap); two fingers going apart enlarge it.
 			Vector3 to = at + new Vector3(-80, -60, 0);
@@ -268,7 +262,7 @@ public class PlaceItemsTests
 			Drag(host, OnScreen(c), OnScreen(trash.transform.Find("filp_button").position), 10);
 			Assert.True(s.mFlip);
 			Drag(host, OnScreen(c), OnScreen(trash.transform.position), 10);
-			Assert.Equal("s1", Last(host, "onRemoveSticker"));
+			Assert.Equal("s1", host.Last("onRemoveSticker")[0]);
 			host.Send("RemoveSticker", new { strickid = "s1", delete = "0" });
 			Assert.Same(s, Stickers.GetSicker("s1"));
 			host.Send("RemoveSticker", new { strickid = "s1", delete = "1" });
