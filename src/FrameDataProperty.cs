@@ -1387,10 +1387,9 @@ public class FrameDataProperty
             Sticker sticker;
             for (int i = 0; i < mStricks.Count;++i)
             {
-                // Every saved entry needs a "stickerId" that GetSicker can resolve. A null result
-                // would throw on the next line.
+                // An entry whose sticker was removed during the recording has no addresses to take.
                 sticker = FrameworkManager.Instance.mStickerFramework.GetSicker(mStricks[i]["stickerId"].ToString());
-                if (sticker.mFrameAddress.Count > 0)
+                if (sticker != null && sticker.mFrameAddress.Count > 0)
                 {
                     // Add throws if the entry already has "frameaddress", so this runs at most
                     // once per entry that has addresses.

@@ -53,21 +53,27 @@ public class ClipTests
 	{
 		using (HostFixture host = Open())
 		{
+			host.Send("PlayAnimation", new { characterId = "kb_LEFT", model = "", pkgid = "p1", id = "idle01", type = "anim_single" });
+			host.Step(10);
 			host.Send("StartRecordProcess", "{}");
 			Assert.NotEmpty(host.Calls("clearMusic"));
 			Assert.Equal("0", host.Last("onSetVideoVolume")[0]);
 			Assert.NotEmpty(host.Calls("onUpdateMaxRecordFrame"));
 			host.Step(10);
 			host.Send("Flip", new { characterId = Character });
+			host.Send("RemoveSticker", new { strickid = "kb", delete = "1" });
 			host.Step(10);
 			host.Send("StopRecordProcess", "{}");
 			host.Step(2);
+			Assert.False(Video.mIsRecord);
 			List<string[]> clips = Clips(host);
 			Assert.Single(clips);
 			string end = clips[0][2];
 			Assert.True(int.Parse(end) >= LastFrame(host, "onUpdateRecordFrame"));
+			Assert.True(int.Parse(end) >= 20);
 			string saved = File.ReadAllText(Path.Combine(host.Folder, "autosave", "frs43.data"));
 			Assert.Contains("\"key\":\"fsp\"", saved);
+			Assert.Contains("\"key\":\"rsp\"", saved);
 
 			Record(host, 10);
 			clips = Clips(host);
