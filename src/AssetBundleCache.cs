@@ -133,7 +133,19 @@ public class AssetBundleCache
 
 	private void DestoryAssetBundle(AssetBundleRefCount refCount)
 	{
-		mAssetBundleRef.Remove(refCount.mAssetBundle.name);
+		string key = null;
+		foreach (var pair in mAssetBundleRef)
+		{
+			if (pair.Value == refCount)
+			{
+				key = pair.Key;
+				break;
+			}
+		}
+		if (key != null)
+		{
+			mAssetBundleRef.Remove(key);
+		}
 	}
 
 	public void DestoryPrefab(string prefab)
@@ -151,7 +163,7 @@ public class AssetBundleCache
 	public void clearAll()
 	{
 		mMapCacheObject.Clear();
-		foreach (var mAssetBundleRef2 in mAssetBundleRef)
+		foreach (var mAssetBundleRef2 in new List<KeyValuePair<string, AssetBundleRefCount>>(mAssetBundleRef))
 		{
 			if (!mAssetBundleRef2.Key.Equals("/Users/builder/Package/basic_character.assetbundle"))
 			{
