@@ -68,6 +68,7 @@ public class Avatar
 			if (mDefaultItem.CheckRule == null)
 			{
 				Log.E("item =" + mDefaultItem.mName + ":" + mDefaultItem.AvatarType);
+				continue;
 			}
 			foreach (var mExclusiveValue in checkRule.mExclusiveValues)
 			{
@@ -219,7 +220,7 @@ public class Avatar
 				}
 			}
 			avatarItem = createAvatarItem(pkgid, id, this);
-			if (avatarItem != null)
+			if (avatarItem != null && AvatarDataCache.getInstance().GetRuleProperty(avatarItem.AvatarType) != null)
 			{
 				var ruleProperty = AvatarDataCache.getInstance().GetRuleProperty(avatarItem.AvatarType);
 				// Items holding any type this one excludes are taken off before it is added under
@@ -271,7 +272,11 @@ public class Avatar
 			// Empty pairs, such as from a trailing comma, are skipped.
 			if (array[i].Length != 0 && array2[i].Length != 0)
 			{
-				mDefaultItems.Add(createAvatarItem(array[i], array2[i], this, true));
+				var defaultItem = createAvatarItem(array[i], array2[i], this, true);
+				if (defaultItem != null)
+				{
+					mDefaultItems.Add(defaultItem);
+				}
 			}
 		}
 	}
