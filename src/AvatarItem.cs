@@ -355,9 +355,8 @@ public class AvatarItem
         foreach (Material m in render.materials)
         {
             isok = false;
-            // Each material is made the main material in turn, so the last one in the array ends
-            // up active.
-            render.material = m;
+            // The chosen "_m" material, or the original main material, is kept as the active one.
+            render.material = mainMaterial;
             if (m.name.Contains("head"))
             {
                 // Head materials always get the "other" shader, whatever shader they had.
