@@ -111,7 +111,7 @@ public class BubbleControl : Framework
                     TextBubble component = prefab.GetComponent<TextBubble>();
                     // Multi bubbles load the helf image, while single bubbles load the full text
                     // image.
-                    component.LoadTextImage(helfPath);
+                    component.LoadTextImage(this.mPath.ContainsKey(userId) ? this.mPath[userId].helfImagePath : helfPath);
                     component.userId = userId;
                     if (userId.Equals("1"))
                     {
@@ -121,6 +121,10 @@ public class BubbleControl : Framework
                     {
                         this.mSelfBubble = prefab;
                     }
+                }
+                else
+                {
+                    this.mPath.Remove(userId);
                 }
             }, null);
         }
@@ -134,9 +138,12 @@ public class BubbleControl : Framework
             this.mPath[userId] = bubbleImagePath;
             if (userId.Equals("1"))
             {
-                this.mTargetBubble.GetComponent<TextBubble>().LoadTextImage(helfPath);
+                if (this.mTargetBubble != null)
+                {
+                    this.mTargetBubble.GetComponent<TextBubble>().LoadTextImage(helfPath);
+                }
             }
-            else
+            else if (this.mSelfBubble != null)
             {
                 this.mSelfBubble.GetComponent<TextBubble>().LoadTextImage(helfPath);
             }
