@@ -337,9 +337,10 @@ public class Character {
 		// Hidden before the destroyed check so that a prefab arriving after Destroy never shows on
 		// screen.
 		Show (false);
-		// Destroy can run while the asynchronous load is still pending. The created callback then
-		// reports false, and nothing from the late prefab is assigned to mGameObject.
+		// Destroy can run while the asynchronous load is still pending. The late prefab is then
+		// destroyed, and the created callback reports false.
 		if (mIsDestroyed) {
+			UnityEngine.Object.Destroy (prefab);
 			if (mOnCreatedCallback != null) {
 				mOnCreatedCallback (false);
 			}
@@ -1145,8 +1146,8 @@ public class Character {
 			jsondata["animationPkgId"].ToString (),
 			int.Parse (jsondata["animationCategory"].ToString ()),
 			Utility.ParserToVector3 (jsondata["pos"].ToString ()),
-			Utility.ParserToVector3 (jsondata["scal"].ToString ()),
 			Utility.ParserToVector3 (jsondata["rot"].ToString ()),
+			Utility.ParserToVector3 (jsondata["scal"].ToString ()),
 			float.Parse (jsondata["frame"].ToString ()),
 			jsondata["stickerid"].ToString (),
 			jsondata["needFace"].ToString ().Equals ("1"),
