@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -80,20 +81,20 @@ public class CharacterKeepData
         dictionary.Add("pos", string.Concat(new object[]
         {
                     string.Empty,
-                    this.mPos.x,
+                    this.mPos.x.ToString(CultureInfo.InvariantCulture),
                     ",",
-                    this.mPos.y,
+                    this.mPos.y.ToString(CultureInfo.InvariantCulture),
                     ",",
-                    this.mPos.z
+                    this.mPos.z.ToString(CultureInfo.InvariantCulture)
         }));
         dictionary.Add("rot", string.Concat(new object[]
         {
                     string.Empty,
-                    this.mRot.x,
+                    this.mRot.x.ToString(CultureInfo.InvariantCulture),
                     ",",
-                    this.mRot.y,
+                    this.mRot.y.ToString(CultureInfo.InvariantCulture),
                     ",",
-                    this.mRot.z
+                    this.mRot.z.ToString(CultureInfo.InvariantCulture)
         }));
         dictionary.Add("avitems", this.mAvatarItems);
         string[] array = this.mAvatarItems.Split(new char[]
@@ -223,12 +224,12 @@ public class CharacterKeepData
         {
                     ','
         });
-        this.mPos.Set(float.Parse(array[0]), float.Parse(array[1]), float.Parse(array[2]));
+        this.mPos.Set(float.Parse(array[0], CultureInfo.InvariantCulture), float.Parse(array[1], CultureInfo.InvariantCulture), float.Parse(array[2], CultureInfo.InvariantCulture));
         array = json["rot"].ToString().Split(new char[]
         {
                     ','
         });
-        this.mRot.Set(float.Parse(array[0]), float.Parse(array[1]), float.Parse(array[2]));
+        this.mRot.Set(float.Parse(array[0], CultureInfo.InvariantCulture), float.Parse(array[1], CultureInfo.InvariantCulture), float.Parse(array[2], CultureInfo.InvariantCulture));
         this.mAvatarItems = json["avitems"].ToString();
         Log.E("mAnimationId");
         this.mIsPassive = bool.Parse(json["anp"].ToString());
