@@ -277,6 +277,7 @@ public class CharacterManager : Framework
                 if (this.mUsers.ContainsKey(info.UserId) && this.mUsers[info.UserId].isCharacterProcessing(info.CharacterId))
                 {
                     this.mUsers[info.UserId].SetFocus(info.CharacterId);
+                    this.mIsAddingCharacter = false;
                 }
                 else
                 {
