@@ -224,6 +224,7 @@ public class CheckRotationEvent : MonoBehaviour {
 				}
                     break;
                 case TouchPhase.Ended:
+                case TouchPhase.Canceled:
 				{
 					if( mTouchMap.ContainsKey(Input.touches[i].fingerId))
 					{
@@ -351,6 +352,7 @@ public class CheckRotationEvent : MonoBehaviour {
 					}
 	               break;
                 case TouchPhase.Ended:
+                case TouchPhase.Canceled:
 					{
 						FrameworkManager.Instance.mStateMachine.CurrentState.OnEventTouchUp(beginPos);
 					}
