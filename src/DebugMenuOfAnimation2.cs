@@ -187,8 +187,9 @@ public class DebugMenuOfAnimation2 : DebugMenu
 
 	private void OnFriendAnimationDataFound(List<IDictionary<string, string>> data)
 	{
-		// The list is cleared but mFriendIndex is not reset, so it may point past a shorter list.
+		// The list is cleared and mFriendIndex is reset to the first entry.
 		mFriendAnimationData.Clear();
+		mFriendIndex = 0;
 		
 		AnimationData	d	= null;
 		string[]		s	= null;
@@ -216,8 +217,9 @@ public class DebugMenuOfAnimation2 : DebugMenu
 
 	private void OnSelfAnimationDataFound(List<IDictionary<string, string>> data)
 	{
-		// Same as the friend callback, but fills the local list; mSelfIndex is not reset.
+		// Same as the friend callback, but fills the local list and resets mSelfIndex.
 		mSelfAnimationData.Clear();
+		mSelfIndex = 0;
 		
 		AnimationData	d	= null;
 		string[]		s	= null;
