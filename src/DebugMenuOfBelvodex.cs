@@ -272,22 +272,26 @@ public class DebugMenuOfBelvodex : DebugMenu {
 			}
 		}
 		if(GUI.Button(new Rect(ButtonWidth*3,ButtonHeight*15,ButtonWidth,ButtonHeight),"load asset bundle")) {
-			// Loaded synchronously: the assetBundle is read straight after the WWW is created,
-			// without waiting for the download.
+			// Loaded in a coroutine: the assetBundle is read once the download has finished.
 			WWW localFile = new WWW("file://" + Application.dataPath + "/ch001.assetbundle");
 			Log.E("loading ... file://" + Application.dataPath + "/ch001.assetbundle");
-			// Asset names take a "pre_" prefix, e.g. "head008" looks up "pre_head008".
-			UnityEngine.Object tempObj = localFile.assetBundle.Load("pre_" + mTemp1);
-			if(tempObj==null) {
-				Log.E("is null");
-			} else {
-				Log.E("found obj");
-			}
-			// Runs even when the object was not found.
-			UnityEngine.Object.Instantiate(tempObj);
+			FrameworkManager.Instance.StartCoroutine(LoadAssetBundle(localFile, mTemp1));
 		}
 
 		PlaybackOnGui();
+	}
+
+	private IEnumerator LoadAssetBundle(WWW localFile, string assetName) {
+		yield return localFile;
+		// Asset names take a "pre_" prefix, e.g. "head008" looks up "pre_head008".
+		UnityEngine.Object tempObj = localFile.assetBundle.Load("pre_" + assetName);
+		if(tempObj==null) {
+			Log.E("is null");
+		} else {
+			Log.E("found obj");
+		}
+		// Runs even when the object was not found.
+		UnityEngine.Object.Instantiate(tempObj);
 	}
 
 	private float mTimeScale = 1;
