@@ -55,20 +55,21 @@ public class DebugMenuOfDorbenix : DebugMenu
 			characterManager = FrameworkManager.Instance.mCharacterManager;
 		}
 		
-		// When the friend changes character, the item position goes back to its first item. This
-		// throws if that character has no rows in avatar_iteminfo.
+		// When the friend changes character, the item position goes back to its first item. The
+		// field is left as it is if that character has no rows in avatar_iteminfo.
 		if (characterManager.CharacterOfFriend != null && mTargetCharacterId != characterManager.CharacterOfFriend.CharacterId)
 		{
 			mTargetCharacterId = characterManager.CharacterOfFriend.CharacterId;
 			mTargetPos = 0;
 			// The text field is seeded with the item id, which Equip and UnEquip parse.
-			mTargetItemString = mCharacterDatas[characterManager.CharacterOfFriend.CharacterId][mTargetPos]["id"].ToString() ; 
+			if (mCharacterDatas.ContainsKey(mTargetCharacterId))
+				mTargetItemString = mCharacterDatas[characterManager.CharacterOfFriend.CharacterId][mTargetPos]["id"].ToString() ; 
 		}
 		
 		float buttonWidth = 0;
  		mTargetItemString = UnityEngine.GUI.TextField(new UnityEngine.Rect(buttonWidth, ButtonHeight * 2, ButtonWidth, ButtonHeight), mTargetItemString);
 		buttonWidth += ButtonWidth;
-		if (characterManager.CharacterOfFriend != null)
+		if (characterManager.CharacterOfFriend != null && mCharacterDatas.ContainsKey(characterManager.CharacterOfFriend.CharacterId))
 		{
 			string itemName = mCharacterDatas[characterManager.CharacterOfFriend.CharacterId][mTargetPos]["avatar_item_name"].ToString();
 			UnityEngine.GUI.Label(new UnityEngine.Rect(buttonWidth, ButtonHeight * 2, ButtonWidth * 2 , ButtonHeight), itemName);
@@ -120,10 +121,12 @@ public class DebugMenuOfDorbenix : DebugMenu
 		buttonWidth = UnityEngine.Screen.width - ButtonWidth * 3;
 		mLocalItemString = UnityEngine.GUI.TextField(new UnityEngine.Rect(buttonWidth, ButtonHeight * 2, ButtonWidth, ButtonHeight), mLocalItemString);
 		buttonWidth += ButtonWidth;
-		if (characterManager.CharacterOfLocalUser != null)
+		if (characterManager.CharacterOfLocalUser != null && mCharacterDatas.ContainsKey(characterManager.CharacterOfLocalUser.CharacterId))
 		{
 			// mLocalPos is not reset when the local character changes, so it must stay within the
 			// new character's item count.
+			if (mLocalPos >= mCharacterDatas[characterManager.CharacterOfLocalUser.CharacterId].Count)
+				mLocalPos = 0;
 			string itemName = mCharacterDatas[characterManager.CharacterOfLocalUser.CharacterId][mLocalPos]["avatar_item_name"].ToString();
 			UnityEngine.GUI.Label(new UnityEngine.Rect(buttonWidth, ButtonHeight * 2, ButtonWidth * 2 , ButtonHeight), itemName);
 		}
