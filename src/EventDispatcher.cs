@@ -135,7 +135,7 @@ public class EventDispatcher : MonoBehaviour{
 		stopVideo ();
 		// Reaching endFrame counts as a finished export; stopping short counts as a cancel and
 		// sends the user back to playback.
-		if (frame >= endFrame) {
+		if (frame == endFrame) {
 			FrameworkManager.Instance.mVideoFramework.mRecordDataList.ExportMovie ();
 		}
 		yield return new WaitForEndOfFrame();
@@ -244,11 +244,11 @@ public class EventDispatcher : MonoBehaviour{
 					recod.mOnAfterRender = null;
 				}; 
 				FrameworkManager.Instance.mVideoFramework.mTextProperty.updateByFrame(frame);
+				yield return new WaitForEndOfFrame();
 				if(FrameworkManager.Instance.mSceneManager.mVbgControl != null)
 				{
 					FrameworkManager.Instance.mSceneManager.mVbgControl.isPause = true;
 				}
-				yield return new WaitForEndOfFrame();
 			}
 			// Uses ==, not >, so the loop stops exactly at endFrame, and the export is started
 			// inside the loop.
