@@ -142,7 +142,7 @@ public class RecordData{
 		if (json.ContainsKey ("lst")) {
 
 			IDictionary<string,System.Object> lastData = (IDictionary<string,System.Object>)json["lst"];
-			isAction = lastData["isa"].ToString().Equals("1");
+			isAction = lastData["isa"].ToString().Equals("1") || lastData["isa"].ToString().Equals("true", StringComparison.OrdinalIgnoreCase);
 
 			
 			if (lastData ["st"] != null) {
