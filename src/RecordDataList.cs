@@ -113,6 +113,9 @@ public class RecordDataList
         string vrlistpath = Path.GetFileName(FrameworkManager.Instance.mVideoFramework.VRScenePath);
         string vrbgpath = Path.GetFileName(FrameworkManager.Instance.mVideoFramework.VRSceneBackgroundPath);
         string vrmask = Path.GetFileName(FrameworkManager.Instance.mVideoFramework.VRSceneMask);
+        StateData vrstate = FrameworkManager.Instance.mResourceManager.mVRStateData;
+        string vrcustombackground = Path.GetFileName(vrstate.mCustomBackGroundPath);
+        string vrstatebgpath = Path.GetFileName(vrstate.mVRBackgroundPath);
 
 
         //자동저장폴더 비우기
@@ -139,17 +142,20 @@ public class RecordDataList
             Log.E("mPicFile = " + FrameworkManager.Instance.mVideoFramework.BackGroundPath);
             for (int i = 0; i < cachefiles.Length; i++)
             {
-                // Contains with an empty string is true for every file. If any of these names is
-                // empty, nothing in the folder is deleted.
-                if (cachefiles[i].Contains(ErrorHandle.mMainDefaultPic) 
-                    || cachefiles[i].Contains(ErrorHandle.mAnimationPic) 
-                    || cachefiles[i].Contains(ErrorHandle.mStorePic) 
-                    || cachefiles[i].Contains(custombackground) 
-                    || cachefiles[i].Contains(path) 
-                    || cachefiles[i].Contains(mask) 
-                    || cachefiles[i].Contains(vrlistpath)
-                    || cachefiles[i].Contains(vrbgpath)
-                    || cachefiles[i].Contains(vrmask)
+                // Contains with an empty string is true for every file, so empty names are
+                // skipped and keep nothing.
+                if ((ErrorHandle.mMainDefaultPic.Length > 0 && cachefiles[i].Contains(ErrorHandle.mMainDefaultPic)) 
+                    || (ErrorHandle.mAnimationPic.Length > 0 && cachefiles[i].Contains(ErrorHandle.mAnimationPic)) 
+                    || (ErrorHandle.mStorePic.Length > 0 && cachefiles[i].Contains(ErrorHandle.mStorePic)) 
+                    || cachefiles[i].Contains(ErrorHandle.mVrDefaultPic)
+                    || (vrcustombackground.Length > 0 && cachefiles[i].Contains(vrcustombackground))
+                    || (vrstatebgpath.Length > 0 && cachefiles[i].Contains(vrstatebgpath))
+                    || (custombackground.Length > 0 && cachefiles[i].Contains(custombackground)) 
+                    || (path.Length > 0 && cachefiles[i].Contains(path)) 
+                    || (mask.Length > 0 && cachefiles[i].Contains(mask)) 
+                    || (vrlistpath.Length > 0 && cachefiles[i].Contains(vrlistpath))
+                    || (vrbgpath.Length > 0 && cachefiles[i].Contains(vrbgpath))
+                    || (vrmask.Length > 0 && cachefiles[i].Contains(vrmask))
                     )
                 {
                     continue;
