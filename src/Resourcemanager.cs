@@ -915,7 +915,7 @@ public class ResourceManager : Framework
 
         public AnimationClip[] getClips()
         {
-            if (animtionObjects.Length > 0 )
+            if (animtionObjects != null && animtionObjects.Length > 0 )
             {
                 // Reloads the clips from the bundle when the first clip's name reads null. This
                 // relies on the bundle still being loaded.
