@@ -179,9 +179,10 @@ public class SICameraComposer : MonoBehaviour {
 
 		// resize rendertexture
 		if (renderTexture) {
-			// An existing target is destroyed before replacement so the old GPU memory is
-			// released.
-			Destroy (renderTexture);
+			// An existing target allocated here is destroyed before replacement so the old GPU
+			// memory is released; the framework's target is left to its owner.
+			if (renderTexture != FrameworkManager.Instance.mVideoFramework.getVRRenderTarget)
+				Destroy (renderTexture);
 			renderTexture = new RenderTexture (width, height, 24, RenderTextureFormat.ARGB32);
 			renderTexture.name = "renderTexture";
 			renderTexture.enableRandomWrite = true;
