@@ -191,6 +191,7 @@ public class StateData
         string content = JsonWriter.Serialize(new Dictionary<string, object>()
         {
             { "focus_id", string.Empty + mDefaultFocusStickId },
+            { "textpos", Utility.Vector3ToString(mTextPos) },
             { "isFirstTimeInit", isFirstTimeInit?"1":"0"},
             { "ScenePath", mCustomBackGroundPath },
             { "SceneBackgroundPath", this.mVRBackgroundPath },
@@ -434,7 +435,10 @@ public class StateData
             mVersion = 1;
             isFirstTimeInit = true;
             this.Save();//upgrade ver 1 to ver 2
-            Load();            
+            if (System.IO.File.Exists(FrameworkManager.Instance.GetPathOfDocument() + StateDataFileName))
+            {
+                Load();
+            }
 		}
 	}
 
