@@ -87,6 +87,7 @@ public class StateOfChangePhoto : State
 	}
 	public override void OnEnter (State previousState)
 	{
+		mTextShow = FrameworkManager.Instance.mVideoFramework.mTextProperty.isTextVisible;
 		FrameworkManager.Instance.StartCoroutine(onInit ());
 	}
 
