@@ -736,6 +736,9 @@ public class StateOfMergeMode : State
 			State state = FrameworkManager.Instance.mStateMachine.CurrentState;
 			if (state.STATE_NAME.Equals (StateMachine.StateName.UIMERGE_MODE)) {
 				Sticker sticker = FrameworkManager.Instance.mStickerFramework.GetFocusSticker ();
+				if(sticker == null){
+					return;
+				}
 				if(sticker.isMultiCharacter)
 				{
 					mFocusCharacterGameObject = sticker.multiPlayerPivot;

@@ -1125,6 +1125,10 @@ public class StateOfVrEditor : State
 			State state = FrameworkManager.Instance.mStateMachine.CurrentState;
 
 				Sticker sticker = FrameworkManager.Instance.mStickerFramework.GetFocusSticker ();
+				if (sticker == null)
+				{
+					return;
+				}
 				if (sticker.isMultiCharacter)
 				{
 					if (diff != 0)
