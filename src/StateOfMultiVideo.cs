@@ -17,6 +17,7 @@ public class StateOfMultiVideo : State
 	public float mLeftTime = 0;
 	public float mRightTime = 0;
 	public bool mIsAction = false;
+	private Coroutine mInitCoroutine = null;
 
 	public StateOfMultiVideo ()
 		: base (StateMachine.StateName.MULTI_VIDEO)
@@ -221,8 +222,11 @@ public class StateOfMultiVideo : State
 
 
 		// Stop any earlier run of this coroutine so two of them never drive the same characters.
-		FrameworkManager.Instance.StopCoroutine ("OnWaitForMultiVideoInit");
-		FrameworkManager.Instance.StartCoroutine (OnWaitForMultiVideoInit ());	
+		if (mInitCoroutine != null)
+		{
+			FrameworkManager.Instance.StopCoroutine (mInitCoroutine);
+		}
+		mInitCoroutine = FrameworkManager.Instance.StartCoroutine (OnWaitForMultiVideoInit ());	
 		FrameworkManager.Instance.mVideoFramework.mTextProperty.ShowCaption(false);
 		// Caption visibility is copied from mIsVisible after the coroutine has started. The
 		// coroutine's first step, up to its first yield, reads the value from before this copy.
@@ -238,7 +242,11 @@ public class StateOfMultiVideo : State
 	{
 		if (mCharacterManager.mUsers.Count > 0)
 		{
-			FrameworkManager.Instance.StopCoroutine ("OnWaitForSingleVideoInit");
+			if (mInitCoroutine != null)
+			{
+				FrameworkManager.Instance.StopCoroutine (mInitCoroutine);
+				mInitCoroutine = null;
+			}
 			// CurrentState is already the next state here. Going to the single view ends any
 			// interaction and returns both characters to idle.
 			if (FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME == StateMachine.StateName.SINGLE_VIDEO)
@@ -439,8 +447,11 @@ public class StateOfMultiVideo : State
 		} else {
 			PlayAnimation (userId, animationId, characterId);
 		}
-		mCharacterManager.CharacterOfLocalUser.Show (true);
-		mCharacterManager.CharacterOfFriend.Show (true);
+		if (mCharacterManager.CharacterOfLocalUser != null && mCharacterManager.CharacterOfFriend != null)
+		{
+			mCharacterManager.CharacterOfLocalUser.Show (true);
+			mCharacterManager.CharacterOfFriend.Show (true);
+		}
 	}
 
 	public override bool getWait ()
