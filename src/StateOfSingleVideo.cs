@@ -14,6 +14,7 @@ public class StateOfSingleVideo : State
 	private CharacterManager mCharacterManager = null;
 	public float AnimationTime = 0;
 	private static Character.CharacterCreatedCallback cs;
+	private Coroutine mInitCoroutine = null;
 
 	public StateOfSingleVideo ()
 		: base (StateMachine.StateName.SINGLE_VIDEO)
@@ -171,15 +172,22 @@ public class StateOfSingleVideo : State
 		{
 			mCharacterManager = FrameworkManager.Instance.mCharacterManager;
 		}
-		FrameworkManager.Instance.StopCoroutine ("OnWaitForSingleVideoInit");
-		FrameworkManager.Instance.StartCoroutine (OnWaitForSingleVideoInit ());
+		if (mInitCoroutine != null)
+		{
+			FrameworkManager.Instance.StopCoroutine (mInitCoroutine);
+		}
+		mInitCoroutine = FrameworkManager.Instance.StartCoroutine (OnWaitForSingleVideoInit ());
 	}
 
 	public override void OnExit ()
 	{
 		if (mCharacterManager.mUsers.Count > 0)
 		{
-			FrameworkManager.Instance.StopCoroutine ("OnWaitForSingleVideoInit");
+			if (mInitCoroutine != null)
+			{
+				FrameworkManager.Instance.StopCoroutine (mInitCoroutine);
+				mInitCoroutine = null;
+			}
 
 			State state = FrameworkManager.Instance.mStateMachine.CurrentState;
 
@@ -191,8 +199,14 @@ public class StateOfSingleVideo : State
 			{
 				mCharacterManager.mUsers ["2"].SetOldPos ();
 			}
-			FrameworkManager.Instance.mVideoFramework.mLeftEquiptItems = mCharacterManager.mUsers ["1"].mFocusCharacter.Avatar.GetEquipItem ();
-			FrameworkManager.Instance.mVideoFramework.mRightEquiptItems = mCharacterManager.mUsers ["2"].mFocusCharacter.Avatar.GetEquipItem ();
+			if (mCharacterManager.mUsers.ContainsKey ("1"))
+			{
+				FrameworkManager.Instance.mVideoFramework.mLeftEquiptItems = mCharacterManager.mUsers ["1"].mFocusCharacter.Avatar.GetEquipItem ();
+			}
+			if (mCharacterManager.mUsers.ContainsKey ("2"))
+			{
+				FrameworkManager.Instance.mVideoFramework.mRightEquiptItems = mCharacterManager.mUsers ["2"].mFocusCharacter.Avatar.GetEquipItem ();
+			}
 		}
 		Resources.UnloadUnusedAssets ();
 	}
@@ -238,8 +252,11 @@ public class StateOfSingleVideo : State
 		// retried from the creation callback.
 		int npcCharacterId = (int)blob ["character_id"];
 		int animationId = int.Parse (data [0] ["id"]);
-		Character character = mCharacterManager.mUsers [userId].mFocusCharacter;
-		character.mLastAnimationId = animationId;
+		Character character = mCharacterManager.mUsers.ContainsKey (userId) ? mCharacterManager.mUsers [userId].mFocusCharacter : null;
+		if (character != null)
+		{
+			character.mLastAnimationId = animationId;
+		}
 
 		bool bIsHistory = (bool)blob ["is_history"];
 		// History playback is skipped for a character on the left.
