@@ -123,17 +123,28 @@ public class StateOfStore : State
 
     public override void OnExit(State nextState)
     {
+        FrameworkManager.Instance.UnRegisterUpdate(OnInit);
+        FrameworkManager.Instance.UnRegisterUpdate(OnWaitCharacterReady);
+        FrameworkManager.Instance.UnRegisterUpdate(OnSetBackGround);
         Log.E("scene layer = " + LayerMask.LayerToName(FrameworkManager.Instance.mSceneManager.mSceneObject.layer));
         Log.E("camera layer = " + FrameworkManager.Instance.mSceneManager.mSecondCamera.cullingMask);
         // Restores a mask of the Default and Second layers; the store-only photo mask set on entry
         // is dropped.
         FrameworkManager.Instance.mSceneManager.mSecondCamera.cullingMask = 1 << LayerMask.NameToLayer("Default") | 1 << LayerMask.NameToLayer("Second");
         // envCharacter and filterCharacter are assigned only once OnInit gets past its ready
-        // check, so leaving before then reaches these calls with them unset.
-        envCharacter.Show(false);
-        filterCharacter.Show(false);
+        // check, so leaving before then can find them unset.
+        if (envCharacter != null)
+        {
+            envCharacter.Show(false);
+        }
+        if (filterCharacter != null)
+        {
+            filterCharacter.Show(false);
+        }
         Utility.SetGameObjectLayer(FrameworkManager.Instance.mSceneManager.mSceneObject, LayerMask.NameToLayer("Default"));
         FrameworkManager.Instance.mStickerFramework.RemoveStoreSticker();
+        envCharacter = null;
+        filterCharacter = null;
         mVideoFramework.mSetWorkFolder = false;
         mVideoFramework.misPlay = false;
         mVideoFramework.mIsReply = false;
