@@ -228,7 +228,7 @@ public class StateOfVrPlayMode : State
 
 			// Starts the requested video only when an id is set; an empty id just enters the mode
 			// without playback.
-			if (mPlayPostId.Length > 0) 
+			if (!string.IsNullOrEmpty (mPlayPostId)) 
 			{
 				mVrPlayMenu.SetCurrentPageByPageId (mPlayPostId);
 				playVR (mPlayPostId);
@@ -439,7 +439,8 @@ public class StateOfVrPlayMode : State
 			Cardboard.SDK.OnBackButton -= onVrBack;
 			Cardboard.SDK.OnTrigger -= onTrigger;
 			Cardboard.SDK.OnClick -= onClick;
-			mVrCardBoardHead.OnHeadUpdated -= onVrPlayUpdateHeader;
+			if (mVrCardBoardHead != null)
+				mVrCardBoardHead.OnHeadUpdated -= onVrPlayUpdateHeader;
 		}
 		mTagManager.clear ();
 		XcodeToUnity.OnStopVRVideo ();
@@ -573,7 +574,7 @@ public class StateOfVrPlayMode : State
         {
             for (int j = 0; j < h; j++)
             {
-				texture.SetPixels32(i * 64, j * 64, 0, 0, mColorBuffer);
+				texture.SetPixels32(i * 64, j * 64, 64, 64, mColorBuffer);
             }
         }
         texture.Apply();
@@ -879,7 +880,7 @@ public class StateOfVrPlayMode : State
 				// and maxValue are the view's edges; all four are brought into 0..360 before they
 				// are compared.
 				float bga = oldangle + mBackgroundAngle * 0.5f + txx;
-				if (mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_HOME || Input.deviceOrientation == DeviceOrientation.Portrait) {
+				if (mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_HOME) {
 					bga = oldangle + mBackgroundAngle * 0.5f + tyy;
 				}
 				maxValue = cameratAngle + mFieldOfView * 0.5f;
