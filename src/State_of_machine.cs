@@ -310,9 +310,9 @@ public abstract class State
                     stickerManager.GetFilterCharacter().Show(true);
                     data.mFilterAnimationId = animationid;
                     data.mFilterAnimationPkgId = animationpkgid;
-                    // The filter is shown, but mFilterVisible is saved as false. The env branch
-                    // above saves true for the same case.
-                    data.mFilterVisible = false;
+                    // The filter is shown and mFilterVisible is saved as true, as in the env branch
+                    // above.
+                    data.mFilterVisible = true;
                     data.Save();
                 }
                 OutAnimationChoiceExport(stickerManager.GetSicker("filter"));
