@@ -446,6 +446,8 @@ public class Sticker
 			}
 			mInitData = null;
 
+					} else if (mInitData != null) {
+						return;
 					}
 				}
 				if (addCharacterQueue.Count > 0) {
@@ -588,7 +590,7 @@ public class Sticker
 
 				// Per-frame tracks are exported only together with the avatar data.
 				if (needExportAvatar && mFrameAddress.Count > 0) {
-						jo.Add ("frameaddress", this.mFrameAddress);
+						jo.Add ("frameaddress", new Dictionary<int, List<float>> (this.mFrameAddress));
 				}
 
 				return jo;
