@@ -589,11 +589,10 @@ public class StateOfAddTag : State
             {
                 IDictionary<string, object> dictionary = new Dictionary<string, object>();
                 dictionary.Add("tagId", mFocusGameObject.name);
-                // Each component is formatted with "{0:#,0.##}": at most two decimals and a group
-                // separator, so 1234.567 becomes "1,234.57". The values are joined with commas, so
-                // a grouped value adds extra commas to the "x,y,z" string the host receives.
-                dictionary.Add("rot", string.Empty + string.Format("{0:#,0.##}", mFocusGameObject.transform.localEulerAngles.x) + "," + string.Format("{0:#,0.##}", mFocusGameObject.transform.localEulerAngles.y) + "," + string.Format("{0:#,0.##}", mFocusGameObject.transform.localEulerAngles.z));
-                dictionary.Add("pos", string.Empty + string.Format("{0:#,0.##}", mFocusGameObject.transform.localPosition.x) + "," + string.Format("{0:#,0.##}", mFocusGameObject.transform.localPosition.y) + "," + string.Format("{0:#,0.##}", mFocusGameObject.transform.localPosition.z));
+                // Each component is formatted with "{0:0.##}" in the invariant culture: at most two
+                // decimals and no group separator, so 1234.567 becomes "1234.57".
+                dictionary.Add("rot", string.Empty + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localEulerAngles.x) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localEulerAngles.y) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localEulerAngles.z));
+                dictionary.Add("pos", string.Empty + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localPosition.x) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localPosition.y) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localPosition.z));
                 XcodeToUnity.OnUpdateTagPosition(JsonWriter.Serialize(dictionary));
             }
             mFocusGameObject = null;

@@ -155,17 +155,17 @@ public class TagManager : Framework {
 		IDictionary<string,object> tag = new Dictionary<string,object>();
 		
 		tag.Add("tagId", tagid);
-		// "#,0.##" keeps at most two decimals and adds group separators, both per the current
-		// culture, so a value of 1234.567 is written as "1,234.57".
+		// "0.##" keeps at most two decimals, written with the invariant culture and no group
+		// separators, so a value of 1234.567 is written as "1234.57".
 		tag.Add("rot", string.Empty
-			+ string.Format("{0:#,0.##}", root.transform.localEulerAngles.x) + "," 
-			+ string.Format("{0:#,0.##}", root.transform.localEulerAngles.y) + ","
-			+ string.Format("{0:#,0.##}", root.transform.localEulerAngles.z)
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localEulerAngles.x) + "," 
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localEulerAngles.y) + ","
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localEulerAngles.z)
 		);
 		tag.Add("pos", string.Empty
-			+ string.Format("{0:#,0.##}", root.transform.localPosition.x) + "," 
-			+ string.Format("{0:#,0.##}", root.transform.localPosition.y) + "," 
-			+ string.Format("{0:#,0.##}", root.transform.localPosition.z)
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localPosition.x) + "," 
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localPosition.y) + "," 
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localPosition.z)
 		);
 		
 		XcodeToUnity.OnUpdateTagPosition(JsonFx.Json.JsonWriter.Serialize(tag));
@@ -381,14 +381,14 @@ public class TagManager : Framework {
 		
 		tag.Add("tagId", tagid);
 		tag.Add("rot", string.Empty
-			+ string.Format("{0:#,0.##}", root.transform.localEulerAngles.x) + "," 
-			+ string.Format("{0:#,0.##}", root.transform.localEulerAngles.y) + ","
-			+ string.Format("{0:#,0.##}", root.transform.localEulerAngles.z)
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localEulerAngles.x) + "," 
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localEulerAngles.y) + ","
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localEulerAngles.z)
 		);
 		tag.Add("pos", string.Empty
-			+ string.Format("{0:#,0.##}", root.transform.localPosition.x) + "," 
-			+ string.Format("{0:#,0.##}", root.transform.localPosition.y) + "," 
-			+ string.Format("{0:#,0.##}", root.transform.localPosition.z)
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localPosition.x) + "," 
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localPosition.y) + "," 
+			+ string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", root.transform.localPosition.z)
 		);
 		
 		XcodeToUnity.OnUpdateTagPosition(JsonFx.Json.JsonWriter.Serialize(tag));
