@@ -1282,6 +1282,7 @@ public class VideoFramework : Framework
     public string mEndPlayRecordId = string.Empty;
 
     private bool bExecute = false;
+    private int mPlayRunId = 0;
 
     /// <summary>
     /// Jumps to a clip's first frame and pauses there. While a range is playing, only the focus
@@ -1391,11 +1392,12 @@ public class VideoFramework : Framework
         int frameIndex = 0;
 
         bExecute = true;
+        int runId = ++mPlayRunId;
         mIsEditorPlaying = true;
 
         Log.E("begin :" + nowFrame + ":" + endFrame + ":" + bExecute);
 
-        while (nowFrame <= endFrame && bExecute)
+        while (nowFrame <= endFrame && bExecute && runId == mPlayRunId)
         {
             if (frameIndex < frames.Count)
             {
@@ -1436,6 +1438,11 @@ public class VideoFramework : Framework
             FrameworkManager.Instance.mStickerFramework.updateByFrame(nowFrame);
             FrameworkManager.Instance.mVideoFramework.mTextProperty.updateByFrame(nowFrame);
             yield return new WaitForEndOfFrame();
+        }
+
+        if (runId != mPlayRunId)
+        {
+            yield break;
         }
 
         bExecute = false;
@@ -2279,6 +2286,7 @@ public class VideoFramework : Framework
             {
                 XcodeToUnity.OnCaptureImageFinish(data.mCaptureFilePath);
                 XcodeToUnity.OnSetVideoVolume(1);
+                mIsCapture = false;
             }
         }
     }
@@ -2466,7 +2474,7 @@ public class VideoFramework : Framework
         }
         else
         {
-            FrameworkManager.Instance.mStateMachine.ChangeState(StateMachine.StateName.VRPLAY_MODE);
+            FrameworkManager.Instance.mStateMachine.ChangeState(StateMachine.StateName.VR_EDITOR_MODE);
         }
     }
 

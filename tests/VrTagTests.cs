@@ -246,21 +246,22 @@ public class VrTagTests
 	}
 
 	[Fact]
-	public void VrQualityPicksTheLowModelsAndEnterVrEditorElsewhereOpensThePlayer()
+	public void VrQualityPicksTheLowModelsAndEnterVrEditorElsewhereOpensTheEditor()
 	{
 		using (HostFixture host = Start())
 		{
 			host.Send("setVRQuality", new { texture_quality = "4", model_quality = "1" });
 			Assert.Equal(VR_TEXTURE_EXPORT_QUALITY.VR_TEXTURE_1024_512, FrameworkManager.Instance.mVideoFramework.mVRExportTextureQuality);
-			host.Send("enterVREditor", "{}");
-			Assert.True(host.StepUntil("OnState"));
-			Assert.Equal("15", host.Last("OnState")[0]);
+			EnterPlayer(host, "0");
 			host.Send("setVrSceneAngle", new { angle = "0", postid = "v1" });
 			host.Step(2);
 			Assert.NotNull(GameObject.Find("vrScene/VRLowSphere(Clone)"));
 			host.Send("setVrSceneAngle", new { angle = "100", postid = "v2" });
 			host.Step(2);
 			Assert.NotNull(GameObject.Find("vrScene/VRLowCylinder(Clone)"));
+			host.Send("enterVREditor", "{}");
+			Assert.True(host.StepUntil("OnState"));
+			Assert.Equal("17", host.Last("OnState")[0]);
 			host.AssertNoExceptions();
 		}
 	}
