@@ -37,14 +37,14 @@ public class VideoInfo
 	public void init(string jsonString)
 	{
 		IDictionary json = (IDictionary)JsonReader.Deserialize(jsonString);
-		// Parts are read with int.Parse, so fractional text such as "10.5" throws FormatException.
+		// Parts are read with float.Parse, so fractional text such as "10.5" is accepted.
 		string[] rects = json["rect"].ToString().Split (',');
-		mArea = new Rect (int.Parse (rects[0]), int.Parse (rects[1]), int.Parse (rects[2]), int.Parse (rects[3]));
+		mArea = new Rect (float.Parse (rects[0]), float.Parse (rects[1]), float.Parse (rects[2]), float.Parse (rects[3]));
 		string[] frames = json["frame"].ToString().Split (new char [] {','});
 		mVideoBegin = int.Parse (frames[0]);
 		mVideoEnd = int.Parse (frames[1]);
 		string[] videosize = json["videosize"].ToString().Split (new char[] {','});
-		mVideoSize = new Vector2 (int.Parse (videosize[0]), int.Parse (videosize[1]));
+		mVideoSize = new Vector2 (float.Parse (videosize[0]), float.Parse (videosize[1]));
 		// These keys are read after "frame" and overwrite the begin/end values taken from it.
 		mVideoBegin = int.Parse (json["videobegin"].ToString());
 		mVideoEnd = int.Parse (json["videoend"].ToString());
