@@ -159,10 +159,9 @@ public class VrPlayerMenu : UI
 		if (mVrPlayState.mVrIdList.Count != 0)
 		{
 			var num = mVrPlayState.mVrIdList.IndexOf(pageid);
-			if (num > 0)
+			if (num >= 0)
 			{
-				var num2 = ((num & 3) > 0) ? 1 : 0;
-				currentPageId = num >> 2 + num2;
+				currentPageId = num >> 2;
 			}
 			updateImage();
 		}
@@ -175,11 +174,15 @@ public class VrPlayerMenu : UI
 		if (isSuccess)
 		{
 			var imageData = (ImageData)userData;
-			imageData.button.gameObject.SetActive(true);
 			// Only the url the button still shows is applied, so a late texture from an earlier
 			// page is dropped.
 			if (imageData.button.mThumb.Equals(imageData.url))
 			{
+				// A slot that is no longer on the current page gets the texture but stays hidden.
+				if (imageData.button.mVideoIdIndex / 4 == currentPageId)
+				{
+					imageData.button.gameObject.SetActive(true);
+				}
 				imageData.button.upateImage(texture2D);
 			}
 		}
