@@ -53,6 +53,15 @@ public class CaptionBackgroundTests
 			host.Step(3);
 			JsonElement clip = JsonDocument.Parse(System.IO.File.ReadAllText(Path.Combine(host.Folder, "autosave", "frs43.data"))).RootElement.GetProperty("rs")[0];
 			Assert.Contains(clip.GetProperty("pys").EnumerateArray(), p => p.GetProperty("key").GetString() == "st" && p.GetProperty("t").GetString() == "plain words");
+
+			// A caption shown before the photo page is shown again after it.
+			Assert.True(Property.isTextVisible);
+			host.Send("enterPhotoPage", "{}");
+			Assert.True(host.StepUntil("OnState", 30));
+			host.Send("leavePhotoPage", "{}");
+			host.Step(5);
+			Assert.True(Property.isTextVisible);
+			Assert.Equal("Default", LayerMask.LayerToName(Property.mTextObject.layer));
 			host.AssertNoExceptions();
 		}
 	}

@@ -216,6 +216,26 @@ public class ClipTests
 	}
 
 	[Fact]
+	public void PlayingAClipAgainAtOnceRunsOnePlayback()
+	{
+		using (HostFixture host = Open())
+		{
+			Record(host, 10);
+			string clip = Clips(host)[0][0];
+			host.Send("EnterRecordEditor", "{}");
+			Assert.True(host.StepUntil("OnState"));
+			host.Send("PlayClip", new { begin_id = clip, end_id = clip });
+			host.Step(3);
+			// Restarted in the same frame: the old playback ends, only the new one plays on.
+			host.Send("SetFocusClip", new { clip_id = clip });
+			host.Send("PlayClip", new { begin_id = clip, end_id = clip });
+			host.Step(60);
+			Assert.Single(host.Calls("onPlayClipEnd"));
+			host.AssertNoExceptions();
+		}
+	}
+
+	[Fact]
 	public void LeavingTheEditorWithoutAnArrayRestoresTheClips()
 	{
 		using (HostFixture host = Open())

@@ -195,6 +195,24 @@ public class DressShopTests
 	}
 
 	[Fact]
+	public void ShopLeftAtOnceStaysClosed()
+	{
+		using (HostFixture host = new HostFixture(HostFixture.Data("dress")))
+		{
+			host.OpenNew();
+			int ready = host.Calls("onLoadResourceReady").Count;
+			host.Send("EnterShop", "{}");
+			host.Send("LeaveShop", "{}");
+			host.Step(30);
+			Assert.Equal(StateMachine.StateName.UIMERGE_MODE, FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME);
+			host.AssertNoExceptions();
+			Assert.DoesNotContain(host.Calls("OnState"), c => c.Args[0] == "3");
+			Assert.Equal(ready, host.Calls("onLoadResourceReady").Count);
+			Assert.Null(FrameworkManager.Instance.mStickerFramework.GetStoreEnvCharacter());
+		}
+	}
+
+	[Fact]
 	public void AnEffectPreviewPickedAgainTurnsOffAndAFilterClearsIt()
 	{
 		using (HostFixture host = new HostFixture(HostFixture.Data("dress")))

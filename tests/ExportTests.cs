@@ -57,6 +57,8 @@ public class ExportTests
 			Assert.True(Index("addFrame") < Index("onCheckVideoFinish"));
 			Assert.True(Index("onCheckVideoFinish") < Index("onMovieClipInfo"));
 			Assert.True(Index("onMovieClipInfo") < Index("stopVideoRecord"));
+			// The movie is exported once.
+			Assert.Single(host.Calls("onMovieClipInfo").FindAll(c => UnityToAndroid.Calls.IndexOf(c) > Index("startVideoRecord")));
 			Assert.Equal((long)total * 640 * 640 * 4, new FileInfo(output).Length);
 
 			Assert.Equal(StateMachine.StateName.UIMERGE_MODE, FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME);

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -134,6 +135,7 @@ public class PlaceItemsTests
 			Character filter = Stickers.GetFilterCharacter();
 			Assert.True(filter.IsVisible);
 			Assert.Equal("flash01", filter.mAnimationId);
+			Assert.True(FrameworkManager.Instance.mResourceManager.mStateData.mFilterVisible);
 			host.Step(30);
 			Assert.False(filter.IsVisible);
 			Assert.Equal("", filter.mAnimationId);
@@ -214,6 +216,13 @@ public class PlaceItemsTests
 			Play(host, "s1", "ghost", "anim_single");
 			Assert.True(Stickers.GetSicker("s1").focusCharacter.mGameObject.GetComponent<Animation>().IsPlaying("idle01"));
 			Assert.Contains(host.Errors, e => e.Contains("Resource not found: ghost"));
+
+			// An animation file that is not a bundle is reported too.
+			Directory.CreateDirectory(Path.Combine(host.PackageFolder, "p", "junk"));
+			File.WriteAllBytes(Path.Combine(host.PackageFolder, "p", "junk", "junk.assetbundle"), new byte[] { 1, 2, 3, 4 });
+			Play(host, "s2", "junk", "anim_single");
+			Assert.Equal("p/junk/junk.assetbundle", host.Last("onLoadAssetbundleFailed")[0]);
+			host.AssertNoExceptions();
 		}
 	}
 
@@ -269,6 +278,22 @@ public class PlaceItemsTests
 			Assert.Null(Stickers.GetSicker("s1"));
 			host.Step(10);
 			Assert.Equal(Vector3.zero, trash.transform.localScale);
+
+			// With no sticker left, a pinch that starts on the caption is taken without an error.
+			host.Send("SetTextWithFilename", new { filename = Path.Combine(HostFixture.Data("caption"), "text.png"), text_attrib = "{}", caption = "hi", width = "200", height = "50" });
+			host.Step();
+			Vector3 text = OnScreen(FrameworkManager.Instance.mVideoFramework.mTextProperty.mTextObject.transform.position);
+			host.Touch("began", text.x, text.y, 0);
+			host.Step();
+			host.Touch("began", text.x, text.y - 100, 1);
+			host.Step();
+			host.Touch("moved", text.x, text.y + 40, 0);
+			host.Touch("moved", text.x, text.y - 140, 1);
+			host.Step();
+			host.Touch("ended", text.x, text.y + 40, 0);
+			host.Touch("ended", text.x, text.y - 140, 1);
+			host.Step();
+			Assert.Equal("Text", host.Last("onTouchDown")[0]);
 			host.AssertNoErrors();
 		}
 	}

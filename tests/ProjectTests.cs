@@ -178,6 +178,24 @@ public class ProjectTests
 	}
 
 	[Fact]
+	public void ClearVideoClipCleansTheCustomSceneFolder()
+	{
+		using (HostFixture host = new HostFixture(true))
+		{
+			host.OpenNew();
+			string scenes = Path.Combine(host.Folder, "custom_scene");
+			File.WriteAllText(Path.Combine(scenes, "old.jpg"), "old");
+			host.Send("ClearVideoClip", "{}");
+			host.Step(5);
+			// Stale files go; the default backgrounds stay.
+			Assert.False(File.Exists(Path.Combine(scenes, "old.jpg")));
+			Assert.True(File.Exists(Path.Combine(scenes, "main_default.jpg")));
+			Assert.True(File.Exists(Path.Combine(scenes, "vr_default.jpg")));
+			host.AssertNoExceptions();
+		}
+	}
+
+	[Fact]
 	public void CommandListRunsInOrderThenFinishes()
 	{
 		using (HostFixture host = new HostFixture(true))

@@ -24,10 +24,10 @@ public class VrTagTests
 		return host;
 	}
 
-	static void EnterPlayer(HostFixture host, string mode, string playid = "v1")
+	static void EnterPlayer(HostFixture host, string mode, string playid = "v1", string[] list = null)
 	{
 		host.Send("enterVRMode", new { thumbnailurl = "file://" + host.Folder + "/thumbs", videourl = "http://videos.invalid/vr",
-			videolist = new[] { "v1", "v2", "v3", "v4", "v5" }, playid = playid, vrmode = mode });
+			videolist = list ?? new[] { "v1", "v2", "v3", "v4", "v5" }, playid = playid, vrmode = mode });
 		Assert.True(host.StepUntil("OnState"));
 		host.Step(3);
 	}
@@ -121,6 +121,41 @@ public class VrTagTests
 			Tap(host);
 			Assert.Equal(2, host.Calls("onGetVRList").Count);
 			Assert.Equal("v9", GameObject.Find(Menu + "RawImage_1").GetComponent<VideoButton>().videoid);
+			host.AssertNoExceptions();
+		}
+	}
+
+	[Fact]
+	public void MenuOpensOnThePageOfThePlayedVideo()
+	{
+		using (HostFixture host = Start())
+		{
+			EnterPlayer(host, "0", "v6", new[] { "v1", "v2", "v3", "v4", "v5", "v6" });
+			Tap(host);
+			Assert.True(Player.mIsMenuOn);
+			Assert.Equal("v5", GameObject.Find(Menu + "RawImage_1").GetComponent<VideoButton>().videoid);
+			// Entered again for the first id (the list kept), the menu goes back to the first page.
+			host.OpenNew();
+			EnterPlayer(host, "0", "v1", new string[0]);
+			Tap(host);
+			Assert.True(Player.mIsMenuOn);
+			Assert.Equal("v1", GameObject.Find(Menu + "RawImage_1").GetComponent<VideoButton>().videoid);
+			host.AssertNoExceptions();
+		}
+	}
+
+	[Fact]
+	public void PlayerLeftBeforeItsSetupEntersTheNextState()
+	{
+		using (HostFixture host = Start())
+		{
+			// The shop is asked for in the same frame as the player.
+			host.Send("enterVRMode", new { thumbnailurl = "file://" + host.Folder + "/thumbs", videourl = "http://videos.invalid/vr",
+				videolist = new[] { "v1", "v2" }, playid = "v1", vrmode = "0" });
+			host.Send("EnterShop", "{}");
+			Assert.Equal(StateMachine.StateName.STORE, Current);
+			Assert.True(host.StepUntil("OnState"));
+			Assert.Equal("3", host.Last("OnState")[0]);
 			host.AssertNoExceptions();
 		}
 	}
