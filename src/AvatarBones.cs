@@ -10,12 +10,12 @@ public class AvatarBones
 	public AvatarBones(Transform transform)
 	{
 		// Only the "ch_code" subtree is collected; without it the map stays empty.
-		var transform2 = transform.FindChild(baseBone);
+		var baseBoneTransform = transform.FindChild(baseBone);
 		mBones.Clear();
-		if (transform2 != null)
+		if (baseBoneTransform != null)
 		{
-			mBones.Add(transform2.name, transform2);
-			AddBones(transform2);
+			mBones.Add(baseBoneTransform.name, baseBoneTransform);
+			AddBones(baseBoneTransform);
 		}
 	}
 
