@@ -61,29 +61,29 @@ public class Avatar
 	{
 		// A default item is equipped only if none of its exclusive types is already taken, so
 		// defaults fill gaps left by removed items.
-		foreach (var mDefaultItem in mDefaultItems)
+		foreach (var defaultItem in mDefaultItems)
 		{
-			var flag = true;
-			var checkRule = mDefaultItem.CheckRule;
-			if (mDefaultItem.CheckRule == null)
+			var canEquip = true;
+			var checkRule = defaultItem.CheckRule;
+			if (defaultItem.CheckRule == null)
 			{
-				Log.E("item =" + mDefaultItem.mName + ":" + mDefaultItem.AvatarType);
+				Log.E("item =" + defaultItem.mName + ":" + defaultItem.AvatarType);
 				continue;
 			}
-			foreach (var mExclusiveValue in checkRule.mExclusiveValues)
+			foreach (var exclusiveValue in checkRule.mExclusiveValues)
 			{
-				if (mRule.ContainsKey(mExclusiveValue))
+				if (mRule.ContainsKey(exclusiveValue))
 				{
-					flag = false;
+					canEquip = false;
 					break;
 				}
 			}
-			if (flag)
+			if (canEquip)
 			{
-				mRule.Add(mDefaultItem.AvatarType, mDefaultItem);
-				mDefaultItem.mIsDelete = false;
-				mDefaultItem.Equip(mCharacterGameObject);
-				mItems.Add(mDefaultItem);
+				mRule.Add(defaultItem.AvatarType, defaultItem);
+				defaultItem.mIsDelete = false;
+				defaultItem.Equip(mCharacterGameObject);
+				mItems.Add(defaultItem);
 			}
 		}
 	}
@@ -95,12 +95,12 @@ public class Avatar
 
 	public List<GameObject> GetAvatarItemGameObjects()
 	{
-		var list = new List<GameObject>();
-		foreach (var mItem in mItems)
+		var gameObjects = new List<GameObject>();
+		foreach (var item in mItems)
 		{
-			mItem.GetGameObjects(ref list);
+			item.GetGameObjects(ref gameObjects);
 		}
-		return list;
+		return gameObjects;
 	}
 
 	public GameObject GetGameObject()
@@ -116,10 +116,10 @@ public class Avatar
 	{
 		itemids = string.Empty;
 		itempkgids = string.Empty;
-		foreach (var mItem in mItems)
+		foreach (var item in mItems)
 		{
-			itemids = itemids + mItem.mItemId + ",";
-			itempkgids = itempkgids + mItem.mPkgId + ",";
+			itemids = itemids + item.mItemId + ",";
+			itempkgids = itempkgids + item.mPkgId + ",";
 		}
 		if (itemids.Length > 0)
 		{
@@ -131,9 +131,9 @@ public class Avatar
 
 	public void Clear()
 	{
-		foreach (var mItem in mItems)
+		foreach (var item in mItems)
 		{
-			mItem.UnEquip(GetGameObject());
+			item.UnEquip(GetGameObject());
 		}
 		mRule.Clear();
 		mItems.Clear();
@@ -141,9 +141,9 @@ public class Avatar
 
 	public bool isReady()
 	{
-		foreach (var mItem in mItems)
+		foreach (var item in mItems)
 		{
-			if (!mItem.isReady)
+			if (!item.isReady)
 			{
 				return false;
 			}
@@ -154,9 +154,9 @@ public class Avatar
 	public void RemoveItem(AvatarItem item)
 	{
 		// Frees every type this item blocks, so defaults can claim them again.
-		foreach (var mExclusiveValue in item.CheckRule.mExclusiveValues)
+		foreach (var exclusiveValue in item.CheckRule.mExclusiveValues)
 		{
-			mRule.Remove(mExclusiveValue);
+			mRule.Remove(exclusiveValue);
 		}
 		mItems.Remove(item);
 		item.UnEquip(GetGameObject());
@@ -164,12 +164,12 @@ public class Avatar
 
 	public void SetDefaultItem()
 	{
-		foreach (var mItem in mItems)
+		foreach (var item in mItems)
 		{
-			mItem.UnEquip(mCharacterGameObject);
-			foreach (var mExclusiveValue in mItem.CheckRule.mExclusiveValues)
+			item.UnEquip(mCharacterGameObject);
+			foreach (var exclusiveValue in item.CheckRule.mExclusiveValues)
 			{
-				mRule.Remove(mExclusiveValue);
+				mRule.Remove(exclusiveValue);
 			}
 		}
 		mItems.Clear();
@@ -179,11 +179,11 @@ public class Avatar
 	public void EquiptItemsWithPKGIds(string ids, string pkgids, bool isRealEquiptItem, bool isDefaultItem)
 	{
 		// ids and pkgids are paired by position and need the same number of entries.
-		var array = ids.Split(',');
-		var array2 = pkgids.Split(',');
-		for (var i = 0; i < array.Length; i++)
+		var idList = ids.Split(',');
+		var pkgIdList = pkgids.Split(',');
+		for (var i = 0; i < idList.Length; i++)
 		{
-			EquiptItemWithPKGId(array[i], array2[i], isRealEquiptItem, isDefaultItem, false);
+			EquiptItemWithPKGId(idList[i], pkgIdList[i], isRealEquiptItem, isDefaultItem, false);
 		}
 	}
 
@@ -209,8 +209,8 @@ public class Avatar
 		}
 		if (avatarItem == null)
 		{
-			var list = new List<AvatarItem>();
-			var list2 = new List<AvatarItem>();
+			var replacedItems = new List<AvatarItem>();
+			var newItems = new List<AvatarItem>();
 			// Equipping an item that is already worn does nothing.
 			for (var j = 0; j < mItems.Count; j++)
 			{
@@ -230,18 +230,18 @@ public class Avatar
 					var key = ruleProperty.mExclusiveValues[k];
 					if (mRule.ContainsKey(key))
 					{
-						var avatarItem2 = mRule[key];
-						mItems.Remove(avatarItem2);
-						list.Add(avatarItem2);
-						mRule.Remove(avatarItem2.AvatarType);
+						var replacedItem = mRule[key];
+						mItems.Remove(replacedItem);
+						replacedItems.Add(replacedItem);
+						mRule.Remove(replacedItem.AvatarType);
 					}
 				}
-				list2.Add(avatarItem);
+				newItems.Add(avatarItem);
 				mItems.Add(avatarItem);
 				mRule.Add(avatarItem.AvatarType, avatarItem);
 			}
 			// New items are put on before replaced ones come off.
-			equipItems(list, list2, mCharacterGameObject);
+			equipItems(replacedItems, newItems, mCharacterGameObject);
 			onCheckDefaultItem();
 		}
 		else
@@ -265,14 +265,14 @@ public class Avatar
 
 	public void setDefaultItems(string pkgids, string ids)
 	{
-		var array = pkgids.Split(',');
-		var array2 = ids.Split(',');
-		for (var i = 0; i < array.Length; i++)
+		var pkgIdList = pkgids.Split(',');
+		var idList = ids.Split(',');
+		for (var i = 0; i < pkgIdList.Length; i++)
 		{
 			// Empty pairs, such as from a trailing comma, are skipped.
-			if (array[i].Length != 0 && array2[i].Length != 0)
+			if (pkgIdList[i].Length != 0 && idList[i].Length != 0)
 			{
-				var defaultItem = createAvatarItem(array[i], array2[i], this, true);
+				var defaultItem = createAvatarItem(pkgIdList[i], idList[i], this, true);
 				if (defaultItem != null)
 				{
 					mDefaultItems.Add(defaultItem);
@@ -296,26 +296,26 @@ public class Avatar
 	{
 		// Single quotes are doubled so the id stays one SQL string literal.
 		var sql = "SELECT * FROM accessory_info WHERE id = '" + (id ?? string.Empty).Replace("'", "''") + "';";
-		var list = FrameworkManager.Instance.mResourceManager.QueryMaterial(sql, useCache);
-		if (list.Count > 0)
+		var rows = FrameworkManager.Instance.mResourceManager.QueryMaterial(sql, useCache);
+		if (rows.Count > 0)
 		{
-			var text = list[0]["id"].ToString();
+			var baseItemId = rows[0]["id"].ToString();
 			// render_type and set_to have one entry for the base item followed by one per combine
 			// id, so combine entry i uses index i + 1.
-			var array = list[0]["combine_id"].ToString().Split(',');
-			var avatarType = int.Parse(list[0]["avatar_type"].ToString());
-			var array2 = list[0]["render_type"].ToString().Split(',');
-			var array3 = list[0]["set_to"].ToString().Split(',');
-			var list2 = new List<AvatarItem.AvatarItemData>();
-			list2.Add(new AvatarItem.AvatarItemData(text, int.Parse(array2[0]), array3[0]));
-			for (var i = 0; i < array.Length; i++)
+			var combineIds = rows[0]["combine_id"].ToString().Split(',');
+			var avatarType = int.Parse(rows[0]["avatar_type"].ToString());
+			var renderTypes = rows[0]["render_type"].ToString().Split(',');
+			var setToList = rows[0]["set_to"].ToString().Split(',');
+			var itemDatas = new List<AvatarItem.AvatarItemData>();
+			itemDatas.Add(new AvatarItem.AvatarItemData(baseItemId, int.Parse(renderTypes[0]), setToList[0]));
+			for (var i = 0; i < combineIds.Length; i++)
 			{
-				if (array[i].Length > 0)
+				if (combineIds[i].Length > 0)
 				{
-					list2.Add(new AvatarItem.AvatarItemData(array[i], int.Parse(array2[i + 1]), array3[i + 1]));
+					itemDatas.Add(new AvatarItem.AvatarItemData(combineIds[i], int.Parse(renderTypes[i + 1]), setToList[i + 1]));
 				}
 			}
-			return new AvatarItem(id, pkgid, avatarType, list2, avatar, AvatarDataCache.getInstance().GetRuleProperty(avatarType), useCache);
+			return new AvatarItem(id, pkgid, avatarType, itemDatas, avatar, AvatarDataCache.getInstance().GetRuleProperty(avatarType), useCache);
 		}
 		// Null when the id has no row.
 		return null;
