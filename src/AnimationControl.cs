@@ -109,13 +109,13 @@ public class AnimationControl
 	
 	
 	public static void setSpeed(Character character, float speed) {
-		Animation[] list = getAnimationArray(character);
-		int aa = 0;
-		foreach(Animation animation in list){
+		Animation[] animations = getAnimationArray(character);
+		int stateCount = 0;
+		foreach(Animation animation in animations){
 			foreach(AnimationState state in animation){
 				state.normalizedSpeed = speed;
 				state.wrapMode = WrapMode.Clamp;
-				aa++;
+				stateCount++;
 			}
 		}
 	}
