@@ -163,15 +163,15 @@ public class AssetBundleCache
 	public void clearAll()
 	{
 		mMapCacheObject.Clear();
-		foreach (var mAssetBundleRef2 in new List<KeyValuePair<string, AssetBundleRefCount>>(mAssetBundleRef))
+		foreach (var pair in new List<KeyValuePair<string, AssetBundleRefCount>>(mAssetBundleRef))
 		{
-			if (!mAssetBundleRef2.Key.Equals("/Users/builder/Package/basic_character.assetbundle"))
+			if (!pair.Key.Equals("/Users/builder/Package/basic_character.assetbundle"))
 			{
-				if (mAssetBundleRef2.Value.mRefCount > 1)
+				if (pair.Value.mRefCount > 1)
 				{
-					mAssetBundleRef2.Value.mRefCount = 1;
+					pair.Value.mRefCount = 1;
 				}
-				mAssetBundleRef2.Value.DestoryAssetBundle();
+				pair.Value.DestoryAssetBundle();
 			}
 		}
 		mAssetBundleRef.Clear();
