@@ -80,9 +80,9 @@ public class AvatarDbHelper
         }
         List<object> userdata = key as List<object>;
         // Index 0 must hold the callback and index 1 a boxed int, or these casts throw.
-        ResourceManager.OnQuerySqlFinishCallBackWithUserData mcallback = (ResourceManager.OnQuerySqlFinishCallBackWithUserData)userdata[0];
+        ResourceManager.OnQuerySqlFinishCallBackWithUserData callBack = (ResourceManager.OnQuerySqlFinishCallBackWithUserData)userdata[0];
         int characterId = (int)userdata[1];
-        QueryAvatarItemDescByItemIds(itemIds.ToArray(), characterId, mcallback, false);
+        QueryAvatarItemDescByItemIds(itemIds.ToArray(), characterId, callBack, false);
     }
     public static void QueryAvatarItemDescByName(string name, ResourceManager.OnQuerySqlFinishCallBack callBack)
     {
