@@ -55,21 +55,21 @@ public class BubbleControl : Framework
             // The path is recorded before the loads finish. A second call in the meantime goes to
             // refreshBubble while the bubble fields may still be null.
             this.mPath[userId] = bubbleImagePath;
-            ResourceManager i = FrameworkManager.Instance.mResourceManager;
-            i.LoadPreab("Prefabs/Bubble/BubbleText_Single", delegate(bool isSuccess, GameObject prefab, object userData)
+            ResourceManager resourceManager = FrameworkManager.Instance.mResourceManager;
+            resourceManager.LoadPreab("Prefabs/Bubble/BubbleText_Single", delegate(bool isSuccess, GameObject prefab, object userData)
             {
                 if (isSuccess)
                 {
                     prefab.name = "bubbleText_" + userId;
-                    TextBubble component = prefab.GetComponent<TextBubble>();
-                    component.userId = userId;
-                    component.LoadTextImage(textPath);
+                    TextBubble textBubble = prefab.GetComponent<TextBubble>();
+                    textBubble.userId = userId;
+                    textBubble.LoadTextImage(textPath);
                     this.mSingleBubble = prefab;
                 }
             }, null);
             // User "1" gets the left-hand arrow and every other id the right-hand one.
             string directionName = (!userId.Equals("1")) ? "Right" : "Left";
-            i.LoadPreab("Prefabs/Bubble/BubbleArrow_" + directionName, delegate(bool isSuccess, GameObject prefab, object userData)
+            resourceManager.LoadPreab("Prefabs/Bubble/BubbleArrow_" + directionName, delegate(bool isSuccess, GameObject prefab, object userData)
             {
                 if (isSuccess)
                 {
@@ -108,11 +108,11 @@ public class BubbleControl : Framework
                 if (isSuccess)
                 {
                     prefab.name = "bubbleText_" + userId;
-                    TextBubble component = prefab.GetComponent<TextBubble>();
+                    TextBubble textBubble = prefab.GetComponent<TextBubble>();
                     // Multi bubbles load the helf image, while single bubbles load the full text
                     // image.
-                    component.LoadTextImage(this.mPath.ContainsKey(userId) ? this.mPath[userId].helfImagePath : helfPath);
-                    component.userId = userId;
+                    textBubble.LoadTextImage(this.mPath.ContainsKey(userId) ? this.mPath[userId].helfImagePath : helfPath);
+                    textBubble.userId = userId;
                     if (userId.Equals("1"))
                     {
                         this.mTargetBubble = prefab;
@@ -157,20 +157,20 @@ public class BubbleControl : Framework
     /// </summary>
     public void refreshBubble(string userId, string textPath, string helfPath)
     {
-        GameObject gameObject;
+        GameObject bubble;
         if (this.mSingleBubble != null)
         {
-            gameObject = this.mSingleBubble;
+            bubble = this.mSingleBubble;
         }
         else if (this.mTargetBubble.name.Equals("bubbleArrow_" + userId))
         {
-            gameObject = this.mTargetBubble;
+            bubble = this.mTargetBubble;
         }
         else
         {
-            gameObject = this.mSelfBubble;
+            bubble = this.mSelfBubble;
         }
-        gameObject.GetComponent<TextBubble>().LoadTextImage(textPath);
+        bubble.GetComponent<TextBubble>().LoadTextImage(textPath);
     }
 
     public void closeSingleBubble()
