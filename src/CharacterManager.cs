@@ -85,9 +85,9 @@ public class CharacterManager : Framework
             this.mIsCharacterOn = value;
             if (!this.mIsCharacterOn)
             {
-                foreach (User current in this.mUsers.Values)
+                foreach (User user in this.mUsers.Values)
                 {
-                    current.mFocusCharacter.Show(false);
+                    user.mFocusCharacter.Show(false);
                 }
             }
             XcodeToUnity.SwitchCharacterDone();
@@ -105,9 +105,9 @@ public class CharacterManager : Framework
             this.mIsAnimationSoundOn = value;
             if (!this.mIsAnimationSoundOn)
             {
-                foreach (User current in this.mUsers.Values)
+                foreach (User user in this.mUsers.Values)
                 {
-                    current.StopSound();
+                    user.StopSound();
                 }
             }
         }
@@ -150,9 +150,9 @@ public class CharacterManager : Framework
 
     public override void Destroy()
     {
-        foreach (User current in this.mUsers.Values)
+        foreach (User user in this.mUsers.Values)
         {
-            current.Destory();
+            user.Destory();
         }
         this.mUsers.Clear();
     }
@@ -164,22 +164,22 @@ public class CharacterManager : Framework
         {
             return;
         }
-        bool flag = false;
+        bool isQueued = false;
         // Only one queued request per user is kept. A newer request replaces the older request's
         // character and callbacks.
-        foreach (CharacterManager.AddCharacterInfo current in this.mAddCharacterQueue)
+        foreach (CharacterManager.AddCharacterInfo queuedInfo in this.mAddCharacterQueue)
         {
-            if (current.UserId == userId)
+            if (queuedInfo.UserId == userId)
             {
-                flag = true;
-                current.CharacterId = characterId;
-                current.OnCreatedCallback = onCreatedCallback;
-                current.AnimationCallback = animationCallback;
-                current.QuickEnter = true;
+                isQueued = true;
+                queuedInfo.CharacterId = characterId;
+                queuedInfo.OnCreatedCallback = onCreatedCallback;
+                queuedInfo.AnimationCallback = animationCallback;
+                queuedInfo.QuickEnter = true;
                 break;
             }
         }
-        if (!flag)
+        if (!isQueued)
         {
             this.mAddCharacterQueue.Enqueue(new CharacterManager.AddCharacterInfo(isLocalUser, userId, characterId, onCreatedCallback, animationCallback, true));
         }
@@ -190,7 +190,7 @@ public class CharacterManager : Framework
 
     public void AddCharacter(bool isLocalUser, string userId, int characterId, Character.CharacterCreatedCallback onCreatedCallback, Character.CharacterCreatedCallback animationCallback, bool quickEnter)
     {
-        ResourceManager mResourceManager = FrameworkManager.Instance.mResourceManager;
+        ResourceManager resourceManager = FrameworkManager.Instance.mResourceManager;
         User user;
         // A character the user already owns becomes the focus immediately without queuing.
         if (this.mUsers.TryGetValue((!isLocalUser) ? "1" : "2", out user))
@@ -206,25 +206,25 @@ public class CharacterManager : Framework
                 return;
             }
         }
-        string customPhotoTexture = mResourceManager.getCustomPhotoTexture(userId, characterId);
+        string customPhotoTexture = resourceManager.getCustomPhotoTexture(userId, characterId);
         if (File.Exists(customPhotoTexture))
         {
-            mResourceManager.LoadTexture(customPhotoTexture);
+            resourceManager.LoadTexture(customPhotoTexture);
         }
-        bool flag = false;
-        foreach (CharacterManager.AddCharacterInfo current in this.mAddCharacterQueue)
+        bool isQueued = false;
+        foreach (CharacterManager.AddCharacterInfo queuedInfo in this.mAddCharacterQueue)
         {
-            if (current.UserId == userId)
+            if (queuedInfo.UserId == userId)
             {
-                flag = true;
-                current.CharacterId = characterId;
-                current.OnCreatedCallback = onCreatedCallback;
-                current.AnimationCallback = animationCallback;
-                current.QuickEnter = quickEnter;
+                isQueued = true;
+                queuedInfo.CharacterId = characterId;
+                queuedInfo.OnCreatedCallback = onCreatedCallback;
+                queuedInfo.AnimationCallback = animationCallback;
+                queuedInfo.QuickEnter = quickEnter;
                 break;
             }
         }
-        if (!flag)
+        if (!isQueued)
         {
             this.mAddCharacterQueue.Enqueue(new CharacterManager.AddCharacterInfo(isLocalUser, userId, characterId, onCreatedCallback, animationCallback, quickEnter));
         }
@@ -268,8 +268,8 @@ public class CharacterManager : Framework
                     {
                         if (currentState.STATE_NAME.Equals(StateMachine.StateName.CHANGE_DRESS) || currentState.STATE_NAME.Equals(StateMachine.StateName.CHANGE_PHOTO))
                         {
-                            Character character2 = this.FindCharacter(info.UserId);
-                            character2.Show(false);
+                            Character friendCharacter = this.FindCharacter(info.UserId);
+                            friendCharacter.Show(false);
                         }
                     }
                 });
