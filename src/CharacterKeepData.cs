@@ -72,13 +72,13 @@ public class CharacterKeepData
     /// </summary>
     public IDictionary<string, object> ToJson(ref RecordDataList datalist, ref RecordDataList.RecordDataListResource resource, RecordData data)
     {
-        IDictionary<string, object> dictionary = new Dictionary<string, object>();
-        dictionary.Add("vs", this.mIsVisible);
-        dictionary.Add("ant", this.mBeginTime);
-        dictionary.Add("uid", this.mCharacter.UserId);
+        IDictionary<string, object> json = new Dictionary<string, object>();
+        json.Add("vs", this.mIsVisible);
+        json.Add("ant", this.mBeginTime);
+        json.Add("uid", this.mCharacter.UserId);
         // Vectors are stored as "x,y,z" text, for example "1.5,0,-2". ReadJson parses this format
         // back.
-        dictionary.Add("pos", string.Concat(new object[]
+        json.Add("pos", string.Concat(new object[]
         {
                     string.Empty,
                     this.mPos.x.ToString(CultureInfo.InvariantCulture),
@@ -87,7 +87,7 @@ public class CharacterKeepData
                     ",",
                     this.mPos.z.ToString(CultureInfo.InvariantCulture)
         }));
-        dictionary.Add("rot", string.Concat(new object[]
+        json.Add("rot", string.Concat(new object[]
         {
                     string.Empty,
                     this.mRot.x.ToString(CultureInfo.InvariantCulture),
@@ -96,28 +96,28 @@ public class CharacterKeepData
                     ",",
                     this.mRot.z.ToString(CultureInfo.InvariantCulture)
         }));
-        dictionary.Add("avitems", this.mAvatarItems);
-        string[] array = this.mAvatarItems.Split(new char[]
+        json.Add("avitems", this.mAvatarItems);
+        string[] avatarItemIds = this.mAvatarItems.Split(new char[]
         {
                     ','
         });
         // Empty pieces, such as those left by a trailing comma, are skipped. Any other non-number
         // piece throws in int.Parse.
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < avatarItemIds.Length; i++)
         {
-            if (array[i].Length > 0)
+            if (avatarItemIds[i].Length > 0)
             {
-                resource.AddAvatarItemString(int.Parse(array[i]));
+                resource.AddAvatarItemString(int.Parse(avatarItemIds[i]));
             }
         }
-        dictionary.Add("anid", this.mAnimationId);
+        json.Add("anid", this.mAnimationId);
         resource.AddAnimationId(this.mAnimationId);
         // Drafts keep the raw face type and data. Otherwise a face is written as a resource
         // reference.
         if (FrameworkManager.Instance.mVideoFramework.mRecordDataList.mIsDraft)
         {
-            dictionary.Add("ftp", string.Empty + (int)this.mFacetype);
-            dictionary.Add("fd", this.mFaceData);
+            json.Add("ftp", string.Empty + (int)this.mFacetype);
+            json.Add("fd", this.mFaceData);
         }
         else if (datalist.Count == 1 && data.mPropertys.Count == 1)
         {
@@ -137,15 +137,15 @@ public class CharacterKeepData
                 // a resource file id with type 255.
                 if (this.mFacetype == Character.FaceType.FramyStar)
                 {
-                    dictionary.Add("ftp", string.Empty + (int)this.mFacetype);
-                    dictionary.Add("fd", this.mFaceData);
+                    json.Add("ftp", string.Empty + (int)this.mFacetype);
+                    json.Add("fd", this.mFaceData);
                     resource.IncFaceType((int)this.mFacetype, this.mFaceData);
                 }
                 else
                 {
-                    int value = resource.GetResourceFileName(path);
-                    dictionary.Add("resid", value);
-                    dictionary.Add("ftp", string.Empty + 255);
+                    int resourceId = resource.GetResourceFileName(path);
+                    json.Add("resid", resourceId);
+                    json.Add("ftp", string.Empty + 255);
                 }
             }
         }
@@ -163,20 +163,20 @@ public class CharacterKeepData
             }));
             if (this.mFacetype == Character.FaceType.FramyStar)
             {
-                dictionary.Add("ftp", string.Empty + (int)this.mFacetype);
-                dictionary.Add("fd", this.mFaceData);
+                json.Add("ftp", string.Empty + (int)this.mFacetype);
+                json.Add("fd", this.mFaceData);
                 resource.IncFaceType((int)this.mFacetype, this.mFaceData);
             }
             else
             {
-                int value = resource.GetResourceFileName(path);
-                dictionary.Add("resid", value);
-                dictionary.Add("ftp", string.Empty + 255);
+                int resourceId = resource.GetResourceFileName(path);
+                json.Add("resid", resourceId);
+                json.Add("ftp", string.Empty + 255);
             }
         }
-        dictionary.Add("anp", this.mIsPassive);
-        dictionary.Add("ac", this.mIsAction);
-        return dictionary;
+        json.Add("anp", this.mIsPassive);
+        json.Add("ac", this.mIsAction);
+        return json;
     }
 
     /// <summary>
@@ -220,16 +220,16 @@ public class CharacterKeepData
         }
         this.mAnimationType = this.getAnimationType();
         this.mBeginTime = float.Parse(json["ant"].ToString());
-        string[] array = json["pos"].ToString().Split(new char[]
+        string[] coords = json["pos"].ToString().Split(new char[]
         {
                     ','
         });
-        this.mPos.Set(float.Parse(array[0], CultureInfo.InvariantCulture), float.Parse(array[1], CultureInfo.InvariantCulture), float.Parse(array[2], CultureInfo.InvariantCulture));
-        array = json["rot"].ToString().Split(new char[]
+        this.mPos.Set(float.Parse(coords[0], CultureInfo.InvariantCulture), float.Parse(coords[1], CultureInfo.InvariantCulture), float.Parse(coords[2], CultureInfo.InvariantCulture));
+        coords = json["rot"].ToString().Split(new char[]
         {
                     ','
         });
-        this.mRot.Set(float.Parse(array[0], CultureInfo.InvariantCulture), float.Parse(array[1], CultureInfo.InvariantCulture), float.Parse(array[2], CultureInfo.InvariantCulture));
+        this.mRot.Set(float.Parse(coords[0], CultureInfo.InvariantCulture), float.Parse(coords[1], CultureInfo.InvariantCulture), float.Parse(coords[2], CultureInfo.InvariantCulture));
         this.mAvatarItems = json["avitems"].ToString();
         Log.E("mAnimationId");
         this.mIsPassive = bool.Parse(json["anp"].ToString());
@@ -248,8 +248,8 @@ public class CharacterKeepData
             // table.
             if (this.mFacetype == Character.FaceType.FILE_PATH)
             {
-                int fileName = int.Parse(json["resid"].ToString());
-                this.mFaceData = list.mResource.GetFileNameById(fileName);
+                int resourceId = int.Parse(json["resid"].ToString());
+                this.mFaceData = list.mResource.GetFileNameById(resourceId);
                 this.mFacePath = this.mFaceData;
             }
             else
@@ -349,14 +349,14 @@ public class CharacterKeepData
     public void CopyDataRows(ref List<IDictionary<string, string>> source, out List<IDictionary<string, string>> target)
     {
         target = new List<IDictionary<string, string>>();
-        foreach (IDictionary<string, string> current in source)
+        foreach (IDictionary<string, string> row in source)
         {
-            Dictionary<string, string> dictionary = new Dictionary<string, string>();
-            foreach (KeyValuePair<string, string> current2 in current)
+            Dictionary<string, string> rowCopy = new Dictionary<string, string>();
+            foreach (KeyValuePair<string, string> pair in row)
             {
-                dictionary.Add(current2.Key, current2.Value);
+                rowCopy.Add(pair.Key, pair.Value);
             }
-            target.Add(dictionary);
+            target.Add(rowCopy);
         }
     }
 
@@ -374,10 +374,10 @@ public class CharacterKeepData
             else
             {
                 this.mCharacter.OnAnimationDataFound(this.mAnimationDatas, true);
-                int num = this.getAnimationType();
+                int animationType = this.getAnimationType();
                 // For animation types 1 and 3 the character is moved back to the local origin,
                 // overriding SetPos.
-                if (num == 1 || num == 3)
+                if (animationType == 1 || animationType == 3)
                 {
                     this.mCharacter.GameObject.transform.localPosition = Vector3.zero;
                     this.mCharacter.GameObject.transform.localEulerAngles = Vector3.zero;
