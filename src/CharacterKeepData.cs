@@ -145,7 +145,7 @@ public class CharacterKeepData
                 {
                     int resourceId = resource.GetResourceFileName(path);
                     json.Add("resid", resourceId);
-                    json.Add("ftp", string.Empty + 255);
+                    json.Add("ftp", string.Empty + (int)Character.FaceType.FILE_PATH);
                 }
             }
         }
@@ -171,7 +171,7 @@ public class CharacterKeepData
             {
                 int resourceId = resource.GetResourceFileName(path);
                 json.Add("resid", resourceId);
-                json.Add("ftp", string.Empty + 255);
+                json.Add("ftp", string.Empty + (int)Character.FaceType.FILE_PATH);
             }
         }
         json.Add("anp", this.mIsPassive);
