@@ -399,10 +399,10 @@ public class CheckRotationEvent : MonoBehaviour {
 				mPreDiff = Vector2.Distance(touch1.position, touch2.position);
 			}
 
-			float sibling = Vector2.Distance(touch1.position, touch2.position);
+			float fingerDistance = Vector2.Distance(touch1.position, touch2.position);
 
-			FrameworkManager.Instance.mStateMachine.CurrentState.OnEventMultiTouchMov(sibling-mPreDiff, touch1.position, touch2.position);
-			mPreDiff = sibling;
+			FrameworkManager.Instance.mStateMachine.CurrentState.OnEventMultiTouchMov(fingerDistance-mPreDiff, touch1.position, touch2.position);
+			mPreDiff = fingerDistance;
 		}
 		
 		// 兩指各按一下
