@@ -58,7 +58,7 @@ public class AnimationPlayer : MonoBehaviour
     {
 		Utility.getCheckTimeWait().addCheckTime (Tag);
 		isReady = false;
-        mAction = type == 1 ? true : false;
+        mAction = type == (int)ANIMATION_TYPE.ANIM_MULIT ? true : false;
 		mLoopPlayCount = 0;
 		// The bPlayLoop argument is overwritten here and is never read.
 		bPlayLoop = true;

@@ -143,7 +143,7 @@ public class Character {
 		get {
 			// Category 4 outside VR uses a different step. The ratio is always positive because
 			// mirroring is carried by the sign of the scale.
-			if (mAnimationCategory == 4) {
+			if (mAnimationCategory == (int)ANIMATION_TYPE.ANIM_OTHER) {
 				if(FrameworkManager.Instance.mVideoFramework.mIsVr)
 					return Mathf.Abs(GameObject.transform.localScale.x * ErrorHandle.mDefailtScaleStep);
 				else
@@ -180,7 +180,7 @@ public class Character {
 		mOnCreatedCallback = onCreatedCallback;
 		mAnimationCallback = animationCallback;
 		// Category 4 never takes a face or avatar, whatever the arguments say.
-		if (mAnimationCategory == 4) {
+		if (mAnimationCategory == (int)ANIMATION_TYPE.ANIM_OTHER) {
 			needFace = false;
 			needAvatar = false;
 		}
@@ -202,22 +202,22 @@ public class Character {
 		// Categories 0 and 1 load the default figure, 2 the default environment and 3 the default
 		// filter. 5 is an .ogv video and 6 a .png, both on the built-in video_root prefab.
 		// Anything else loads its own animation bundle.
-		if (mAnimationCategory == 0 || mAnimationCategory == 1) {
+		if (mAnimationCategory == (int)ANIMATION_TYPE.ANIM_SINGLE || mAnimationCategory == (int)ANIMATION_TYPE.ANIM_MULIT) {
 			_modelId = (string)FrameworkManager.Instance.mResourceManager.GetValue (ResourceManager.DEFAULT_MODEL_ID);
 			_pkgId = (string)FrameworkManager.Instance.mResourceManager.GetValue (ResourceManager.DEFAULT_MODEL_PKGID);
 			assetName = _pkgId + "/" + _modelId + "/" + _modelId + ".assetbundle";
 			FrameworkManager.Instance.mResourceManager.loadPrefabFromAssetbundle (_modelId, assetName, OnLoadPrefabSucceed, null, useASync);
-		} else if (mAnimationCategory == 2) {
+		} else if (mAnimationCategory == (int)ANIMATION_TYPE.ANIM_ENV) {
 			_modelId = (string)FrameworkManager.Instance.mResourceManager.GetValue (ResourceManager.DEFAULT_ENV_MODEL);
 			_pkgId = (string)FrameworkManager.Instance.mResourceManager.GetValue (ResourceManager.DEFAULT_ENV_PKGID);
 			assetName = _pkgId + "/" + _modelId + "/" + _modelId + ".assetbundle";
 			FrameworkManager.Instance.mResourceManager.loadPrefabFromAssetbundle (_modelId, assetName, OnLoadPrefabSucceed, null, useASync);
-		} else if (mAnimationCategory == 3) {
+		} else if (mAnimationCategory == (int)ANIMATION_TYPE.ANIM_TRANS) {
 			_modelId = (string)FrameworkManager.Instance.mResourceManager.GetValue (ResourceManager.DEFAULT_FILTER_MODEL);
 			_pkgId = (string)FrameworkManager.Instance.mResourceManager.GetValue (ResourceManager.DEFAULT_FILTER_PKGID);
 			assetName = _pkgId + "/" + _modelId + "/" + _modelId + ".assetbundle";
 			FrameworkManager.Instance.mResourceManager.loadPrefabFromAssetbundle (_modelId, assetName, OnLoadPrefabSucceed, null, useASync);
-		}else if (mAnimationCategory == 5) {
+		}else if (mAnimationCategory == (int)ANIMATION_TYPE.ANIM_VIDEO) {
 			_modelId = "video_root";
 			_pkgId = "default";
 			assetName = mAnimationPkgId + "/" + mAnimationId + "/" + mAnimationId + ".ogv";
@@ -227,7 +227,7 @@ public class Character {
 			string videoPrefabpath = "Prefabs/video_root";
 			FrameworkManager.Instance.mResourceManager.loadPrefabFromInside (_modelId, videoPrefabpath, OnLoadPrefabSucceed, videoPath, useASync);
 
-		}else if (mAnimationCategory == 6) {
+		}else if (mAnimationCategory == (int)ANIMATION_TYPE.ANIM_IMAGE) {
 			_modelId = "video_root";
 			_pkgId = "default";
 			assetName = _pkgId + "/" + _modelId + "/" + _modelId + ".png";
@@ -350,7 +350,7 @@ public class Character {
 
 		// Category 4 wraps the loaded prefab in a new empty parent. The GameObject property then
 		// resolves to that child, and resetDefaultPosRotScale resets the parent's scale.
-		if (mAnimationCategory == 4) {
+		if (mAnimationCategory == (int)ANIMATION_TYPE.ANIM_OTHER) {
 			mGameObject = new GameObject();
 			prefab.transform.parent = mGameObject.transform;
 		} else {
@@ -391,7 +391,7 @@ public class Character {
 			Vector3 scale = mGameObject.transform.localScale;
 			// Only non-category-4 models are mirrored by negating x. setFaceCurrentOffset, which
 			// runs next, reads this sign to pick the face offset table.
-			if(mAnimationCategory != 4)
+			if(mAnimationCategory != (int)ANIMATION_TYPE.ANIM_OTHER)
 				scale.x *= -1;
 			mGameObject.transform.localScale = scale;
 			mGameObject.transform.localPosition = Vector3.zero;
@@ -402,13 +402,13 @@ public class Character {
 			foreach (Renderer render in renders) {
 				// Video (5) and image (6) layers need their material kept in mate. It is filled
 				// with the movie texture or the loaded image once the callbacks have run.
-				if (mAnimationCategory.Equals (5)) {
+				if (mAnimationCategory.Equals ((int)ANIMATION_TYPE.ANIM_VIDEO)) {
 					mate = render.material;
 					render.material.shader = Utility.colorspaceYUV;
 					if(Utility.colorspaceYUV == null){
 						Log.E("color shader == null");
 					}
-				}else if(mAnimationCategory.Equals(6)){
+				}else if(mAnimationCategory.Equals((int)ANIMATION_TYPE.ANIM_IMAGE)){
 					mate = render.material;
 					render.material.shader = Utility.unlitTextureShader;
 				}else if (render.material.shader.name.Contains ("AlphaControl") 
@@ -437,7 +437,7 @@ public class Character {
 				PlayIdleAnimation ();
 		}
 		mIsReady = true;
-		if (mAnimationCategory.Equals (5)) {
+		if (mAnimationCategory.Equals ((int)ANIMATION_TYPE.ANIM_VIDEO)) {
 			// Requires a scene object named "MobileMovieTexture". userData carries the absolute
 			// .ogv path that Init built.
 			GameObject obj = GameObject.Find ("MobileMovieTexture");
@@ -446,7 +446,7 @@ public class Character {
 			movieTexture.Path = (string)userData;
 			movieTexture.addTexture (mate);
 			movieTexture.PlayAutomatically = true;
-		}else if(mAnimationCategory.Equals (6)){
+		}else if(mAnimationCategory.Equals ((int)ANIMATION_TYPE.ANIM_IMAGE)){
 			ResourceManager mResource = FrameworkManager.Instance.mResourceManager;
 			// For category 6, userData is the .png path and the image is loaded at 512x512.
 			Texture2D texture = mResource.LoadTexture ((string)userData,512,512,TextureFormat.ARGB32);
@@ -508,7 +508,7 @@ public class Character {
 	}
 
 	public void PlayIdleAnimation () {
-		if (mAnimationCategory <= 1) {
+		if (mAnimationCategory <= (int)ANIMATION_TYPE.ANIM_MULIT) {
 			String animationId = FrameworkManager.Instance.mResourceManager.GetValue (ResourceManager.DEFAULT_ANIMATION_ID).ToString ();
 			String animationPkgId = FrameworkManager.Instance.mResourceManager.GetValue (ResourceManager.DEFAULT_ANIMATION_PKGID).ToString ();
 			int type = int.Parse (FrameworkManager.Instance.mResourceManager.GetValue (ResourceManager.DEFAULT_ANIMATION_TYPE).ToString ());
@@ -671,11 +671,11 @@ public class Character {
 		}
 	}
 	public float getAnimationCurrentTime(){
-		if (mAnimationCategory.Equals (6))
+		if (mAnimationCategory.Equals ((int)ANIMATION_TYPE.ANIM_IMAGE))
 			return 0;
 		// A video returns its play position only while it is playing. Otherwise it falls through
 		// to 0.
-		if (mAnimationCategory.Equals (5)) {
+		if (mAnimationCategory.Equals ((int)ANIMATION_TYPE.ANIM_VIDEO)) {
 			if (movieTexture.IsPlaying) {
 				return (float)movieTexture.PlayPosition;
 			} 
@@ -761,7 +761,7 @@ public class Character {
 			if(newSclaeRatio>ErrorHandle.mVrScaleMaxRatio)
 				newSclaeRatio = ErrorHandle.mVrScaleMaxRatio;
 
-			if(mAnimationCategory == 4)
+			if(mAnimationCategory == (int)ANIMATION_TYPE.ANIM_OTHER)
 			{
 				scale = newSclaeRatio * ErrorHandle.mDefaultScale;
 			}
@@ -777,7 +777,7 @@ public class Character {
 
 			Vector3 localScale = GameObject.transform.localScale;
 			float scale = 0;
-			if (mAnimationCategory == 4) {
+			if (mAnimationCategory == (int)ANIMATION_TYPE.ANIM_OTHER) {
 				if (isAdd) {
 					scale = (scaleRatio + mScaleRatio) * ErrorHandle.mOragonScale;
 				} else {
@@ -815,7 +815,7 @@ public class Character {
 
 	public void setNearPosition() {
 
-		if(mAnimationCategory == 4) {
+		if(mAnimationCategory == (int)ANIMATION_TYPE.ANIM_OTHER) {
 			GameObject.transform.localPosition = new Vector3(ErrorHandle.mStorePos.x,ErrorHandle.mStorePos.y,ErrorHandle.mStorePos.z);
 			GameObject.transform.localScale = new Vector3(ErrorHandle.mOragonScale,ErrorHandle.mOragonScale,ErrorHandle.mOragonScale);
 			GameObject.transform.localEulerAngles = Vector3.zero;
@@ -837,7 +837,7 @@ public class Character {
 	}
 
 	public void resetDefaultPosRotScale() {
-		if (mAnimationCategory == 4) {
+		if (mAnimationCategory == (int)ANIMATION_TYPE.ANIM_OTHER) {
 			GameObject.transform.parent.localScale = Vector3.one;
 			GameObject.transform.localPosition = new Vector3(ErrorHandle.mStorePos.x,ErrorHandle.mStorePos.y,ErrorHandle.mStorePos.z);
 			GameObject.transform.localScale = new Vector3(ErrorHandle.mOragonScale,ErrorHandle.mOragonScale,ErrorHandle.mOragonScale);
@@ -853,7 +853,7 @@ public class Character {
 					break;
 				}
 			}
-		} else if (mAnimationCategory == 2 || mAnimationCategory == 3) {
+		} else if (mAnimationCategory == (int)ANIMATION_TYPE.ANIM_ENV || mAnimationCategory == (int)ANIMATION_TYPE.ANIM_TRANS) {
 			GameObject.transform.localPosition = Vector3.zero;
 			GameObject.transform.localEulerAngles = Vector3.zero;
 			GameObject.transform.localScale = Vector3.one;
@@ -938,7 +938,7 @@ public class Character {
 	public void OnAnimationDataFound (string animationId, string animationPkgId, int type, List<IDictionary<string, string>> rows) {
 		mAnimationId = animationId;
 		mAnimationPkgId = animationPkgId;
-		isInAction = type == 1;
+		isInAction = type == (int)ANIMATION_TYPE.ANIM_MULIT;
 		if (isInAction) {
 			// Only type 1 animations have a passive counterpart. Its id is read from the joined
 			// row.
@@ -1072,7 +1072,7 @@ public class Character {
 		    && mAnimationPkgId.Equals (jsonstring["animationPkgId"].ToString ()) 
 		    && (mIsPassive == jsonstring["passive"].ToString().Equals("1"))){
 		
-			if (mAnimationCategory.Equals (5)) {
+			if (mAnimationCategory.Equals ((int)ANIMATION_TYPE.ANIM_VIDEO)) {
 
 				if (movieTexture.IsPlaying) {
 					movieTexture.PlayPosition = double.Parse (jsonstring ["frame"].ToString ());
