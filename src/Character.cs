@@ -447,9 +447,9 @@ public class Character {
 			movieTexture.addTexture (mate);
 			movieTexture.PlayAutomatically = true;
 		}else if(mAnimationCategory.Equals ((int)ANIMATION_TYPE.ANIM_IMAGE)){
-			ResourceManager mResource = FrameworkManager.Instance.mResourceManager;
+			ResourceManager resourceManager = FrameworkManager.Instance.mResourceManager;
 			// For category 6, userData is the .png path and the image is loaded at 512x512.
-			Texture2D texture = mResource.LoadTexture ((string)userData,512,512,TextureFormat.ARGB32);
+			Texture2D texture = resourceManager.LoadTexture ((string)userData,512,512,TextureFormat.ARGB32);
 			mate.mainTexture = texture;
 		}
 	}
@@ -467,40 +467,40 @@ public class Character {
 				if (!isVisible) {
 					mAnimationId = string.Empty;
 					mAnimationPkgId = string.Empty;
-					StateData mState = FrameworkManager.Instance.mResourceManager.mStateData;
+					StateData stateData = FrameworkManager.Instance.mResourceManager.mStateData;
 					// The sticker id substring decides which saved slot is updated. Ids containing
 					// neither "filter" nor "env" save nothing.
 					if (this.stickerId.Contains ("filter")) {
 
-						mState.mFilterAnimationId = mAnimationId;
-						mState.mFilterAnimationPkgId = mAnimationPkgId;
-						mState.mFilterVisible = isVisible;
-						mState.Save ();
+						stateData.mFilterAnimationId = mAnimationId;
+						stateData.mFilterAnimationPkgId = mAnimationPkgId;
+						stateData.mFilterVisible = isVisible;
+						stateData.Save ();
 					} else if (this.stickerId.Contains ("env")) {
 
-						mState.menvAnimationId = mAnimationId;
-						mState.mEnvAnimationPkgId = mAnimationPkgId;
-						mState.mEnvVisible = isVisible;
-						mState.Save ();
+						stateData.menvAnimationId = mAnimationId;
+						stateData.mEnvAnimationPkgId = mAnimationPkgId;
+						stateData.mEnvVisible = isVisible;
+						stateData.Save ();
 					}
 				}
 			} else if (FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME.Equals(StateMachine.StateName.VR_EDITOR_MODE)) {
 				if (!isVisible) {
 					mAnimationId = string.Empty;
 					mAnimationPkgId = string.Empty;
-					StateData mState = FrameworkManager.Instance.mResourceManager.mVRStateData;
+					StateData stateData = FrameworkManager.Instance.mResourceManager.mVRStateData;
 					if (this.stickerId.Contains ("filter")) {
 
-						mState.mFilterAnimationId = mAnimationId;
-						mState.mFilterAnimationPkgId = mAnimationPkgId;
-						mState.mFilterVisible = isVisible;
-						mState.Save ();
+						stateData.mFilterAnimationId = mAnimationId;
+						stateData.mFilterAnimationPkgId = mAnimationPkgId;
+						stateData.mFilterVisible = isVisible;
+						stateData.Save ();
 					} else if (this.stickerId.Contains ("env")) {
 
-						mState.menvAnimationId = mAnimationId;
-						mState.mEnvAnimationPkgId = mAnimationPkgId;
-						mState.mEnvVisible = isVisible;
-						mState.Save ();
+						stateData.menvAnimationId = mAnimationId;
+						stateData.mEnvAnimationPkgId = mAnimationPkgId;
+						stateData.mEnvVisible = isVisible;
+						stateData.Save ();
 					}
 				}
 			}
@@ -598,8 +598,8 @@ public class Character {
 	public void ResetFaceTexture() {
 		if(!needFace)
 			return ;
-		String mFaceData = XcodeToUnity.OnInitFaceData (characterId);
-		changeFace(FaceType.LocalFace,mFaceData);
+		String faceData = XcodeToUnity.OnInitFaceData (characterId);
+		changeFace(FaceType.LocalFace,faceData);
 	}
 	public string mCharacterFaceData = "0";
 	public void changeFace(FaceType type,string facedata){
@@ -658,11 +658,11 @@ public class Character {
 	}
 	public int getAnimationLength () {
 		if (this.IsVisible) {
-			Animation mAnimation=( mAnimatinPlayer.GetComponent<Animation>());
-			if(mAnimation.clip!=null){
+			Animation animation=( mAnimatinPlayer.GetComponent<Animation>());
+			if(animation.clip!=null){
 				// Length in frames, for example a 2 s clip at 30 fps gives 60. A hidden character
 				// reports 0.
-				return (int)(mAnimation.clip.length*mAnimation.clip.frameRate);
+				return (int)(animation.clip.length*animation.clip.frameRate);
 			}else{
 				return 0;
 			}
@@ -680,14 +680,14 @@ public class Character {
 				return (float)movieTexture.PlayPosition;
 			} 
 		} else {
-			Animation mAnimation = (mAnimatinPlayer.GetComponent<Animation>());
-			Log.E("animation count = "+mAnimation.GetClipCount());
+			Animation animation = (mAnimatinPlayer.GetComponent<Animation>());
+			Log.E("animation count = "+animation.GetClipCount());
 			string name = isPassive?mPassiveAnimationId:mAnimationId;
-			if(mAnimation.GetClipCount() == 0){
-				Animation[] mAnimations = mAnimatinPlayer.GetComponentsInChildren<Animation>(true);
-				for(int i=0;i<mAnimations.Length;i++){
-					if(mAnimations[i].GetClipCount() != 0){
-						foreach (AnimationState _state in mAnimations [i]) {
+			if(animation.GetClipCount() == 0){
+				Animation[] animations = mAnimatinPlayer.GetComponentsInChildren<Animation>(true);
+				for(int i=0;i<animations.Length;i++){
+					if(animations[i].GetClipCount() != 0){
+						foreach (AnimationState _state in animations [i]) {
 							float normalizedTime = _state.normalizedTime;
 							// Only the fractional part is returned, so a looping clip at
 							// normalized time 2.25 gives 0.25. When the root has no clips, the
@@ -698,7 +698,7 @@ public class Character {
 					}
 				}
 			}else{
-				foreach (AnimationState _state in mAnimation) {
+				foreach (AnimationState _state in animation) {
 					if (_state.name.Equals (name)) {
 						float normalizedTime = _state.normalizedTime;
 						float integer = (float)Math.Floor (normalizedTime);
@@ -713,12 +713,12 @@ public class Character {
 	public string toInfo () {
 		Vector3 pos = GameObject.transform.localPosition;
 		Vector3 euler = GameObject.transform.eulerAngles;
-		string mPosition = string.Empty + pos.x + "," + pos.y + "," + pos.z;
-		string mRotation = string.Empty + euler.x + "," + euler.y + "," + euler.z;
+		string positionText = string.Empty + pos.x + "," + pos.y + "," + pos.z;
+		string rotationText = string.Empty + euler.x + "," + euler.y + "," + euler.z;
 		IDictionary<string, string> _dataSource = new Dictionary<string, string>();
 		
-		_dataSource.Add("pos", mPosition);
-		_dataSource.Add("rot", mRotation);
+		_dataSource.Add("pos", positionText);
+		_dataSource.Add("rot", rotationText);
 		string characterInfoJson = JsonWriter.Serialize(_dataSource);
 		return characterInfoJson;
 	}
@@ -842,11 +842,11 @@ public class Character {
 			GameObject.transform.localPosition = new Vector3(ErrorHandle.mStorePos.x,ErrorHandle.mStorePos.y,ErrorHandle.mStorePos.z);
 			GameObject.transform.localScale = new Vector3(ErrorHandle.mOragonScale,ErrorHandle.mOragonScale,ErrorHandle.mOragonScale);
 			GameObject.transform.localEulerAngles = Vector3.zero;
-			Collider[] mColliders = GameObject.GetComponentsInChildren<Collider>();
+			Collider[] colliders = GameObject.GetComponentsInChildren<Collider>();
 			// Needs at least one collider under the category 4 model. Its world z selects the
 			// first distance band that contains it, and that band fixes the scale limits.
-			Vector3 position = mColliders[0].transform.position;
-			Log.E(mColliders[0].name+" position = "+Utility.Vector3ToString(position));
+			Vector3 position = colliders[0].transform.position;
+			Log.E(colliders[0].name+" position = "+Utility.Vector3ToString(position));
 			for(int i=0;i<ErrorHandle.mOtherMaxDistance.Length;i++) {
 				if(ErrorHandle.mOtherMaxDistance[i]>=position.z&&position.z>=ErrorHandle.mOtherMinDistance[i]) {
 					setScalType(i);
@@ -871,37 +871,37 @@ public class Character {
 	}
 
 	public IDictionary<string, object> toJson (bool needExportAvatar) {
-		IDictionary<string, object> mData = new Dictionary<string, object>();
-		mData.Add ("animationId", mAnimationId);
-		mData.Add ("animationPkgId", mAnimationPkgId);
-		mData.Add ("animationCategory", mAnimationCategory);
-		mData.Add ("frame", getAnimationCurrentTime ());
-		mData.Add ("stickerid", stickerId);
+		IDictionary<string, object> data = new Dictionary<string, object>();
+		data.Add ("animationId", mAnimationId);
+		data.Add ("animationPkgId", mAnimationPkgId);
+		data.Add ("animationCategory", mAnimationCategory);
+		data.Add ("frame", getAnimationCurrentTime ());
+		data.Add ("stickerid", stickerId);
 		// Flags are written as "1" and "0" strings. "position" is "1" for LEFT. The key spellings
 		// "scal" and "needAvata" are what the readers expect.
-		mData.Add ("needFace", needFace?"1":"0");
-		mData.Add ("needAvata", needAvatar?"1":"0");
-		mData.Add ("position", mPosition.Equals(Position.LEFT)?"1":"0");
-		mData.Add ("pos", Utility.Vector3ToString (GameObject.transform.localPosition));
-		mData.Add ("scal", Utility.Vector3ToString (GameObject.transform.localScale));
-		mData.Add ("rot", Utility.Vector3ToString (GameObject.transform.localEulerAngles));
-		mData.Add ("passive", mIsPassive?"1":"0");
+		data.Add ("needFace", needFace?"1":"0");
+		data.Add ("needAvata", needAvatar?"1":"0");
+		data.Add ("position", mPosition.Equals(Position.LEFT)?"1":"0");
+		data.Add ("pos", Utility.Vector3ToString (GameObject.transform.localPosition));
+		data.Add ("scal", Utility.Vector3ToString (GameObject.transform.localScale));
+		data.Add ("rot", Utility.Vector3ToString (GameObject.transform.localEulerAngles));
+		data.Add ("passive", mIsPassive?"1":"0");
 		// Accessories and face are exported only when requested. "needExportAvatar" records that
 		// choice so SetInit knows whether to read them.
 		if(needAvatar && needExportAvatar) {
 			string ids;
 			string pkgids;
 			Avatar.GetEquipItems (out ids, out pkgids);
-			mData.Add("accessoryids",ids);
-			mData.Add("accessorypkgids",pkgids);
+			data.Add("accessoryids",ids);
+			data.Add("accessorypkgids",pkgids);
 		}
 		if (needFace && needExportAvatar) {
-			mData.Add ("facepath", mFacePath);
+			data.Add ("facepath", mFacePath);
 			if(mFaceMd5.Length>0)
-				mData.Add("facemd5",mFaceMd5);
+				data.Add("facemd5",mFaceMd5);
 		}
-		mData.Add("needExportAvatar",needExportAvatar?"1":"0");
-		return mData;
+		data.Add("needExportAvatar",needExportAvatar?"1":"0");
+		return data;
 	}
 
 	public void SetInit(IDictionary<string, object> data) {
@@ -913,13 +913,13 @@ public class Character {
 		GameObject.transform.localScale = Utility.ParserToVector3(data["scal"].ToString());
 		GameObject.transform.localPosition = Utility.ParserToVector3(data["pos"].ToString());
 		Log.E("postiotn = "+GameObject.transform.localPosition.x+","+GameObject.transform.localPosition.y+","+GameObject.transform.localPosition.z);
-		bool mHasExportedAvatar = data["needExportAvatar"].ToString().Equals("1");
-		if (needAvatar && mHasExportedAvatar) {
+		bool hasExportedAvatar = data["needExportAvatar"].ToString().Equals("1");
+		if (needAvatar && hasExportedAvatar) {
 			string ids = data["accessoryids"].ToString();
 			string pkgids = data["accessorypkgids"].ToString();
 			EquiptWithPKGIds(ids,pkgids,false);
 		}
-		if(needFace && mHasExportedAvatar) {
+		if(needFace && hasExportedAvatar) {
 			string facepath = data["facepath"].ToString();
 			// A saved face path that no longer exists falls back to the same file name inside the
 			// auto-save folder.
@@ -1120,8 +1120,8 @@ public class Character {
 		if (jsonstring.ContainsKey("facepath")) {
 			string path = jsonstring["facepath"].ToString();
 			if (!mFacePath.Equals(path)) {
-				string mResourceFolder =  FrameworkManager.Instance.mVideoFramework.mRecordDataList.mResource.mResourceFolder;
-				FrameworkManager.Instance.mResourceManager.mFaceTextureControl.GetTexture(Character.FaceType.FILE_PATH,mResourceFolder+"/"+path,OnLoadFaceTextureSucceed);
+				string resourceFolder =  FrameworkManager.Instance.mVideoFramework.mRecordDataList.mResource.mResourceFolder;
+				FrameworkManager.Instance.mResourceManager.mFaceTextureControl.GetTexture(Character.FaceType.FILE_PATH,resourceFolder+"/"+path,OnLoadFaceTextureSucceed);
 			}
 		} else {
 			ResetFaceTexture();
