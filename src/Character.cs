@@ -123,11 +123,11 @@ public class Character {
 		get {
 			// Prefers a child named "ch_code". Otherwise the first child is used, which for
 			// category 4 is the wrapped prefab.
-			Transform obj = mGameObject.transform.Find("ch_code");
-			if (obj == null) {
+			Transform chCode = mGameObject.transform.Find("ch_code");
+			if (chCode == null) {
 				return mGameObject.transform.GetChild(0).gameObject;
 			}
-			return obj.gameObject;
+			return chCode.gameObject;
 		}
 	}
 	public string mFacePath {
@@ -270,15 +270,15 @@ public class Character {
 		SkinnedMeshRenderer[] _renders = mGameObject.GetComponentsInChildren<SkinnedMeshRenderer>();
 		for (int i = 0; i < _renders.Length; i++) {
 			if (_renders [i].material.name.StartsWith ("change_pic_")) {
-				Material _render = _renders [i].material;
+				Material faceMaterial = _renders [i].material;
 				string[] parserName = _renders[i].gameObject.name.Replace("face",string.Empty).Split('_');
 
 				// The index is the second-to-last underscore-separated token of the object name
 				// after "face" is removed. It is 1-based into a six-entry offset table, so it must
 				// be 1 to 6.
 				int index = int.Parse (parserName[parserName.Length-2]);
-				_render.mainTextureScale = Mirrorscale;
-				_render.mainTextureOffset = new Vector2 (offsetDatas [index - 1], 0.0f);
+				faceMaterial.mainTextureScale = Mirrorscale;
+				faceMaterial.mainTextureOffset = new Vector2 (offsetDatas [index - 1], 0.0f);
 			}
 		}
 	}
@@ -291,19 +291,19 @@ public class Character {
 					Log.E("sk:"+_renders[i].gameObject.name);
 					if (_renders [i].material.name.StartsWith ("change_pic_")) {
 						_renders[i].material.shader = Shader.Find("Unlit/Texture");
-						Material _render = _renders [i].material;
+						Material faceMaterial = _renders [i].material;
 						// The index comes from the object name with "m_facial_" and "_geo"
 						// removed. Any other naming pattern makes int.Parse throw.
 						string numberString = _renders[i].gameObject.name.Replace("m_facial_",string.Empty);
 						numberString = numberString.Replace("_geo",string.Empty);
 						
 						int index = int.Parse (numberString);
-						_render.SetTexture ("_MainTex",texture);
-						_render.mainTextureScale = Mirrorscale;
+						faceMaterial.SetTexture ("_MainTex",texture);
+						faceMaterial.mainTextureScale = Mirrorscale;
 						// MirrorTextureOffset has six entries, so the number parsed from the name
 						// must be 1 to 6. For example, "m_facial_3_geo" gives 3, which selects
 						// offset 0.66.
-						_render.mainTextureOffset = new Vector2 (MirrorTextureOffset [index - 1], 0.0f);
+						faceMaterial.mainTextureOffset = new Vector2 (MirrorTextureOffset [index - 1], 0.0f);
 					}
 				}
 			}
@@ -440,8 +440,8 @@ public class Character {
 		if (mAnimationCategory.Equals ((int)ANIMATION_TYPE.ANIM_VIDEO)) {
 			// Requires a scene object named "MobileMovieTexture". userData carries the absolute
 			// .ogv path that Init built.
-			GameObject obj = GameObject.Find ("MobileMovieTexture");
-			movieTexture = obj.AddComponent<OBDAVIA.MobileMovieTexture> ();
+			GameObject movieTextureObject = GameObject.Find ("MobileMovieTexture");
+			movieTexture = movieTextureObject.AddComponent<OBDAVIA.MobileMovieTexture> ();
 			movieTexture.AbsolutePath = true;
 			movieTexture.Path = (string)userData;
 			movieTexture.addTexture (mate);
@@ -1049,9 +1049,9 @@ public class Character {
 		}
 		for(int i=0;i<mCheck.Count;i++)
 		{
-			Vector3 offset = mCheck[i].position;
+			Vector3 bonePosition = mCheck[i].position;
 
-			Vector3 screenPos = _camera.WorldToScreenPoint(offset);
+			Vector3 screenPos = _camera.WorldToScreenPoint(bonePosition);
 			if(screenPos.x-20.0f>0&&screenPos.x+20.0f<resolution.x
 			   &&screenPos.y-20.0f>0&&screenPos.y+20.0f<resolution.y&&screenPos.z>0)
 				return true;
