@@ -31,9 +31,7 @@ public class AccessoryAnimationController : MonoBehaviour
 			dicRoot[count.ToString()] = dicEvent;
 		}
 		 
-		string jsonString = JsonWriter.Serialize(dicRoot);
-		
-		return jsonString;
+		return JsonWriter.Serialize(dicRoot);
 	}
 	
 	/// <summary>

@@ -81,8 +81,7 @@ public class AnimationControl
 	}
 	
 	public static Animation[] getAnimationArray(Character character) {
-		Animation[] list = character.mGameObject.GetComponentsInChildren<Animation>();
-		return list;
+		return character.mGameObject.GetComponentsInChildren<Animation>();
 	}
 	
 	public static void setBeginFrame(Character character,float beginframe){

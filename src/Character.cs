@@ -719,8 +719,7 @@ public class Character {
 		
 		_dataSource.Add("pos", positionText);
 		_dataSource.Add("rot", rotationText);
-		string characterInfoJson = JsonWriter.Serialize(_dataSource);
-		return characterInfoJson;
+		return JsonWriter.Serialize(_dataSource);
 	}
 
 	public static int getAnimationType (ref Character character) {

@@ -170,8 +170,7 @@ public class ErrorHandle
     {
         // The "//" replacement removes the doubled slash when CUSTOM_SCENE ends in a slash or the
         // path starts with one.
-        string FULL_SCENE = (FrameworkManager.CUSTOM_SCENE + "/" + path).Replace("//", "/");
-        return FULL_SCENE;
+        return (FrameworkManager.CUSTOM_SCENE + "/" + path).Replace("//", "/");
     }
 
     public static void init()

@@ -46,8 +46,7 @@ public class FaceTextureControl
 
     public string GetKey(Character.FaceType facetype, string facedata)
     {
-        string key = "" + facetype + "_" + facedata;
-        return key;
+        return "" + facetype + "_" + facedata;
     }
 
     public void LoadTexture(Character.FaceType facetype, string facedata,
