@@ -158,16 +158,16 @@ public class DebugMenuOfAnimation2 : DebugMenu
 	private void addCharacter(CharacterType characterType, int characterId)
 	{
 		int		userId	= 1;
-		bool	isElse	= false;
+		bool	isLocalUser	= false;
 		
 		if(characterType == CharacterType.self)
 		{
 			userId	= 2;
-			isElse	= true;
+			isLocalUser	= true;
 		}
 		
 		// bool.ToString gives "True"/"False", so it is lower-cased to make a JSON literal.
-		string json = "{\"is_local_user\":" + isElse.ToString().ToLower() + ",\"user_id\":\"" + userId + "\",\"character_id\":" + characterId + "}";
+		string json = "{\"is_local_user\":" + isLocalUser.ToString().ToLower() + ",\"user_id\":\"" + userId + "\",\"character_id\":" + characterId + "}";
 		XcodeToUnity.Instance.AddCharacter(json);
 		
 		// The animation list is refreshed for whichever side was just spawned.
@@ -192,17 +192,17 @@ public class DebugMenuOfAnimation2 : DebugMenu
 		mFriendIndex = 0;
 		
 		AnimationData	d	= null;
-		string[]		s	= null;
+		string[]		nameParts	= null;
 		for(int i = 0; i < data.Count; ++i)
 		{
 			// Only names in "prefix:name" form are kept. For example, "x:wave" is listed as "wave"
 			// and "wave" alone is skipped.
-			s = data[i]["animation_name"].Split(':');
-			if(s.Length < 2)
+			nameParts = data[i]["animation_name"].Split(':');
+			if(nameParts.Length < 2)
 				continue;
 
 			d		= new AnimationData();
-			d.Name	= s[1];
+			d.Name	= nameParts[1];
 			// Throws if the id column is not an integer.
 			d.Id	= int.Parse(data[i]["id"]);
 			mFriendAnimationData.Add(d);
@@ -222,15 +222,15 @@ public class DebugMenuOfAnimation2 : DebugMenu
 		mSelfIndex = 0;
 		
 		AnimationData	d	= null;
-		string[]		s	= null;
+		string[]		nameParts	= null;
 		for(int i = 0; i < data.Count; ++i)
 		{
-			s = data[i]["animation_name"].Split(':');
-			if(s.Length < 2)
+			nameParts = data[i]["animation_name"].Split(':');
+			if(nameParts.Length < 2)
 				continue;
 
 			d		= new AnimationData();
-			d.Name	= s[1];
+			d.Name	= nameParts[1];
 			d.Id	= int.Parse(data[i]["id"]);
 			mSelfAnimationData.Add(d);
 		}
