@@ -66,25 +66,25 @@ public class DebugMenuOfDorbenix : DebugMenu
 				mTargetItemString = mCharacterDatas[characterManager.CharacterOfFriend.CharacterId][mTargetPos]["id"].ToString() ; 
 		}
 		
-		float buttonWidth = 0;
- 		mTargetItemString = UnityEngine.GUI.TextField(new UnityEngine.Rect(buttonWidth, ButtonHeight * 2, ButtonWidth, ButtonHeight), mTargetItemString);
-		buttonWidth += ButtonWidth;
+		float left = 0;
+ 		mTargetItemString = UnityEngine.GUI.TextField(new UnityEngine.Rect(left, ButtonHeight * 2, ButtonWidth, ButtonHeight), mTargetItemString);
+		left += ButtonWidth;
 		if (characterManager.CharacterOfFriend != null && mCharacterDatas.ContainsKey(characterManager.CharacterOfFriend.CharacterId))
 		{
 			string itemName = mCharacterDatas[characterManager.CharacterOfFriend.CharacterId][mTargetPos]["avatar_item_name"].ToString();
-			UnityEngine.GUI.Label(new UnityEngine.Rect(buttonWidth, ButtonHeight * 2, ButtonWidth * 2 , ButtonHeight), itemName);
+			UnityEngine.GUI.Label(new UnityEngine.Rect(left, ButtonHeight * 2, ButtonWidth * 2 , ButtonHeight), itemName);
 		}
 		
-		buttonWidth = 0;
-		if(UnityEngine.GUI.Button(new UnityEngine.Rect(buttonWidth, ButtonHeight * 3, ButtonWidth, ButtonHeight), "pre"))
+		left = 0;
+		if(UnityEngine.GUI.Button(new UnityEngine.Rect(left, ButtonHeight * 3, ButtonWidth, ButtonHeight), "pre"))
 		{
 			--mTargetPos;
 			if (mTargetPos < 0)
 				mTargetPos = mCharacterDatas[characterManager.CharacterOfFriend.CharacterId].Count - 1;
 			mTargetItemString = mCharacterDatas[characterManager.CharacterOfFriend.CharacterId][mTargetPos]["id"].ToString() ; 
 		}
-		buttonWidth += ButtonWidth;
-		if(UnityEngine.GUI.Button(new UnityEngine.Rect(buttonWidth, ButtonHeight * 3, ButtonWidth, ButtonHeight), "next"))
+		left += ButtonWidth;
+		if(UnityEngine.GUI.Button(new UnityEngine.Rect(left, ButtonHeight * 3, ButtonWidth, ButtonHeight), "next"))
 		{
 			++mTargetPos;
 			if (mTargetPos >= mCharacterDatas[characterManager.CharacterOfFriend.CharacterId].Count)
@@ -92,10 +92,10 @@ public class DebugMenuOfDorbenix : DebugMenu
 			mTargetItemString = mCharacterDatas[characterManager.CharacterOfFriend.CharacterId][mTargetPos]["id"].ToString() ; 
 		}
 		
-		buttonWidth = 0;
+		left = 0;
 		// The && check only runs after the button has been pressed, and then blocks an empty
 		// field.
-		if(UnityEngine.GUI.Button(new UnityEngine.Rect(buttonWidth, ButtonHeight * 4, ButtonWidth, ButtonHeight), "Equip") && mTargetItemString.Length > 0)
+		if(UnityEngine.GUI.Button(new UnityEngine.Rect(left, ButtonHeight * 4, ButtonWidth, ButtonHeight), "Equip") && mTargetItemString.Length > 0)
 		{
 			CharacterManager cM = FrameworkManager.Instance.mCharacterManager;
 			Character ch = cM.FindCharacter("1");
@@ -107,8 +107,8 @@ public class DebugMenuOfDorbenix : DebugMenu
 			}
 		}
 		
-		buttonWidth += ButtonWidth;
-		if(UnityEngine.GUI.Button(new UnityEngine.Rect(buttonWidth, ButtonHeight * 4, ButtonWidth, ButtonHeight), "UnEquip") && mTargetItemString.Length > 0)
+		left += ButtonWidth;
+		if(UnityEngine.GUI.Button(new UnityEngine.Rect(left, ButtonHeight * 4, ButtonWidth, ButtonHeight), "UnEquip") && mTargetItemString.Length > 0)
 		{
 			CharacterManager cM = FrameworkManager.Instance.mCharacterManager;
 			Character ch = cM.FindCharacter("1");
@@ -118,9 +118,9 @@ public class DebugMenuOfDorbenix : DebugMenu
 			}
 		}
 		
-		buttonWidth = UnityEngine.Screen.width - ButtonWidth * 3;
-		mLocalItemString = UnityEngine.GUI.TextField(new UnityEngine.Rect(buttonWidth, ButtonHeight * 2, ButtonWidth, ButtonHeight), mLocalItemString);
-		buttonWidth += ButtonWidth;
+		left = UnityEngine.Screen.width - ButtonWidth * 3;
+		mLocalItemString = UnityEngine.GUI.TextField(new UnityEngine.Rect(left, ButtonHeight * 2, ButtonWidth, ButtonHeight), mLocalItemString);
+		left += ButtonWidth;
 		if (characterManager.CharacterOfLocalUser != null && mCharacterDatas.ContainsKey(characterManager.CharacterOfLocalUser.CharacterId))
 		{
 			// mLocalPos is not reset when the local character changes, so it must stay within the
@@ -128,19 +128,19 @@ public class DebugMenuOfDorbenix : DebugMenu
 			if (mLocalPos >= mCharacterDatas[characterManager.CharacterOfLocalUser.CharacterId].Count)
 				mLocalPos = 0;
 			string itemName = mCharacterDatas[characterManager.CharacterOfLocalUser.CharacterId][mLocalPos]["avatar_item_name"].ToString();
-			UnityEngine.GUI.Label(new UnityEngine.Rect(buttonWidth, ButtonHeight * 2, ButtonWidth * 2 , ButtonHeight), itemName);
+			UnityEngine.GUI.Label(new UnityEngine.Rect(left, ButtonHeight * 2, ButtonWidth * 2 , ButtonHeight), itemName);
 		}
 		
-		buttonWidth = UnityEngine.Screen.width -  ButtonWidth * 3;
-		if(UnityEngine.GUI.Button(new UnityEngine.Rect(buttonWidth, ButtonHeight * 3, ButtonWidth, ButtonHeight), "pre"))
+		left = UnityEngine.Screen.width -  ButtonWidth * 3;
+		if(UnityEngine.GUI.Button(new UnityEngine.Rect(left, ButtonHeight * 3, ButtonWidth, ButtonHeight), "pre"))
 		{
 			--mLocalPos;
 			if (mLocalPos < 0)
 				mLocalPos = mCharacterDatas[characterManager.CharacterOfLocalUser.CharacterId].Count - 1;
 			mLocalItemString = mCharacterDatas[characterManager.CharacterOfLocalUser.CharacterId][mLocalPos]["id"].ToString() ; 
 		}
-		buttonWidth += ButtonWidth;
-		if(UnityEngine.GUI.Button(new UnityEngine.Rect(buttonWidth, ButtonHeight * 3, ButtonWidth, ButtonHeight), "next"))
+		left += ButtonWidth;
+		if(UnityEngine.GUI.Button(new UnityEngine.Rect(left, ButtonHeight * 3, ButtonWidth, ButtonHeight), "next"))
 		{
 			++mLocalPos;
 			if (mLocalPos >= mCharacterDatas[characterManager.CharacterOfLocalUser.CharacterId].Count)
@@ -148,8 +148,8 @@ public class DebugMenuOfDorbenix : DebugMenu
 			mLocalItemString = mCharacterDatas[characterManager.CharacterOfLocalUser.CharacterId][mLocalPos]["id"].ToString() ; 
 		}
 		
-		buttonWidth = UnityEngine.Screen.width -  ButtonWidth * 3;;
-		if(UnityEngine.GUI.Button(new UnityEngine.Rect(buttonWidth, ButtonHeight * 4, ButtonWidth, ButtonHeight), "Equip") && mLocalItemString.Length > 0)
+		left = UnityEngine.Screen.width -  ButtonWidth * 3;;
+		if(UnityEngine.GUI.Button(new UnityEngine.Rect(left, ButtonHeight * 4, ButtonWidth, ButtonHeight), "Equip") && mLocalItemString.Length > 0)
 		{
 			CharacterManager cM = FrameworkManager.Instance.mCharacterManager;
 			Character ch = cM.FindCharacter("2");
@@ -159,8 +159,8 @@ public class DebugMenuOfDorbenix : DebugMenu
 			}
 		}
 		
-		buttonWidth += ButtonWidth;
-		if(UnityEngine.GUI.Button(new UnityEngine.Rect(buttonWidth, ButtonHeight * 4, ButtonWidth, ButtonHeight), "UnEquip") && mLocalItemString.Length > 0)
+		left += ButtonWidth;
+		if(UnityEngine.GUI.Button(new UnityEngine.Rect(left, ButtonHeight * 4, ButtonWidth, ButtonHeight), "UnEquip") && mLocalItemString.Length > 0)
 		{
 			CharacterManager cM = FrameworkManager.Instance.mCharacterManager;
 			Character ch = cM.FindCharacter("2");
@@ -169,9 +169,9 @@ public class DebugMenuOfDorbenix : DebugMenu
 			}
 		}
 		
-		buttonWidth = 0;
+		left = 0;
 		
-		if (UnityEngine.GUI.Button(new UnityEngine.Rect(buttonWidth, ButtonHeight * 5, ButtonWidth, ButtonHeight), "change scene"))
+		if (UnityEngine.GUI.Button(new UnityEngine.Rect(left, ButtonHeight * 5, ButtonWidth, ButtonHeight), "change scene"))
 		{
 			// The state is set both before and after the scene change, to "1" each time.
 			XcodeToUnity.Instance.ChangeState("{'state':'1'}");
