@@ -236,20 +236,20 @@ public class DebugMenuOfNewAnimation : DebugMenu {
 		List<IDictionary<string,string>> rows = helper.Query(strSql);
 		// Builds a JSON object from the first matching row only, every value quoted as a string,
 		// e.g. {"id":"11","name":"x"}; with no row it stays "{}" and no character is added.
-		string charactors = "{";
+		string characterData = "{";
 		if(rows.Count > 0)
 		{
 			foreach(KeyValuePair<string, string> pair in rows[0])
 			{
-				if(charactors.Length > 1)
+				if(characterData.Length > 1)
 				{
-					charactors += ",";
+					characterData += ",";
 				}
 				
-				charactors += @"""" + pair.Key + @""":""" + pair.Value + @"""";
+				characterData += @"""" + pair.Key + @""":""" + pair.Value + @"""";
 			}
 		}
-		charactors += "}";
+		characterData += "}";
 		helper.Close();
 		
 		if (rows.Count > 0)
@@ -273,7 +273,7 @@ public class DebugMenuOfNewAnimation : DebugMenu {
 			
 			// The ids recorded above are set again by the overload, so both paths leave the same
 			// state.
-			addCharacter(characterType, userId, cid, charactors);
+			addCharacter(characterType, userId, cid, characterData);
 		}
 	}
 
@@ -327,14 +327,14 @@ public class DebugMenuOfNewAnimation : DebugMenu {
 	private void InsertAnimationData(ref List<IDictionary<string, string>> rows, ref List<AnimationData> contenter)
 	{
 		AnimationData animationData = null;
-		foreach (Dictionary<string, string> dictionary in rows)
+		foreach (Dictionary<string, string> row in rows)
 		{
-			string[] splitedName = dictionary["animation_name"].Split(':');
+			string[] splitedName = row["animation_name"].Split(':');
 			if(splitedName.Length >= 2)
 			{
 				animationData = new AnimationData();
-				animationData.Name = splitedName[1].Replace("{0}", dictionary["name"]);
-				animationData.Id   = int.Parse(dictionary["id"]);
+				animationData.Name = splitedName[1].Replace("{0}", row["name"]);
+				animationData.Id   = int.Parse(row["id"]);
 				contenter.Add(animationData);
 			}
 			
