@@ -252,12 +252,12 @@ public class DebugMenuOfBelvodex : DebugMenu {
 
 		if(GUI.Button(new Rect(ButtonWidth,ButtonHeight*15,ButtonWidth,ButtonHeight),"test")) {
 			// Used as normalizedTime, so 0 is the first frame and 1 the last.
-			float temp = float.Parse(mTemp1);
+			float normalizedTime = float.Parse(mTemp1);
 			AnimationState animState = null;
 
 			animState = GameObject.Find("acc_head008_ch002_l").animation["Take 001"];
 			if(animState!=null) {
-				animState.normalizedTime = temp;
+				animState.normalizedTime = normalizedTime;
 				animState.weight = 1;
 				animState.enabled = true;
 				// Speed 0 holds the pose at the chosen time instead of playing on.
@@ -265,7 +265,7 @@ public class DebugMenuOfBelvodex : DebugMenu {
 			}
 			animState = GameObject.Find("acc_head008_ch002_r").animation["Take 001"];
 			if(animState!=null) {
-				animState.normalizedTime = temp;
+				animState.normalizedTime = normalizedTime;
 				animState.weight = 1;
 				animState.enabled = true;
 				animState.speed =0;
@@ -284,14 +284,14 @@ public class DebugMenuOfBelvodex : DebugMenu {
 	private IEnumerator LoadAssetBundle(WWW localFile, string assetName) {
 		yield return localFile;
 		// Asset names take a "pre_" prefix, e.g. "head008" looks up "pre_head008".
-		UnityEngine.Object tempObj = localFile.assetBundle.Load("pre_" + assetName);
-		if(tempObj==null) {
+		UnityEngine.Object loadedObject = localFile.assetBundle.Load("pre_" + assetName);
+		if(loadedObject==null) {
 			Log.E("is null");
 		} else {
 			Log.E("found obj");
 		}
 		// Runs even when the object was not found.
-		UnityEngine.Object.Instantiate(tempObj);
+		UnityEngine.Object.Instantiate(loadedObject);
 	}
 
 	private float mTimeScale = 1;
