@@ -249,7 +249,7 @@ public class DebugForShare : DebugMenu {
 			// The array alternates a background path with a scene id. The entry type is picked by
 			// checking for the "scene_id" key, so an entry holding both keys would be routed to
 			// ChangeScene.
-			string[] captions = new string[]{
+			string[] backgroundCommands = new string[]{
 				"{'bgpath':'/Users/devuser/customphoto/2_ch011_t.png'}",
 				"{'scene_id':'1'}",
 				"{'bgpath':'/Users/devuser/customphoto/2_ch011_t.png'}",
@@ -262,15 +262,15 @@ public class DebugForShare : DebugMenu {
 				"{'scene_id':'1'}"
 			};
 			
-			if(!captions[backgroundIndex].Contains("scene_id"))
-				XcodeToUnity.Instance.SetBackGraound(captions[backgroundIndex]);
+			if(!backgroundCommands[backgroundIndex].Contains("scene_id"))
+				XcodeToUnity.Instance.SetBackGraound(backgroundCommands[backgroundIndex]);
 			else
-				XcodeToUnity.Instance.ChangeScene(captions[backgroundIndex]);
+				XcodeToUnity.Instance.ChangeScene(backgroundCommands[backgroundIndex]);
 			
 			// This wraps the same way as subIndex, over ten entries. Because it is a public field,
 			// setting it outside 0..9 makes the next click index out of range.
 			backgroundIndex++;
-			if(backgroundIndex == captions.Length)
+			if(backgroundIndex == backgroundCommands.Length)
 				backgroundIndex = 0;
 		}
 		left += DebugMenu.ButtonWidth;
@@ -405,14 +405,14 @@ public class DebugForShare : DebugMenu {
 			// A fixed order over clip indices 0 to 5, so the list must hold at least six clips.
 			// The ids are joined with commas into a single string value, for example
 			// "idC,idB,idD,idF,idA,idE".
-			int[] array  = new int[]{2,1,3,5,0,4};
+			int[] clipOrder  = new int[]{2,1,3,5,0,4};
 			RecordDataList recordDataList  = FrameworkManager.Instance.mVideoFramework.mRecordDataList;
 			string clips = string.Empty;
-			for(int index = 0 ; index < array.Length ; index ++)
+			for(int index = 0 ; index < clipOrder.Length ; index ++)
 			{
 				if(clips.Length > 0)
 					clips += ",";
-				clips += recordDataList.GetByIndex(array[index]).mRecordDataId;
+				clips += recordDataList.GetByIndex(clipOrder[index]).mRecordDataId;
 			}
 				
 			string data = "{'clip_ids':'" + clips + "'}";
@@ -465,11 +465,11 @@ public class DebugForShare : DebugMenu {
 			Log.E(json["RecordList"].ToString());
 			// JsonFx reads a list whose items are all objects back as a typed array, not as a
 			// List<object>. That is why the cast is to an array.
-			IDictionary<string,object>[]  list2 = (IDictionary<string,object>[])json["RecordList"];
+			IDictionary<string,object>[]  recordList = (IDictionary<string,object>[])json["RecordList"];
 			
-			Log.E("list count = " + list2.Length);
-			for(int j=0 ; j < list2.Length ; j++){
-				foreach(KeyValuePair<string, object> pair in list2[j])
+			Log.E("list count = " + recordList.Length);
+			for(int j=0 ; j < recordList.Length ; j++){
+				foreach(KeyValuePair<string, object> pair in recordList[j])
 				{
 					Log.E(pair.Key + "=" + pair.Value.ToString());
 				}
