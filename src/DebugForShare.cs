@@ -17,7 +17,7 @@ public class DebugForShare : DebugMenu {
 	/// and the index wraps at its length. test_change_text reads entries 0 to 3 directly, so it
 	/// needs at least four entries.
 	/// </summary>
-	string[] facearrres = new string[]{
+	string[] facePaths = new string[]{
 		"/Users/devuser/facedata/0_t.png","/Users/devuser/facedata/1_t.png","/Users/devuser/facedata/2_t.png","/Users/devuser/facedata/3_t.png"
 	};
 	/// <summary>
@@ -519,7 +519,7 @@ public class DebugForShare : DebugMenu {
 			
 			XcodeToUnity.Instance.ResetCharacterFace(jsonStr);
 			leftIndex ++;
-			if(leftIndex == facearrres.Length)
+			if(leftIndex == facePaths.Length)
 				leftIndex = 0;
 		}
 		left += DebugMenu.ButtonWidth;
@@ -534,7 +534,7 @@ public class DebugForShare : DebugMenu {
 			
 			XcodeToUnity.Instance.ResetCharacterFace(jsonStr);
 			rightIndex ++;
-			if(rightIndex == facearrres.Length)
+			if(rightIndex == facePaths.Length)
 				rightIndex = 0;
 		}
 		left += DebugMenu.ButtonWidth;
@@ -756,7 +756,7 @@ public class DebugForShare : DebugMenu {
 		XcodeToUnity.Instance.SetTextShow(hidestring);
 
 		IDictionary<string, string> data = new Dictionary<string, string>();
-		data.Add("filename", facearrres[0]);
+		data.Add("filename", facePaths[0]);
 		data.Add("text_attrib", "1");
 		data.Add("caption", "1");
 		XcodeToUnity.Instance.SetTextShow(hidestring);
@@ -768,7 +768,7 @@ public class DebugForShare : DebugMenu {
 		
 		yield return new WaitForSeconds(2);
 		data = new Dictionary<string, string>();
-		data.Add("filename", facearrres[1]);
+		data.Add("filename", facePaths[1]);
 		data.Add("text_attrib", "1");
 		data.Add("caption", "1");
 		XcodeToUnity.Instance.SetTextShow(hidestring);
@@ -778,7 +778,7 @@ public class DebugForShare : DebugMenu {
 		
 		yield return new WaitForSeconds(2);
 		data = new Dictionary<string, string>();
-		data.Add("filename", facearrres[2]);
+		data.Add("filename", facePaths[2]);
 		data.Add("text_attrib", "1");
 		data.Add("caption", "1");
 		XcodeToUnity.Instance.SetTextShow(hidestring);
@@ -788,7 +788,7 @@ public class DebugForShare : DebugMenu {
 		
 		yield return new WaitForSeconds(2);
 		data = new Dictionary<string, string>();
-		data.Add("filename", facearrres[3]);
+		data.Add("filename", facePaths[3]);
 		data.Add("text_attrib", "1");
 		data.Add("caption", "1");
 		XcodeToUnity.Instance.SetTextShow(hidestring);
