@@ -57,9 +57,9 @@ public class DevelopConsole
                         case "hide":
                             // An empty file name is what this command sends to have the mask
                             // hidden.
-                            Dictionary<string, string> data1 = new Dictionary<string, string>();
-                            data1.Add("file", string.Empty);
-                            XcodeToUnity.Instance.SetBackgroundMask(JsonWriter.Serialize(data1));
+                            Dictionary<string, string> hideMaskData = new Dictionary<string, string>();
+                            hideMaskData.Add("file", string.Empty);
+                            XcodeToUnity.Instance.SetBackgroundMask(JsonWriter.Serialize(hideMaskData));
                             break;
                     }
                 });
