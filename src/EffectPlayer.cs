@@ -196,11 +196,11 @@ public class EffectPlayer : MonoBehaviour
 						{
 					    	// userData is the EffectData passed with this load request, so the
 					    	// bone name comes from the row that queued it.
-					    	EffectData temp = (EffectData)userData;
-							if(temp.effectPlayer.Bones.ContainsKey(temp.attach_to_bone))
+					    	EffectData effectData = (EffectData)userData;
+							if(effectData.effectPlayer.Bones.ContainsKey(effectData.attach_to_bone))
 							{
 								Transform my_bone;
-								temp.effectPlayer.Bones.TryGetValue(temp.attach_to_bone, out my_bone);
+								effectData.effectPlayer.Bones.TryGetValue(effectData.attach_to_bone, out my_bone);
 								// The name is set to obj_name so checkMirror can rebuild the
 								// dictionary key from it.
 								prefab.name = obj_name;
@@ -231,14 +231,14 @@ public class EffectPlayer : MonoBehaviour
 									animations[n].wrapMode = WrapMode.Loop;
 								}
 								string chatacterName = Utility.getChatacterName(my_bone.gameObject);
-								Log.E("data isMirror = "+ temp.isMirror);
-								SetMirrorMaterial(chatacterName, prefab, temp.isMirror);
+								Log.E("data isMirror = "+ effectData.isMirror);
+								SetMirrorMaterial(chatacterName, prefab, effectData.isMirror);
 								mEffectObject.Add(prefab);
 							}
 							else
 							{
 								Destroy(prefab);
-								Log.E("bone not find :" + temp.attach_to_bone + " object will be destory:" + prefab.name);
+								Log.E("bone not find :" + effectData.attach_to_bone + " object will be destory:" + prefab.name);
 							}
 						}
 					},
