@@ -268,7 +268,7 @@ public class EffectPlayer : MonoBehaviour
         }
     }
 
-    private void SetMirrorMaterial(string userId,GameObject gameobject, bool isMirror)
+    private void SetMirrorMaterial(string characterName,GameObject gameobject, bool isMirror)
     {
 		Renderer[] renders = gameobject.GetComponentsInChildren<Renderer>();
 		for (int i=0;i<renders.Length;i++)
@@ -318,11 +318,11 @@ public class EffectPlayer : MonoBehaviour
             }
 			// Draw order depends on the scene layer in the character name; other layers keep the
 			// material's own render queue.
-			if (userId.Contains("filter"))
+			if (characterName.Contains("filter"))
 			{
 				renders[i].material.renderQueue = 3003;
 			}
-			else if (userId.Contains("env"))
+			else if (characterName.Contains("env"))
 			{
 				renders[i].material.renderQueue = 3001;
 			}
