@@ -315,8 +315,8 @@ public class EventDispatcher : MonoBehaviour{
 		int framerate = Application.targetFrameRate;
 		Log.E ("waitForRecordVRVideoState");
 		GameObject MainCamera =(GameObject)FrameworkManager.Instance.mResourceManager.GetValue(ResourceManager.VRMAIN);
-		UnityEngine.Object o = Resources.Load ("Prefabs/SICamera");
-		GameObject recordCamera = (GameObject)Instantiate(o);
+		UnityEngine.Object cameraPrefab = Resources.Load ("Prefabs/SICamera");
+		GameObject recordCamera = (GameObject)Instantiate(cameraPrefab);
 		recordCamera.transform.parent = MainCamera.transform;
 		recordCamera.transform.localPosition = Vector3.zero;
 		StateOfVrEditor vrEditor = (StateOfVrEditor)FrameworkManager.Instance.mStateMachine.getState (StateMachine.StateName.VR_EDITOR_MODE);
