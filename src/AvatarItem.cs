@@ -123,16 +123,16 @@ public class AvatarItem
         mStatusProperties.Clear();
         for (int i = 0; i < mItems.Count; i++)
         {
-            RenderFuncDelegate rd = new RenderFuncDelegate(InitBone);
+            RenderFuncDelegate renderFunc = new RenderFuncDelegate(InitBone);
             if (mItems[i].rendertype == 1)
             {
-                rd = new RenderFuncDelegate(InitSkin);
+                renderFunc = new RenderFuncDelegate(InitSkin);
             }
             // The resource path is "<pkgId>/<itemId>.assetbundle"; for example pkg "12" and item
             // "305" give "12/305.assetbundle".
-            AvatarItemProperty ip = new AvatarItemProperty(mItems[i].itemid, AvatarType, mItems[i].rendertype, mPkgId + "/" + mItems[i].itemid + ".assetbundle", mItems[i].setto, string.Empty, string.Empty);
-            mStatusProperties.Add(ip);
-            rd(gameobject, ip);
+            AvatarItemProperty itemProperty = new AvatarItemProperty(mItems[i].itemid, AvatarType, mItems[i].rendertype, mPkgId + "/" + mItems[i].itemid + ".assetbundle", mItems[i].setto, string.Empty, string.Empty);
+            mStatusProperties.Add(itemProperty);
+            renderFunc(gameobject, itemProperty);
         }
     }
 
@@ -433,7 +433,7 @@ public class AvatarItem
             return;
         }
 
-        Transform mBone;
+        Transform bone;
         Transform[] transforms;
 
         foreach (SkinnedMeshRenderer render in renders)
@@ -442,9 +442,9 @@ public class AvatarItem
             transforms = new Transform[render.bones.Length];
             for (int i = 0, j = render.bones.Length; i < j; i++)
             {
-                if (mAvatar.Bones.TryGetValue(render.bones[i].name, out mBone))
+                if (mAvatar.Bones.TryGetValue(render.bones[i].name, out bone))
                 {
-                    transforms[i] = mBone;
+                    transforms[i] = bone;
                 }
             }
             render.bones = transforms;
@@ -553,7 +553,7 @@ public class AvatarItem
     }
 
     //设置贴图
-    private void OnLoadTextureFinish(bool isSuccess, Texture gameobject, object userData)
+    private void OnLoadTextureFinish(bool isSuccess, Texture texture, object userData)
     {
         if (!isSuccess)
             return;
@@ -576,7 +576,7 @@ public class AvatarItem
                 // ignored, against the target name.
                 if (m.name.Replace(" ", string.Empty).ToLower().Equals(property.GetSetTo().ToLower()))
                 {
-                    m.mainTexture = gameobject;
+                    m.mainTexture = texture;
                 }
             }
         }
@@ -590,7 +590,7 @@ public class AvatarItem
                 m.name = m.name.Replace("_ipod", string.Empty);
                 if (m.name.Replace(" ", string.Empty).ToLower().Equals(property.GetSetTo().ToLower()))
                 {
-                    m.mainTexture = gameobject;
+                    m.mainTexture = texture;
                 }
             }
         }
@@ -601,10 +601,10 @@ public class AvatarItem
 
     private void InitTextureValue(GameObject parentGameObject, AvatarItemProperty property)
     {
-        Transform parentt = parentGameObject.transform.FindChild(property.GetResourceName());
-        foreach (Material pp in parentt.gameObject.GetComponent<Renderer>().materials)
+        Transform resourceChild = parentGameObject.transform.FindChild(property.GetResourceName());
+        foreach (Material material in resourceChild.gameObject.GetComponent<Renderer>().materials)
         {
-            if (pp.name.ToLower().Equals(property.GetSetTo()))
+            if (material.name.ToLower().Equals(property.GetSetTo()))
             {
 
             }
@@ -708,8 +708,8 @@ public class AvatarItem
     /// </summary>
     private void InitShowState(GameObject initObject)
     {
-        Character cha = FrameworkManager.Instance.mStickerFramework.GetCharacterFromCharacterId(mAvatar.mCharacterId);
-        initObject.SetActive(cha.IsVisible);
+        Character character = FrameworkManager.Instance.mStickerFramework.GetCharacterFromCharacterId(mAvatar.mCharacterId);
+        initObject.SetActive(character.IsVisible);
     }
     #endregion
 }
