@@ -37,11 +37,11 @@ public class AvatarRowHelper
     {
         return int.Parse(row[avatarType]);
     }
-    public static int GetRnederType(Dictionary<string, string> row)
+    public static int GetRenderType(Dictionary<string, string> row)
     {
         return int.Parse(row[avatarRenderType]);
     }
-    public static string GetResxourceName(Dictionary<string, string> row)
+    public static string GetResourceName(Dictionary<string, string> row)
     {
         return row[avatarResourceName];
     }
@@ -70,6 +70,6 @@ public class AvatarRowHelper
     /// </summary>
     public static AvatarItemProperty InitByRow(Dictionary<string, string> row)
     {
-        return new AvatarItemProperty(GetAvatarType(row), GetRnederType(row), GetResxourceName(row), GetSetTo(row), GetOffsetName(row), GetTextureLayer(row));
+        return new AvatarItemProperty(GetAvatarType(row), GetRenderType(row), GetResourceName(row), GetSetTo(row), GetOffsetName(row), GetTextureLayer(row));
     }
 }

@@ -12,12 +12,12 @@ public class DbCache {
     DbCache(){
     }
 
-    static DbCache mInstnace;
+    static DbCache mInstance;
     public static DbCache Instance(){
-        if(mInstnace == null){
-            mInstnace = new DbCache();
+        if(mInstance == null){
+            mInstance = new DbCache();
         }
-        return mInstnace;
+        return mInstance;
     }
 
     /// <summary>

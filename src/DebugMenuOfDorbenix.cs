@@ -32,12 +32,12 @@ public class DebugMenuOfDorbenix : DebugMenu
         mTargetPos = 0;
 	}
 	
-	public bool isInist = false;
+	public bool isInit = false;
 	
 	public override void OnGui() 
 	{
 		// The item table is read once on the first draw and grouped by character_id.
-		if (!isInist)
+		if (!isInit)
 		{
 			List<IDictionary<string, string>> rows = FrameworkManager.Instance.mResourceManager.Query("SELECT id,avatar_item_name,character_id FROM  `avatar_iteminfo`");
 
@@ -48,7 +48,7 @@ public class DebugMenuOfDorbenix : DebugMenu
 				}
 				mCharacterDatas[characterId].Add(row);
 			}
-			isInist = true;
+			isInit = true;
 		}
 		if (characterManager == null)
 		{
