@@ -6,9 +6,9 @@ public class AlphaAnimation : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		Color temp =GetComponent<Renderer>().material.color;
-		temp.a = alpha;
-		GetComponent<Renderer>().material.color = temp;
+		Color color =GetComponent<Renderer>().material.color;
+		color.a = alpha;
+		GetComponent<Renderer>().material.color = color;
 		
 	}
 	
@@ -17,8 +17,8 @@ public class AlphaAnimation : MonoBehaviour
 	{
 	// Alpha is written every frame, so changes to the field take effect live and overwrite any
 	// other alpha change.
-	Color temp =GetComponent<Renderer>().material.color;
-		temp.a = alpha;
-		GetComponent<Renderer>().material.color = temp;
+	Color color =GetComponent<Renderer>().material.color;
+		color.a = alpha;
+		GetComponent<Renderer>().material.color = color;
 	}
 }
