@@ -393,7 +393,7 @@ public class StateOfAddTag : State
         FrameworkManager.Instance.UnRegisterUpdate(onUpdate);
         FrameworkManager.Instance.RegisterUpdate(onUpdate);
 
-		XcodeToUnity.OnState (18);
+		XcodeToUnity.OnState ((int)StateMachine.StateName.ADD_TAG);
     }
 
 

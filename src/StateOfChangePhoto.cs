@@ -82,7 +82,7 @@ public class StateOfChangePhoto : State
 	
 		// Host is notified only after the face, items and pose are applied, so it never sees a
 		// half-built character.
-		XcodeToUnity.OnState (6);
+		XcodeToUnity.OnState ((int)StateMachine.StateName.CHANGE_PHOTO);
         XcodeToUnity.OnUnity3dReady();
 	}
 	public override void OnEnter (State previousState)

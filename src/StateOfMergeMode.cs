@@ -235,7 +235,7 @@ public class StateOfMergeMode : State
 			Log.E("first time init!!!");
 			FrameworkManager.Instance.mResourceManager.mStateData.disableSave();
 			FrameworkManager.Instance.mResourceManager.mStateData.characterData = FrameworkManager.Instance.mStickerFramework.ToJson (false);
-			XcodeToUnity.OnState(13);
+			XcodeToUnity.OnState((int)StateMachine.StateName.UIMERGE_MODE);
 		} else {
 			yield return new WaitForEndOfFrame ();
 			if (this.mStateInfo.mEnvVisible) {
@@ -386,7 +386,7 @@ public class StateOfMergeMode : State
 
 
 
-			XcodeToUnity.OnState (13);
+			XcodeToUnity.OnState ((int)StateMachine.StateName.UIMERGE_MODE);
 
 			
 			//check time

@@ -487,7 +487,7 @@ public class StateOfPlayVideo : State
             StateOfVrEditor stateOfVrEditor = (StateOfVrEditor)FrameworkManager.Instance.mStateMachine.getState(StateMachine.StateName.VR_EDITOR_MODE);
             stateOfVrEditor.addHeadEvent();
         }
-        XcodeToUnity.OnState(11);
+        XcodeToUnity.OnState((int)StateMachine.StateName.PLAY_VIDEO);
     }
 
     /// <summary>

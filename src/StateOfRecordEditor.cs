@@ -124,7 +124,7 @@ public class StateOfRecordEditor : State
         }
 
 
-        XcodeToUnity.OnState(12);
+        XcodeToUnity.OnState((int)StateMachine.StateName.RECORD_EDITOR);
     }
 
     public override void OnEnter(State previousState)

@@ -90,7 +90,7 @@ public class StateOfStore : State
         XcodeToUnity.OnLoadResourceReady(string.Empty);
         XcodeToUnity.OnUnity3dReady();
         XcodeToUnity.OnFocusCharacter(this.focusId);
-        XcodeToUnity.OnState(3);
+        XcodeToUnity.OnState((int)StateMachine.StateName.STORE);
         Log.E("===store end====");
     }
 
