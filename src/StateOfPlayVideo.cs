@@ -510,8 +510,8 @@ public class StateOfPlayVideo : State
             stateOfVrEditor.removeHeadEvent();
         }
 
-        // A single blank clip is cleared on exit except when going to state 0 or to ADD_TAG.
-        if ((nextState.STATE_NAME != 0) && 
+        // A single blank clip is cleared on exit except when going to NONE or to ADD_TAG.
+        if ((nextState.STATE_NAME != StateMachine.StateName.NONE) && 
             (nextState.STATE_NAME != StateMachine.StateName.ADD_TAG) && 
             (FrameworkManager.Instance.mVideoFramework.mrecordDataList.mIsSingleClip) )
         {
