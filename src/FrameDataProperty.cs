@@ -873,7 +873,7 @@ public class FrameDataProperty
             }
             else
             {
-                json.Add("ftp", 255);//userimage
+                json.Add("ftp", (int)Character.FaceType.FILE_PATH);//userimage
                 int id = resource.GetResourceFileName(FrameworkManager.Instance.mResourceManager.mFaceTextureControl.GetPath(mFacetype, mFaceData));
                 json.Add("fd", string.Empty + id);
             }

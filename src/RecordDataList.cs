@@ -931,8 +931,8 @@ public class RecordDataList
             {
                 mFaceType.Add(facetype, 1);
             }
-            // Face type 2 also counts its face data as a collection entry.
-            if (facetype == 2)
+            // A FramyStar face also counts its face data as a collection entry.
+            if (facetype == (int)Character.FaceType.FramyStar)
             {
                 if (mCollections.ContainsKey(facedata))
                 {
