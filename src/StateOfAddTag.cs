@@ -215,8 +215,7 @@ public class StateOfAddTag : State
                 // equals the current frame.
                 if (videoFrameWork.mExecuteIndex < videoFrameWork.mIndexFrames.Count && videoFrameWork.mIndexFrames[videoFrameWork.mExecuteIndex] == frame && !videoFrameWork.mIsFramePause)
                 {
-                    int nFrameIndex = frame;
-                    List<FrameDataProperty> propertes = videoFrameWork.mKeyFrames[nFrameIndex];
+                    List<FrameDataProperty> propertes = videoFrameWork.mKeyFrames[frame];
                     int i = 0;
                     int size = propertes.Count;
                     for (; i < size; i++)

@@ -221,8 +221,7 @@ public class StateOfPlayVideo : State
                 // frame, so mIndexFrames must be ascending and mExecuteIndex reset with frame.
                 if (videoFrameWork.mExecuteIndex < videoFrameWork.mIndexFrames.Count && videoFrameWork.mIndexFrames[videoFrameWork.mExecuteIndex] == frame && !videoFrameWork.mIsFramePause)
                 {
-                    int nFrameIndex = frame;
-                    List<FrameDataProperty> propertes = videoFrameWork.mKeyFrames[nFrameIndex];
+                    List<FrameDataProperty> propertes = videoFrameWork.mKeyFrames[frame];
                     for (int ni = 0, nsize = propertes.Count; ni < nsize; ++ni)
                     {
                         
