@@ -97,8 +97,8 @@ public class RecordData{
 
 				List<FrameDataProperty> s = new List<FrameDataProperty>();
 				s.Add (mPropertys [i]);
-				propertys.Add ((int)mPropertys [i].mFrame,s);
-				frames.Add ((int)mPropertys [i].mFrame);
+				propertys.Add (mPropertys [i].mFrame,s);
+				frames.Add (mPropertys [i].mFrame);
 			} else {
 				propertys[mPropertys [i].mFrame].Add(mPropertys [i]);
 			}
