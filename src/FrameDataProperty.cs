@@ -405,13 +405,13 @@ public class FrameDataProperty
         /// </summary>
         public override void Execute()
         {
-            TextProperty mTextProperty = FrameworkManager.Instance.mVideoFramework.mTextProperty;
+            TextProperty textProperty = FrameworkManager.Instance.mVideoFramework.mTextProperty;
             if (mSubTitle.Length == 0)
             {
                 XcodeToUnity.OnSetSubTitle(string.Empty);
-                mTextProperty.ShowCaption(false);
+                textProperty.ShowCaption(false);
                 FrameworkManager.Instance.mVideoFramework.mTextProperty.SetPos(new Vector3(0, 0, 0));
-                Utility.SetGameObjectLayer(mTextProperty.mTextObject,
+                Utility.SetGameObjectLayer(textProperty.mTextObject,
                     LayerMask.NameToLayer("Hide"));
                 return;
             }
@@ -420,10 +420,10 @@ public class FrameDataProperty
                 XcodeToUnity.OnSetSubTitle(string.Empty);
                 if (mSubTitleTexture != null)
                 {
-                    mTextProperty.ChangeTexture(mTextProperty.mTextObject, mSubTitleTexture);
-                    Utility.SetGameObjectLayer(mTextProperty.mTextObject,
+                    textProperty.ChangeTexture(textProperty.mTextObject, mSubTitleTexture);
+                    Utility.SetGameObjectLayer(textProperty.mTextObject,
                         LayerMask.NameToLayer("Default"));
-                    mTextProperty.ShowCaption(false);
+                    textProperty.ShowCaption(false);
 
                 }
                 else
@@ -433,16 +433,16 @@ public class FrameDataProperty
             }
             else
             {
-                Utility.SetGameObjectLayer(mTextProperty.mTextObject,
+                Utility.SetGameObjectLayer(textProperty.mTextObject,
                     LayerMask.NameToLayer("Hide"));
                 if (FrameworkManager.Instance.mVideoFramework.mIsMakeVideo)
                 {
-                    mTextProperty.ShowCaption(true);
-                    mTextProperty.ChangeTexture(mTextProperty.mCaption, mSubTitleTexture);
+                    textProperty.ShowCaption(true);
+                    textProperty.ChangeTexture(textProperty.mCaption, mSubTitleTexture);
                 }
                 else
                 {
-                    mTextProperty.ShowCaption(false);
+                    textProperty.ShowCaption(false);
                     XcodeToUnity.OnSetSubTitle(mSubTitle);
                 }
             }
@@ -481,20 +481,20 @@ public class FrameDataProperty
                         mState = TextProperty.TextPropertyState.OnCreating;
                         break;
                     case TextProperty.TextPropertyState.OnCreating:
-                        TextTexureManager.TextureAttrib mAttrib = FrameworkManager.Instance.mResourceManager.mTextTextureManager.GetTextureAttrib(mFilePath);
+                        TextTexureManager.TextureAttrib createdAttrib = FrameworkManager.Instance.mResourceManager.mTextTextureManager.GetTextureAttrib(mFilePath);
                         // Stays in OnCreating until the texture manager holds a texture for
                         // mFilePath.
-                        if (mAttrib != null)
+                        if (createdAttrib != null)
                         {
-                            mSubTitleTexture = mAttrib.mTexture2d;
+                            mSubTitleTexture = createdAttrib.mTexture2d;
                             mState = TextProperty.TextPropertyState.OnFinish;
                         }
                         break;
                     case TextProperty.TextPropertyState.OnBeginLoad:
-                        TextTexureManager.TextureAttrib pAttrib = FrameworkManager.Instance.mResourceManager.mTextTextureManager.GetTextureAttrib(mFilePath);
-                        if (pAttrib != null)
+                        TextTexureManager.TextureAttrib loadedAttrib = FrameworkManager.Instance.mResourceManager.mTextTextureManager.GetTextureAttrib(mFilePath);
+                        if (loadedAttrib != null)
                         {
-                            mSubTitleTexture = pAttrib.mTexture2d;
+                            mSubTitleTexture = loadedAttrib.mTexture2d;
                             mState = TextProperty.TextPropertyState.OnFinish;
                         }
                         break;
@@ -532,18 +532,18 @@ public class FrameDataProperty
                     mState = TextProperty.TextPropertyState.OnCreating;
                     break;
                 case TextProperty.TextPropertyState.OnCreating:
-                    TextTexureManager.TextureAttrib mAttrib = FrameworkManager.Instance.mResourceManager.mTextTextureManager.GetTextureAttrib(mFilePath);
-                    if (mAttrib != null)
+                    TextTexureManager.TextureAttrib createdAttrib = FrameworkManager.Instance.mResourceManager.mTextTextureManager.GetTextureAttrib(mFilePath);
+                    if (createdAttrib != null)
                     {
-                        mSubTitleTexture = mAttrib.mTexture2d;
+                        mSubTitleTexture = createdAttrib.mTexture2d;
                         mState = TextProperty.TextPropertyState.OnFinish;
                     }
                     break;
                 case TextProperty.TextPropertyState.OnBeginLoad:
-                    TextTexureManager.TextureAttrib pAttrib = FrameworkManager.Instance.mResourceManager.mTextTextureManager.GetTextureAttrib(mFilePath);
-                    if (pAttrib != null)
+                    TextTexureManager.TextureAttrib loadedAttrib = FrameworkManager.Instance.mResourceManager.mTextTextureManager.GetTextureAttrib(mFilePath);
+                    if (loadedAttrib != null)
                     {
-                        mSubTitleTexture = pAttrib.mTexture2d;
+                        mSubTitleTexture = loadedAttrib.mTexture2d;
                         mState = TextProperty.TextPropertyState.OnFinish;
                     }
                     break;
@@ -1059,15 +1059,15 @@ public class FrameDataProperty
         {
             UnityEngine.Debug.LogError("DefaultProperty isVr:" + isVr);
             mIsVr = isVr;
-            StickerManager mSickerManager = FrameworkManager.Instance.mStickerFramework;
-            Log.E("stick count = " + mSickerManager.sortedStickers.Count);
-            for (int i = 0; i < mSickerManager.sortedStickers.Count; ++i)
+            StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
+            Log.E("stick count = " + stickerManager.sortedStickers.Count);
+            for (int i = 0; i < stickerManager.sortedStickers.Count; ++i)
             {
                 // sortedStickers holds keys into stickers, so the saved order follows the display
                 // order.
-                mStricks.Add(mSickerManager.stickers[mSickerManager.sortedStickers[i]].ToJson(true));
+                mStricks.Add(stickerManager.stickers[stickerManager.sortedStickers[i]].ToJson(true));
             }
-            Character envcharacter = mSickerManager.GetEnvCharacter();
+            Character envcharacter = stickerManager.GetEnvCharacter();
             mEnvVisible = envcharacter.IsVisible;
             if (mEnvVisible)
             {
@@ -1076,7 +1076,7 @@ public class FrameDataProperty
                 mEnvFrame = AnimationControl.getAnimationTime(envcharacter);
             }
 
-            Character filtercharacter = mSickerManager.GetFilterCharacter();
+            Character filtercharacter = stickerManager.GetFilterCharacter();
             mFilterVisible = filtercharacter.IsVisible;
             if (mFilterVisible)
             {
@@ -1132,8 +1132,8 @@ public class FrameDataProperty
         {
             Time.timeScale = 1f;
             FrameworkManager.Instance.mVideoFramework.mTextProperty.SetPos(mTextProperty.mPos);
-            StickerManager mSickerManager = FrameworkManager.Instance.mStickerFramework;
-            while (!mSickerManager.isReady())
+            StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
+            while (!stickerManager.isReady())
             {
                 yield return new WaitForEndOfFrame();
             }
@@ -1297,7 +1297,7 @@ public class FrameDataProperty
                 FrameworkManager.Instance.mSceneManager.Show(true);
             }
 
-            GameObject mTextGameObject = FrameworkManager.Instance.mVideoFramework.mTextProperty.mTextObject;
+            GameObject textGameObject = FrameworkManager.Instance.mVideoFramework.mTextProperty.mTextObject;
             Log.E("TextObject=" + (mTextProperty.mText.Length) + ":" + (mTextProperty.mTextAttrib.Length));
             if (FrameworkManager.Instance.mVideoFramework.mIsMakeVideo)
             {
@@ -1306,14 +1306,14 @@ public class FrameDataProperty
                 // with a transparent texture.
                 if (mTextProperty.mTextAttrib.Length > 0 && mTextProperty.mText.Length > 0)
                 {
-                    FrameworkManager.Instance.mVideoFramework.mTextProperty.ChangeTexture(mTextGameObject, mTextProperty.mTexture);
+                    FrameworkManager.Instance.mVideoFramework.mTextProperty.ChangeTexture(textGameObject, mTextProperty.mTexture);
                     FrameworkManager.Instance.mVideoFramework.mTextProperty.mText = mTextProperty.mText;
                     FrameworkManager.Instance.mVideoFramework.mTextProperty.isTextVisible = true;
                 }
                 else
                 {
                     FrameworkManager.Instance.mVideoFramework.mTextProperty.SetPos(Vector3.zero);
-                    FrameworkManager.Instance.mVideoFramework.mTextProperty.ChangeTexture(mTextGameObject, TextProperty.mTransparentBackground);
+                    FrameworkManager.Instance.mVideoFramework.mTextProperty.ChangeTexture(textGameObject, TextProperty.mTransparentBackground);
                     FrameworkManager.Instance.mVideoFramework.mTextProperty.isTextVisible = false;
                 }
 
@@ -1326,18 +1326,18 @@ public class FrameDataProperty
                 if (mTextProperty.mText.Length == 0)
                 {
                     FrameworkManager.Instance.mVideoFramework.mTextProperty.SetPos(Vector3.zero);
-                    Utility.SetGameObjectLayer(mTextGameObject, LayerMask.NameToLayer("Hide"));
+                    Utility.SetGameObjectLayer(textGameObject, LayerMask.NameToLayer("Hide"));
                     XcodeToUnity.OnSetSubTitle(string.Empty);
                 }
                 else if (mTextProperty.mTextAttrib.Length > 0)
                 {
-                    mTextProperty.ChangeTexture(mTextGameObject, mTextProperty.mTexture);
-                    Utility.SetGameObjectLayer(mTextGameObject, LayerMask.NameToLayer("Default"));
+                    mTextProperty.ChangeTexture(textGameObject, mTextProperty.mTexture);
+                    Utility.SetGameObjectLayer(textGameObject, LayerMask.NameToLayer("Default"));
                     XcodeToUnity.OnSetSubTitle(string.Empty);
                 }
                 else if (mTextProperty.mText.Length > 0)
                 {
-                    Utility.SetGameObjectLayer(mTextGameObject, LayerMask.NameToLayer("Hide"));
+                    Utility.SetGameObjectLayer(textGameObject, LayerMask.NameToLayer("Hide"));
                     XcodeToUnity.OnSetSubTitle(mTextProperty.mText);
                 }
                 FrameworkManager.Instance.mVideoFramework.mTextProperty.clearFrameAddress();
@@ -1368,12 +1368,12 @@ public class FrameDataProperty
 
         public void Init()
         {
-            ResourceManager mResourceManager = FrameworkManager.Instance.mResourceManager;
+            ResourceManager resourceManager = FrameworkManager.Instance.mResourceManager;
             // Loads the background image only for a plain image scene. A video background or VR
             // scene has no texture here.
             if (mBackgroundTexture == null && !isVBG && !mIsVr)
             {
-                mBackgroundTexture = mResourceManager.LoadTexture(mScenePath, 1024, 1024, TextureFormat.RGB24);
+                mBackgroundTexture = resourceManager.LoadTexture(mScenePath, 1024, 1024, TextureFormat.RGB24);
             }
         }
 
@@ -1537,26 +1537,26 @@ public class FrameDataProperty
             }
 
             json.Add("isVr", mIsVr ? "1" : "0");
-			int mModel;
+			int vrModelIndex;
 
 			// Saves the VR model as 0, 1 or 2. ReadJson indexes an array in the same order, so
 			// both lists must change together. Any other model is saved as 0, the plane.
 			switch (mVRBGModel) {
 			case VR_BGMODEL.VR_PLANE:
-				mModel = 0;
+				vrModelIndex = 0;
 				break;
 			case VR_BGMODEL.VR_SPHERE:
-				mModel = 1;
+				vrModelIndex = 1;
 				break;
 			case VR_BGMODEL.VR_CYLINDER:
-				mModel = 2;
+				vrModelIndex = 2;
 				break;
 			default:
-				mModel = 0;
+				vrModelIndex = 0;
 				break;
 			}
 
-			json.Add("vrmodel", mModel);
+			json.Add("vrmodel", vrModelIndex);
             json.Add("width", mWidth);
             json.Add("height", mHeight);
             json.Add("vrsceneangle", mSceneAngle);
@@ -1669,9 +1669,9 @@ public class FrameDataProperty
 
 			if (jsonObject.ContainsKey("vrmodel"))
 			{
-				VR_BGMODEL[] mVRBGModels = {VR_BGMODEL.VR_PLANE, VR_BGMODEL.VR_SPHERE, VR_BGMODEL.VR_CYLINDER};
+				VR_BGMODEL[] vrBgModels = {VR_BGMODEL.VR_PLANE, VR_BGMODEL.VR_SPHERE, VR_BGMODEL.VR_CYLINDER};
 				// The index must be 0 to 2, or the array access throws.
-				mVRBGModel= mVRBGModels[int.Parse(jsonObject["vrmodel"].ToString())];
+				mVRBGModel= vrBgModels[int.Parse(jsonObject["vrmodel"].ToString())];
 			}
             if(jsonObject.ContainsKey("width"))
             {
@@ -1810,8 +1810,8 @@ public class FrameDataProperty
             json.Add("pos", string.Empty + mPos.x + "," + mPos.y + "," + mPos.z);
             // The screen position is worked out at save time from the second camera. The fixed y
             // and z offsets stay as they are. "spos" is saved but never read back.
-            Vector3 mScalePos = Utility.PosToScalePos(FrameworkManager.Instance.mSceneManager.mSecondCamera, new Vector3(mPos.x, mPos.y+0.028f, -3.413f));
-            json.Add("spos", string.Empty + mScalePos.x + "," + mScalePos.y + "," + mScalePos.z);
+            Vector3 scalePos = Utility.PosToScalePos(FrameworkManager.Instance.mSceneManager.mSecondCamera, new Vector3(mPos.x, mPos.y+0.028f, -3.413f));
+            json.Add("spos", string.Empty + scalePos.x + "," + scalePos.y + "," + scalePos.z);
             return json;
         }
 
