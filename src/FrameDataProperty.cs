@@ -742,39 +742,39 @@ public class FrameDataProperty
         {
             mCharacter = character;
             stickid = character.stickerId;
-            Sticker temp = FrameworkManager.Instance.mStickerFramework.GetSicker(stickid);
-            mIsLinkMultiPivot = temp.isMultiCharacter;
-            Transform tramsform=null;
+            Sticker sticker = FrameworkManager.Instance.mStickerFramework.GetSicker(stickid);
+            mIsLinkMultiPivot = sticker.isMultiCharacter;
+            Transform sourceTransform=null;
             if (mIsLinkMultiPivot)
             {
-                tramsform = temp.multiPlayerPivot.transform;
+                sourceTransform = sticker.multiPlayerPivot.transform;
             }
             else
             {
-                tramsform = character.GameObject.transform;
+                sourceTransform = character.GameObject.transform;
             }
-            mPos = new Vector3(tramsform.localPosition.x, tramsform.localPosition.y, tramsform.localPosition.z);
-            mRot = new Vector3(tramsform.localEulerAngles.x, tramsform.localEulerAngles.y, tramsform.localEulerAngles.z);
-            mScale = new Vector3(tramsform.localScale.x, tramsform.localScale.y, tramsform.localScale.z);
+            mPos = new Vector3(sourceTransform.localPosition.x, sourceTransform.localPosition.y, sourceTransform.localPosition.z);
+            mRot = new Vector3(sourceTransform.localEulerAngles.x, sourceTransform.localEulerAngles.y, sourceTransform.localEulerAngles.z);
+            mScale = new Vector3(sourceTransform.localScale.x, sourceTransform.localScale.y, sourceTransform.localScale.z);
             mIsReady = true;
         }
 
         public override void Execute()
         {
-            Sticker temp = FrameworkManager.Instance.mStickerFramework.GetSicker(stickid);
+            Sticker sticker = FrameworkManager.Instance.mStickerFramework.GetSicker(stickid);
             if (mIsLinkMultiPivot)
             {
-                temp.multiPlayerPivot.transform.localPosition = mPos;
-                temp.multiPlayerPivot.transform.localEulerAngles = mRot;
-                temp.multiPlayerPivot.transform.localScale = mScale;
+                sticker.multiPlayerPivot.transform.localPosition = mPos;
+                sticker.multiPlayerPivot.transform.localEulerAngles = mRot;
+                sticker.multiPlayerPivot.transform.localScale = mScale;
             }
             else
             {
                 Log.E("stickid = " + stickid);
                 // Applies to the sticker's focused character, which may not be the one saved.
-                temp.focusCharacter.GameObject.transform.localPosition = mPos;
-                temp.focusCharacter.GameObject.transform.localEulerAngles = mRot;
-                temp.focusCharacter.GameObject.transform.localScale = mScale;
+                sticker.focusCharacter.GameObject.transform.localPosition = mPos;
+                sticker.focusCharacter.GameObject.transform.localEulerAngles = mRot;
+                sticker.focusCharacter.GameObject.transform.localScale = mScale;
             }
         }
 
@@ -1417,62 +1417,62 @@ public class FrameDataProperty
                     Log.E("type = " + mStricks[i]["frameaddress"].GetType().ToString());
                     // Handles a map whose keys are already int but whose values are object, as
                     // left by an earlier shift of this kind.
-                    IDictionary<int, object> mAddress0 = mStricks[i]["frameaddress"] as IDictionary<int,object>;
-                    if(mAddress0!=null)
+                    IDictionary<int, object> objectAddress = mStricks[i]["frameaddress"] as IDictionary<int,object>;
+                    if(objectAddress!=null)
                     {
-                        IDictionary<int, object> mAddress3 = new Dictionary<int, object>();
-                        foreach (KeyValuePair<int, object> kvp in mAddress0)
+                        IDictionary<int, object> shiftedObjectAddress = new Dictionary<int, object>();
+                        foreach (KeyValuePair<int, object> kvp in objectAddress)
                         {
-                            mAddress3.Add(kvp.Key - oldFrame + newFrame, kvp.Value);
+                            shiftedObjectAddress.Add(kvp.Key - oldFrame + newFrame, kvp.Value);
                         }
-                        mStricks[i]["frameaddress"] = mAddress3;
+                        mStricks[i]["frameaddress"] = shiftedObjectAddress;
                     }
                     // Handles a map with string keys, as JSON parsing produces. Each key must
                     // parse as an int, or int.Parse throws.
-                    IDictionary<string, object> mAddress1 = mStricks[i]["frameaddress"] as IDictionary<string,object>;
-                    if(mAddress1!=null)
+                    IDictionary<string, object> jsonAddress = mStricks[i]["frameaddress"] as IDictionary<string,object>;
+                    if(jsonAddress!=null)
                     {
               
-                        IDictionary<int, object> mAddress4 = new Dictionary<int, object>();
-                        foreach (KeyValuePair<string,object> kvp in mAddress1)
+                        IDictionary<int, object> shiftedJsonAddress = new Dictionary<int, object>();
+                        foreach (KeyValuePair<string,object> kvp in jsonAddress)
                         {
-                            mAddress4.Add(int.Parse(kvp.Key) - oldFrame + newFrame, kvp.Value);
+                            shiftedJsonAddress.Add(int.Parse(kvp.Key) - oldFrame + newFrame, kvp.Value);
                         }
-                        mStricks[i]["frameaddress"] = mAddress4;
+                        mStricks[i]["frameaddress"] = shiftedJsonAddress;
 
                     }
 
                     // Handles the live form taken from Sticker.mFrameAddress. The value lists are
                     // copied, so the shifted map shares no lists with the source.
-                    IDictionary<int, List<float> > mAddress = mStricks[i]["frameaddress"] as IDictionary<int,List<float>>;
-                    if(mAddress!=null)
+                    IDictionary<int, List<float> > liveAddress = mStricks[i]["frameaddress"] as IDictionary<int,List<float>>;
+                    if(liveAddress!=null)
                     {
-                        IDictionary<int, List<float>> mAddress2 = new Dictionary<int, List<float>>();
-                        List<float> mKVP;
-                        foreach (KeyValuePair<int, List<float>> kvp in mAddress)
+                        IDictionary<int, List<float>> shiftedLiveAddress = new Dictionary<int, List<float>>();
+                        List<float> copiedValues;
+                        foreach (KeyValuePair<int, List<float>> kvp in liveAddress)
                         {
-                            mKVP = new List<float>();
+                            copiedValues = new List<float>();
                             for(int j=0;j<kvp.Value.Count;++j)
                             {
-                                mKVP.Add(kvp.Value[j]);
+                                copiedValues.Add(kvp.Value[j]);
                             }
                             // kvp.Key is already an int. The ToString/Parse round trip gives back
                             // the same value.
-                            mAddress2.Add(int.Parse(kvp.Key.ToString()) - oldFrame + newFrame, mKVP);
+                            shiftedLiveAddress.Add(int.Parse(kvp.Key.ToString()) - oldFrame + newFrame, copiedValues);
                         }
-                        mStricks[i]["frameaddress"] = mAddress2;
+                        mStricks[i]["frameaddress"] = shiftedLiveAddress;
                     }
                     Log.E("type = " + mStricks[i]["frameaddress"].GetType().ToString());
                 }
             }
             // The caption value lists are reused, not copied; only the keys move.
-            Dictionary<int, List<float>> mTextAddress = new Dictionary<int, List<float>>();
+            Dictionary<int, List<float>> shiftedTextAddress = new Dictionary<int, List<float>>();
             foreach (KeyValuePair<int, List<float>> kvp in mTextProperty.mFrameAddress)
             {
-                mTextAddress.Add(kvp.Key- oldFrame+newFrame, kvp.Value);
+                shiftedTextAddress.Add(kvp.Key- oldFrame+newFrame, kvp.Value);
             }
 
-            mTextProperty.mFrameAddress = mTextAddress;
+            mTextProperty.mFrameAddress = shiftedTextAddress;
             // Clears the live caption addresses so they are not saved again on top of the moved
             // copy.
             FrameworkManager.Instance.mVideoFramework.mTextProperty.clearFrameAddress();
@@ -1486,13 +1486,13 @@ public class FrameDataProperty
             {
                 // Each saved sticker must carry a "characterDatas" array of dictionaries, or the
                 // cast throws.
-                IDictionary<string, object>[] charactersket = (IDictionary<string, object>[])mStricks[i]["characterDatas"];
-                for (int j = 0; j < charactersket.Length; ++j)
+                IDictionary<string, object>[] characterDatas = (IDictionary<string, object>[])mStricks[i]["characterDatas"];
+                for (int j = 0; j < characterDatas.Length; ++j)
                 {
                     Log.E("nCharacterIndex:" + j);
-                    if (charactersket[j].ContainsKey("facepath"))
+                    if (characterDatas[j].ContainsKey("facepath"))
                     {
-                        string oldpath = charactersket[j]["facepath"].ToString();
+                        string oldpath = characterDatas[j]["facepath"].ToString();
                         Log.E("defaultProperty:" + oldpath);
                         // A face image that is not yet in the resource folder gets copied in, so
                         // the export holds every face it refers to.
@@ -1500,17 +1500,17 @@ public class FrameDataProperty
                         {
                             string source = System.IO.Path.IsPathRooted(oldpath) ? oldpath : resource.mLastFolder + "/" + oldpath;
                             string md5;
-                            if (charactersket[j].ContainsKey("facemd5"))
+                            if (characterDatas[j].ContainsKey("facemd5"))
                             {
-                                md5 = charactersket[j]["facemd5"].ToString();
+                                md5 = characterDatas[j]["facemd5"].ToString();
                             }
                             else
                             {
                                 // When no "facemd5" is saved, the content hash is worked out from
                                 // the file at its original path. That file must exist, or
                                 // ReadAllBytes throws.
-                                byte[] data0 = System.IO.File.ReadAllBytes(source);
-                                md5 = Utility.Md5Sum(data0);
+                                byte[] faceBytes = System.IO.File.ReadAllBytes(source);
+                                md5 = Utility.Md5Sum(faceBytes);
                             }
 
                             // The name is hash(path) + "_" + hash(content) + "." + extension.
@@ -1531,7 +1531,7 @@ public class FrameDataProperty
                         }
                         // Only the bare file name is kept, so the saved path is relative to the
                         // resource folder.
-                        charactersket[j]["facepath"] = System.IO.Path.GetFileName(oldpath);
+                        characterDatas[j]["facepath"] = System.IO.Path.GetFileName(oldpath);
                     }
                 }
             }
@@ -1732,8 +1732,8 @@ public class FrameDataProperty
                     // custom scene folder.
                     if (!System.IO.File.Exists(mScenePath))
                     {
-                        string[] temp2 = mScenePath.Split(new char[] { '/' });
-                        string path = FrameworkManager.CUSTOM_SCENE + temp2[temp2.Length - 1];
+                        string[] pathParts = mScenePath.Split(new char[] { '/' });
+                        string path = FrameworkManager.CUSTOM_SCENE + pathParts[pathParts.Length - 1];
                         mScenePath = path;
                         Log.E("current Scene Path = " + path);
                     }
