@@ -95,9 +95,9 @@ public class RecordData{
 		for(int i=0,max = mPropertys.Count;i<max;i++) {
 			if (!propertys.ContainsKey (mPropertys [i].mFrame)) {
 
-				List<FrameDataProperty> s = new List<FrameDataProperty>();
-				s.Add (mPropertys [i]);
-				propertys.Add (mPropertys [i].mFrame,s);
+				List<FrameDataProperty> frameProperties = new List<FrameDataProperty>();
+				frameProperties.Add (mPropertys [i]);
+				propertys.Add (mPropertys [i].mFrame,frameProperties);
 				frames.Add (mPropertys [i].mFrame);
 			} else {
 				propertys[mPropertys [i].mFrame].Add(mPropertys [i]);
@@ -304,10 +304,10 @@ public class RecordData{
 	public bool checkVideoReady() {
 
 		bool isReady = true;
-		bool temp = true;
+		bool isPropertyReady = true;
 		for (int i = 0; i < mPropertys.Count;i++) {
-			temp = mPropertys[i].OnCheckVideoPropertyFileOk();
-			isReady &= temp;
+			isPropertyReady = mPropertys[i].OnCheckVideoPropertyFileOk();
+			isReady &= isPropertyReady;
 		}
 		
 		return isReady;
@@ -315,10 +315,10 @@ public class RecordData{
 
 	public bool checkReady() {
 		bool isReady = true;
-		bool temp = true;
+		bool isPropertyReady = true;
 		for (int i = 0; i < mPropertys.Count;i++) {
-			temp = mPropertys[i].isReady();
-			isReady &= temp;
+			isPropertyReady = mPropertys[i].isReady();
+			isReady &= isPropertyReady;
 		}
 
 		return isReady;

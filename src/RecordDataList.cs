@@ -298,7 +298,7 @@ public class RecordDataList
         data.Add("TotalFrame", string.Empty + GetTotalFrames());
         // The scene angle is only sent for the cylinder model; every other model reports 0.
         data.Add("scene_angle", FrameworkManager.Instance.mVideoFramework.mModel == VR_BGMODEL.VR_CYLINDER? FrameworkManager.Instance.mVideoFramework.vrSceneAngle : 0f);
-        List<Dictionary<string, object>> array = new List<Dictionary<string, object>>();
+        List<Dictionary<string, object>> clipInfos = new List<Dictionary<string, object>>();
         if (mRecordDatas.Count > 0)
         {
             for (int i = 0; i < mRecordDatas.Count; i++)
@@ -321,7 +321,7 @@ public class RecordDataList
                     mRecordDatas[i].mCatpion = string.Empty;
                 }
                 clipinfo.Add("caption", mRecordDatas[i].mCatpion);
-                array.Add(clipinfo);
+                clipInfos.Add(clipinfo);
                 if (mRecordDatas[i].mIsVbg)
                 {
                     vbgcount++;
@@ -336,27 +336,27 @@ public class RecordDataList
         }
         data.Add("vbgcount", vbgcount);
 
-        data.Add("array", array);
+        data.Add("array", clipInfos);
         return JsonWriter.Serialize(data);
     }
 
 
     public RecordDataList clone()
     {
-        RecordDataList temp = new RecordDataList();
+        RecordDataList copy = new RecordDataList();
         //복제
         for (int i = 0; i < mRecordDatas.Count; i++)
         {
             // Each clip is re-added through addAndInit, so the clone's background counts are
             // rebuilt.
-            temp.addAndInit(mRecordDatas[i]);
+            copy.addAndInit(mRecordDatas[i]);
         }
         //자원 경오
-        temp.mResource = mResource;
-        temp.current_MusicPath = current_MusicPath;
-        temp.current_SoundPath = current_SoundPath;
-        temp.current_VideoPath = current_VideoPath;        
-        return temp;
+        copy.mResource = mResource;
+        copy.current_MusicPath = current_MusicPath;
+        copy.current_SoundPath = current_SoundPath;
+        copy.current_VideoPath = current_VideoPath;        
+        return copy;
         
     }
     public void addAndInit(RecordData data)
@@ -474,14 +474,14 @@ public class RecordDataList
             IDictionary<string, object> manage = (rootjson["da"] as IDictionary<string, object>);
             mResource.Load(manage);
             //recorddata
-            object[] list = (object[])rootjson["rs"];
-            Log.E("rs count = " + list.Length);
+            object[] records = (object[])rootjson["rs"];
+            Log.E("rs count = " + records.Length);
             // Loaded clips are appended to whatever is already in the list, and they take their
             // file order as index.
-            for (int i = 0; i < list.Length; i++)
+            for (int i = 0; i < records.Length; i++)
             {
-                Log.E("rs load index = " + i + ":" + list[i].GetType());
-                IDictionary<string, object> recordjson = (list[i] as IDictionary<string, object>);
+                Log.E("rs load index = " + i + ":" + records[i].GetType());
+                IDictionary<string, object> recordjson = (records[i] as IDictionary<string, object>);
                 RecordData data = new RecordData(recordjson, this);
                 data.mIndex = i;
                 mRecordDatas.Add(data);
@@ -494,14 +494,14 @@ public class RecordDataList
                 // auto-save folder path.
                 string renamestr = mRecordDatas[0].mCaptureFilePath.Remove(0, mRecordDatas[0].mCaptureFilePath.LastIndexOf("/"));
 
-                string fromfile = FrameworkManager.Instance.mResourceManager.getAutoSaveFolder();
-                fromfile += renamestr;
+                string autoSaveFile = FrameworkManager.Instance.mResourceManager.getAutoSaveFolder();
+                autoSaveFile += renamestr;
 
                 // For a draft, the first clip's capture file is moved into the auto-save folder
                 // and its path is updated to match.
-                File.Move(mRecordDatas[0].mCaptureFilePath, fromfile);
-                Log.E("mov = " + mRecordDatas[0].mCaptureFilePath + " -> " + fromfile);
-                mRecordDatas[0].mCaptureFilePath = fromfile;
+                File.Move(mRecordDatas[0].mCaptureFilePath, autoSaveFile);
+                Log.E("mov = " + mRecordDatas[0].mCaptureFilePath + " -> " + autoSaveFile);
+                mRecordDatas[0].mCaptureFilePath = autoSaveFile;
             }
            
             // Native is only told about the clips when the framework is in the "load" state.
@@ -712,7 +712,7 @@ public class RecordDataList
                 }
             }
             //정보 기입
-            int ret = mResourceImage.Count;
+            int slotIndex = mResourceImage.Count;
             string filename = getTempResourceFileNameByFileName(resourceName);
 
             mResourceImage.Add(filename);
@@ -734,7 +734,7 @@ public class RecordDataList
             {
                 Log.E("copy error:" + resourceName + ":" + filename);
             }
-            return ret;
+            return slotIndex;
         }
 
 
@@ -896,9 +896,9 @@ public class RecordDataList
                 else
                 {
                     mCustomBackground.Add(background, 1);
-                    List<string> tempstr = new List<string>(mCustomBackground.Keys);
+                    List<string> backgroundNames = new List<string>(mCustomBackground.Keys);
 
-                    XcodeToUnity.OnCustomerBgSize(mCustomBackground.Values.Count, JsonWriter.Serialize(tempstr));
+                    XcodeToUnity.OnCustomerBgSize(mCustomBackground.Values.Count, JsonWriter.Serialize(backgroundNames));
                 }
             }
         }
@@ -911,8 +911,8 @@ public class RecordDataList
                 if (mCustomBackground[background] == 1)
                 {
                     mCustomBackground.Remove(background);
-                    List<string> tempstr = new List<string>(mCustomBackground.Keys);
-                    XcodeToUnity.OnCustomerBgSize(mCustomBackground.Values.Count, JsonWriter.Serialize(tempstr));
+                    List<string> backgroundNames = new List<string>(mCustomBackground.Keys);
+                    XcodeToUnity.OnCustomerBgSize(mCustomBackground.Values.Count, JsonWriter.Serialize(backgroundNames));
                 }
                 else
                 {
