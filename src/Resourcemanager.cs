@@ -213,9 +213,9 @@ public class ResourceManager : Framework
         }
         Texture2D texture = new Texture2D(width, height, format, false);
         // Bits per pixel passed to the native loader: 24 for RGB24 and 32 for every other format.
-        int size = format == TextureFormat.RGB24 ? 24 : 32;
+        int bitsPerPixel = format == TextureFormat.RGB24 ? 24 : 32;
         string currentFilename = getCurrentTextureFilename(textureFileName);
-        XcodeToUnity.OnLoadTexture(texture, currentFilename, size);
+        XcodeToUnity.OnLoadTexture(texture, currentFilename, bitsPerPixel);
         mTextures.Add(textureFileName, texture);
         return texture;
     }
@@ -256,7 +256,7 @@ public class ResourceManager : Framework
 
     private IEnumerator OnLoadTexture(string textureFilename, OnLoadTextureFinishCallBack doCallBack, object userData)
     {
-        Texture2D tmpTexture = null;
+        Texture2D loadedTexture = null;
         string currentFilename = getCurrentTextureFilename(textureFilename);
         if (File.Exists(currentFilename))
         {
@@ -267,7 +267,7 @@ public class ResourceManager : Framework
             }
             if (filetexture != null)
             {
-                tmpTexture = filetexture.texture;
+                loadedTexture = filetexture.texture;
             }
         }
         else
@@ -276,7 +276,7 @@ public class ResourceManager : Framework
             if (package == null || package.Length == 0 || package.Contains("null"))
             {
                 package = string.Empty;
-                tmpTexture = Resources.Load<UnityEngine.Texture2D>(currentFilename);
+                loadedTexture = Resources.Load<UnityEngine.Texture2D>(currentFilename);
             }
             else
             {
@@ -308,27 +308,27 @@ public class ResourceManager : Framework
                 {
                     if (package.Contains("assetBundle"))
                     {
-                        tmpTexture = bundle.assetBundle.LoadAsset(currentFilename) as Texture2D;
+                        loadedTexture = bundle.assetBundle.LoadAsset(currentFilename) as Texture2D;
                     }
                     else
                     {
-                        tmpTexture = bundle.texture;
+                        loadedTexture = bundle.texture;
                     }
                 }
             }   
         }
-        if (null == tmpTexture)
+        if (null == loadedTexture)
         {
             if (doCallBack != null)
             {
-                doCallBack(false, tmpTexture, userData);
+                doCallBack(false, loadedTexture, userData);
             }
         }
         else
         {
             // The caller gets its own copy, so changing or destroying it leaves the loaded or
             // bundled texture untouched.
-            Texture2D texture = UnityEngine.Object.Instantiate(tmpTexture) as Texture2D;
+            Texture2D texture = UnityEngine.Object.Instantiate(loadedTexture) as Texture2D;
             if (doCallBack != null)
             {
                 doCallBack(true, texture, userData);
@@ -345,15 +345,15 @@ public class ResourceManager : Framework
         var file = "pre_" + prefabFilename.Remove(0, prefabFilename.LastIndexOf("/") + 1);
         string package = FindResourcePackage(file);
         AssetBundle bundle = null;
-        UnityEngine.Object tmpObject = null;
+        UnityEngine.Object loadedPrefab = null;
         if (null == package || package.Length == 0 || package.Contains("null"))
         {
-            tmpObject = Resources.Load(prefabFilename);
+            loadedPrefab = Resources.Load(prefabFilename);
         }
         else
         {
-            tmpObject = mAssetBundleCache.GetAssetBundleObject(package, file);
-            if (tmpObject == null)
+            loadedPrefab = mAssetBundleCache.GetAssetBundleObject(package, file);
+            if (loadedPrefab == null)
             {
                 if (!mAssetBundleState.ContainsKey(package))
                 {
@@ -365,24 +365,24 @@ public class ResourceManager : Framework
                 bundle = mAssetBundleCache.GetAssetBundle(package);
                 if (bundle != null)
                 { 
-                    tmpObject = bundle.LoadAsset(file);
-                    if (tmpObject == null)
+                    loadedPrefab = bundle.LoadAsset(file);
+                    if (loadedPrefab == null)
                     {
                         Log.E("mAssetBundleCache not find bundle:" + file + " in " + package);
                     }
                     else
                     {
-                        mAssetBundleCache.SetAssetBundleObject(tmpObject, package, bundle);
+                        mAssetBundleCache.SetAssetBundleObject(loadedPrefab, package, bundle);
                     }
                 }
                 else if (File.Exists(package))
                 {
                     bundle = AssetBundle.CreateFromFile(package);
-                    tmpObject = bundle.LoadAsset(file, typeof(GameObject));
+                    loadedPrefab = bundle.LoadAsset(file, typeof(GameObject));
                     // The synchronous load is finished, so the package is released for coroutine
                     // loaders.
                     mAssetBundleState[package] = false;
-                    if (tmpObject == null)
+                    if (loadedPrefab == null)
                     {
                       Log.E("mAssetBundleCache not find bundle:" + file + " in " + package);
                     }
@@ -397,7 +397,7 @@ public class ResourceManager : Framework
             }
         }
 
-        if (null == tmpObject)
+        if (null == loadedPrefab)
         {
             Log.E("not found :" + prefabFilename);
             XcodeToUnity.OnLoadAssetbundleFailed(prefabFilename);
@@ -408,7 +408,7 @@ public class ResourceManager : Framework
         }
         else
         {
-            GameObject obj = UnityEngine.Object.Instantiate(tmpObject, pos, Quaternion.identity) as GameObject;
+            GameObject instance = UnityEngine.Object.Instantiate(loadedPrefab, pos, Quaternion.identity) as GameObject;
             if (bundle != null)
             {
                 // Unload(false) frees the bundle but keeps assets already loaded from it, so the
@@ -416,7 +416,7 @@ public class ResourceManager : Framework
                 // before this call.
                 bundle.Unload(false);
             }
-            MeshRenderer[] meshs = obj.GetComponentsInChildren<MeshRenderer>();
+            MeshRenderer[] meshs = instance.GetComponentsInChildren<MeshRenderer>();
             for (int i = 0; i < meshs.Length; i++)
             {
                 // Each renderer's shader is looked up again by name, so materials from a bundle
@@ -425,7 +425,7 @@ public class ResourceManager : Framework
             }
             if (doCallBack != null)
             {
-                doCallBack(true, obj, userObject);
+                doCallBack(true, instance, userObject);
             }
         }
     }
@@ -433,15 +433,15 @@ public class ResourceManager : Framework
     {
         var file = "pre_" + prefabFilename.Remove(0, prefabFilename.LastIndexOf("/") + 1);
         string package = FindResourcePackage(file);
-        UnityEngine.Object tmpObject = null;
+        UnityEngine.Object loadedPrefab = null;
         if (null == package || package.Length == 0 || package.Contains("null"))
         {
-            tmpObject = Resources.Load(prefabFilename);
+            loadedPrefab = Resources.Load(prefabFilename);
         }
         else
         {
-            tmpObject = mAssetBundleCache.GetAssetBundleObject(package, file);
-            if (tmpObject == null)
+            loadedPrefab = mAssetBundleCache.GetAssetBundleObject(package, file);
+            if (loadedPrefab == null)
             {
                 if (!mAssetBundleState.ContainsKey(package))
                 {
@@ -452,21 +452,21 @@ public class ResourceManager : Framework
                     AssetBundle bundle = mAssetBundleCache.GetAssetBundle(package);
                     if (bundle != null)
                     {
-                        tmpObject = bundle.LoadAsset(file);
-                        mAssetBundleCache.SetAssetBundleObject(tmpObject, package, bundle);
+                        loadedPrefab = bundle.LoadAsset(file);
+                        mAssetBundleCache.SetAssetBundleObject(loadedPrefab, package, bundle);
                     }
                     else 
                     {
                         AssetBundle assetBundle = AssetBundle.CreateFromFile(package);
-                        tmpObject = assetBundle.LoadAsset(file, typeof(GameObject));
+                        loadedPrefab = assetBundle.LoadAsset(file, typeof(GameObject));
                         mAssetBundleState[package] = false;
-                        if (tmpObject == null)
+                        if (loadedPrefab == null)
                         {
                             Log.E("mAssetBundleCache not find bundle:" + file + " in " + package);
                         }
                         else
                         {
-                            mAssetBundleCache.SetAssetBundleObject(tmpObject, package, assetBundle);
+                            mAssetBundleCache.SetAssetBundleObject(loadedPrefab, package, assetBundle);
                         }
                     }
                 }
@@ -477,7 +477,7 @@ public class ResourceManager : Framework
             }
         }
 
-        if (null == tmpObject)
+        if (null == loadedPrefab)
         {
             if (doCallBack != null)
             {
@@ -486,15 +486,15 @@ public class ResourceManager : Framework
         }
         else
         {
-            GameObject obj = UnityEngine.Object.Instantiate(tmpObject, Vector3.zero, Quaternion.identity) as GameObject;
-            MeshRenderer[] meshs = obj.GetComponentsInChildren<MeshRenderer>();
+            GameObject instance = UnityEngine.Object.Instantiate(loadedPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            MeshRenderer[] meshs = instance.GetComponentsInChildren<MeshRenderer>();
             for (int i = 0; i < meshs.Length; i++)
             {
                 meshs[i].material.shader = UnityEngine.Shader.Find(meshs[i].material.shader.name);
             }
             if (doCallBack != null)
             {
-                doCallBack(true, obj, userObject);
+                doCallBack(true, instance, userObject);
             }
         }
     }
@@ -512,9 +512,9 @@ public class ResourceManager : Framework
 			animationFilename = "Meshes/" + animationFilename;
 			UnityEngine.Object[] objects = Resources.LoadAll(animationFilename, typeof(AnimationClip));
 			aniData = new AnimationData(0);
-            foreach (UnityEngine.Object temp in objects)
+            foreach (UnityEngine.Object asset in objects)
 			{
-				AnimationClip clip = temp as AnimationClip;
+				AnimationClip clip = asset as AnimationClip;
 				// Every clip is set to loop before it is handed over, here and in the bundle
 				// paths.
 				clip.wrapMode = WrapMode.Loop;
@@ -532,9 +532,9 @@ public class ResourceManager : Framework
                     Log.E("mAssetBundleCache not find bundle:" + animationFilename + " in " + package);
                 }
                 aniData = new AnimationData(0);
-                foreach (UnityEngine.Object temp in objects)
+                foreach (UnityEngine.Object asset in objects)
                 {
-                    AnimationClip clip = temp as AnimationClip;
+                    AnimationClip clip = asset as AnimationClip;
                     if (clip != null)
                     {
                         clip.wrapMode = WrapMode.Loop;
@@ -576,9 +576,9 @@ public class ResourceManager : Framework
             UnityEngine.Object[] objects = Resources.LoadAll(animationFilename, typeof(AnimationClip));
             aniData = new AnimationData(0);
 
-            foreach (UnityEngine.Object temp in objects)
+            foreach (UnityEngine.Object asset in objects)
             {
-                AnimationClip clip = temp as AnimationClip;
+                AnimationClip clip = asset as AnimationClip;
                 clip.wrapMode = WrapMode.Loop;
                 aniData.AddAnimations(clip);
             }
@@ -642,10 +642,10 @@ public class ResourceManager : Framework
 		// "Sound/click" becomes "ogg_click".
 		var ogg_file = "ogg_" + audioFilename.Remove(0, audioFilename.LastIndexOf("/") + 1);
 		string package = FindResourcePackage(ogg_file);
-        UnityEngine.Object tmpObject = null;
+        UnityEngine.Object loadedAudio = null;
 		if (null == package || package.Length == 0 || package.Contains("null"))
 		{
-            tmpObject = Resources.Load(audioFilename);
+            loadedAudio = Resources.Load(audioFilename);
 		}
 		else
 		{
@@ -654,7 +654,7 @@ public class ResourceManager : Framework
                 AssetBundle bundle = AssetBundle.CreateFromFile (package);
                 if (bundle != null)
                 {
-                    tmpObject = bundle.LoadAsset (ogg_file, typeof(AudioClip));
+                    loadedAudio = bundle.LoadAsset (ogg_file, typeof(AudioClip));
                     bundle.Unload (false);
                 }
                 else
@@ -667,7 +667,7 @@ public class ResourceManager : Framework
                 Log.E("file not found:" + package);
             }
 		}
-		if (null == tmpObject)
+		if (null == loadedAudio)
 		{
 			Log.E ("[ Unity ] Resource not found: " + audioFilename);
 			if (doCallBack != null)
@@ -679,7 +679,7 @@ public class ResourceManager : Framework
 		{			
 			if (doCallBack != null)
 			{
-				doCallBack(true, tmpObject as AudioClip);
+				doCallBack(true, loadedAudio as AudioClip);
 			}
 		}
 		// The single yield makes this an iterator. Everything above, including the callback, runs
@@ -949,19 +949,19 @@ public class ResourceManager : Framework
 
     public void loadPrefabFromInside(string prefabname, string filepath, ResourceManager.OnLoadPrefabFinishCallBack doCallBack, object userObject, bool useCache)
     {
-        UnityEngine.GameObject gameobject = null;
+        UnityEngine.GameObject prefab = null;
         bool isSuccess = false;
         GameObject instance = null;
-        gameobject = UnityEngine.Resources.Load<UnityEngine.GameObject>(filepath);
+        prefab = UnityEngine.Resources.Load<UnityEngine.GameObject>(filepath);
         
-        if (gameobject == null)
+        if (prefab == null)
         {
              Log.E("file not found:" + filepath);
              onLoadFailed(filepath);
         }
         else
         {
-            instance = GameObject.Instantiate<GameObject>(gameobject);
+            instance = GameObject.Instantiate<GameObject>(prefab);
             if (instance != null)
             {
                 isSuccess = true;
@@ -979,7 +979,7 @@ public class ResourceManager : Framework
 
     public void loadPrefabFromAssetbundle(string prefabname, string filepath, ResourceManager.OnLoadPrefabFinishCallBack doCallBack, object userObject, bool useCache)
     {
-        UnityEngine.GameObject gameobject = null;
+        UnityEngine.GameObject prefab = null;
         // Bundle paths are relative to the package folder. Doubled slashes from the join are
         // collapsed once.
         string abfile = (FrameworkManager.PACKAGE_FOLDER + @"/" + filepath).Replace("//", "/");
@@ -991,8 +991,8 @@ public class ResourceManager : Framework
             // the bundle file still exists on disk.
             if (bundlecache.ContainsKey(filepath))
             {
-                gameobject = bundlecache[filepath] as GameObject;
-                instance = GameObject.Instantiate<GameObject>(gameobject);
+                prefab = bundlecache[filepath] as GameObject;
+                instance = GameObject.Instantiate<GameObject>(prefab);
                 MeshRenderer[] meshs = instance.GetComponentsInChildren<MeshRenderer>();
                 for (int i = 0; i < meshs.Length; i++)
                 {
@@ -1005,10 +1005,10 @@ public class ResourceManager : Framework
                 AssetBundle bundle = AssetBundle.CreateFromFile(abfile);
                 if (bundle != null)
                 {
-                    gameobject = bundle.LoadAsset<GameObject>(prefabname);
-                    if (gameobject != null)
+                    prefab = bundle.LoadAsset<GameObject>(prefabname);
+                    if (prefab != null)
                     {
-                        instance = GameObject.Instantiate<GameObject>(gameobject);
+                        instance = GameObject.Instantiate<GameObject>(prefab);
                         MeshRenderer[] meshs = instance.GetComponentsInChildren<MeshRenderer>();
                         for (int i = 0; i < meshs.Length; i++)
                         {
@@ -1016,14 +1016,14 @@ public class ResourceManager : Framework
                         }
                         isSuccess = true;
 
-                        if (useCache && gameobject != null)
+                        if (useCache && prefab != null)
                         {
                             // The list keeps cache keys newest-first. Once the count passes 100,
                             // the last and least recently added entry is dropped from both the
                             // list and the dictionary, so they stay the same size.
                             bundleCacheList.Remove(filepath);
                             bundleCacheList.Insert(0, filepath);
-                            bundlecache.Add(filepath, gameobject);
+                            bundlecache.Add(filepath, prefab);
                             if (bundlecache.Count > 100)
                             {
                                 string removeFile = bundleCacheList[bundleCacheList.Count - 1];
