@@ -258,18 +258,18 @@ public class SceneManager : Framework {
 	public void ChangeScene(string sceneFile) {
 		isReady = false;
 		if (mSceneObject == null) {
-			Dictionary<string , string> test = new Dictionary<string , string>();
+			Dictionary<string , string> sceneRow = new Dictionary<string , string>();
 			List<IDictionary<string , string>> data = new List<IDictionary<string , string>>();
-			test.Add("id" , "0");
-			test.Add("name" , "screen000");
-			test.Add("prefab_name" , "screen000");
-			test.Add("icon" , string.Empty);
-			test.Add("is_new" , "0");
-			data.Add(test);
+			sceneRow.Add("id" , "0");
+			sceneRow.Add("name" , "screen000");
+			sceneRow.Add("prefab_name" , "screen000");
+			sceneRow.Add("icon" , string.Empty);
+			sceneRow.Add("is_new" , "0");
+			data.Add(sceneRow);
 			OnSceneDataFound(data);
 			mSceneObject = GameObject.Find ("screen000(Clone)");
-			VideoFramework v = FrameworkManager.Instance.mVideoFramework;
-			if(v.BackGroundPath.Length > 0 && v.BackGroundPath.Equals(sceneFile) && v.mLastTexture != null) {
+			VideoFramework videoFramework = FrameworkManager.Instance.mVideoFramework;
+			if(videoFramework.BackGroundPath.Length > 0 && videoFramework.BackGroundPath.Equals(sceneFile) && videoFramework.mLastTexture != null) {
 				OnLoadCustomTexture(true , FrameworkManager.Instance.mVideoFramework.mLastTexture , null);
 			} else {
 				Texture2D texture = new Texture2D (1024, 1024, TextureFormat.RGBA32, false, false);
@@ -348,14 +348,14 @@ public class SceneManager : Framework {
 		if (isOk) {
 			mSceneObject = GameObject.Find ("screen000(Clone)");
 			if (mSceneObject == null) {
-				Dictionary<string , string> test = new Dictionary<string , string>();
+				Dictionary<string , string> sceneRow = new Dictionary<string , string>();
 				List<IDictionary<string , string>> data = new List<IDictionary<string , string>>();
-				test.Add("id" , "0");
-				test.Add("name" , "screen000");
-				test.Add("prefab_name" , "screen000");
-				test.Add("icon" , string.Empty);
-				test.Add("is_new" , "0");
-				data.Add(test);
+				sceneRow.Add("id" , "0");
+				sceneRow.Add("name" , "screen000");
+				sceneRow.Add("prefab_name" , "screen000");
+				sceneRow.Add("icon" , string.Empty);
+				sceneRow.Add("is_new" , "0");
+				data.Add(sceneRow);
 				OnSceneDataFound(data);
 				mSceneObject = GameObject.Find ("screen000(Clone)");
 				if(FrameworkManager.Instance.mVideoFramework.BackGroundPath.Length > 0) {
@@ -581,14 +581,14 @@ public class SceneManager : Framework {
 			return;
 		}
 		if(mGameObjectOfScene == null) {
-			Dictionary<string , string> test = new Dictionary<string , string>();
+			Dictionary<string , string> sceneRow = new Dictionary<string , string>();
 			List<IDictionary<string , string>> data = new List<IDictionary<string , string>>();
-			test.Add("id" , "0");
-			test.Add("name" , "screen000");
-			test.Add("prefab_name" , "screen000");
-			test.Add("icon" , string.Empty);
-			test.Add("is_new" , "0");
-			data.Add(test);
+			sceneRow.Add("id" , "0");
+			sceneRow.Add("name" , "screen000");
+			sceneRow.Add("prefab_name" , "screen000");
+			sceneRow.Add("icon" , string.Empty);
+			sceneRow.Add("is_new" , "0");
+			data.Add(sceneRow);
 			OnSceneDataFound(data);
 			mSceneObject = GameObject.Find ("screen000(Clone)");
 			mCustomSceneRender = mSceneObject.GetComponentInChildren<MeshRenderer>();
@@ -626,11 +626,11 @@ public class SceneManager : Framework {
 		
 		maskTex.LoadImage(System.IO.File.ReadAllBytes(filename));
 		mSceneMaskObject.SetActive(true);
-		Renderer[] rs = mSceneMaskObject.GetComponentsInChildren<Renderer>();
-		for(int i = 0 ; i < rs.Length ; i++) {
-			if(rs[i].material.shader.name.Equals("UtwCustom/TextureWithAlpha")) {
-				rs[i].material.SetTexture("_Alpha" , maskTex);
-				rs[i].material.mainTexture = GetTexture();
+		Renderer[] renderers = mSceneMaskObject.GetComponentsInChildren<Renderer>();
+		for(int i = 0 ; i < renderers.Length ; i++) {
+			if(renderers[i].material.shader.name.Equals("UtwCustom/TextureWithAlpha")) {
+				renderers[i].material.SetTexture("_Alpha" , maskTex);
+				renderers[i].material.mainTexture = GetTexture();
 			}
 		}
 	}
