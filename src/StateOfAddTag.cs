@@ -96,14 +96,14 @@ public class StateOfAddTag : State
                     {
                         if (framedatapropertys[i].mKey.Equals("dft"))
                         {
-                            FrameDataProperty.DefaultProperty temp = (FrameDataProperty.DefaultProperty)framedatapropertys[i];
+                            FrameDataProperty.DefaultProperty defaultProperty = (FrameDataProperty.DefaultProperty)framedatapropertys[i];
                             // A "dft" property mutes the video before it runs. Its callback clears
                             // itself and restores the volume only when the property is a video
                             // background.
-                            temp.mCallBack = delegate()
+                            defaultProperty.mCallBack = delegate()
                             {
-                                temp.mCallBack = null;
-                                if (temp.isVBG)
+                                defaultProperty.mCallBack = null;
+                                if (defaultProperty.isVBG)
                                 {
                                     XcodeToUnity.OnSetVideoVolume(1);
                                 }
@@ -222,11 +222,11 @@ public class StateOfAddTag : State
                     {
                         if (propertes[i].mKey.Equals("dft"))
                         {
-                            FrameDataProperty.DefaultProperty temp = (FrameDataProperty.DefaultProperty)propertes[i];
-                            temp.mCallBack = delegate()
+                            FrameDataProperty.DefaultProperty defaultProperty = (FrameDataProperty.DefaultProperty)propertes[i];
+                            defaultProperty.mCallBack = delegate()
                             {
-                                temp.mCallBack = null;
-                                if (temp.isVBG)
+                                defaultProperty.mCallBack = null;
+                                if (defaultProperty.isVBG)
                                 {
                                     XcodeToUnity.OnSetVideoVolume(1);
                                 }
@@ -586,13 +586,13 @@ public class StateOfAddTag : State
             }
             else
             {
-                IDictionary<string, object> dictionary = new Dictionary<string, object>();
-                dictionary.Add("tagId", mFocusGameObject.name);
+                IDictionary<string, object> tagUpdate = new Dictionary<string, object>();
+                tagUpdate.Add("tagId", mFocusGameObject.name);
                 // Each component is formatted with "{0:0.##}" in the invariant culture: at most two
                 // decimals and no group separator, so 1234.567 becomes "1234.57".
-                dictionary.Add("rot", string.Empty + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localEulerAngles.x) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localEulerAngles.y) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localEulerAngles.z));
-                dictionary.Add("pos", string.Empty + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localPosition.x) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localPosition.y) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localPosition.z));
-                XcodeToUnity.OnUpdateTagPosition(JsonWriter.Serialize(dictionary));
+                tagUpdate.Add("rot", string.Empty + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localEulerAngles.x) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localEulerAngles.y) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localEulerAngles.z));
+                tagUpdate.Add("pos", string.Empty + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localPosition.x) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localPosition.y) + "," + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.##}", mFocusGameObject.transform.localPosition.z));
+                XcodeToUnity.OnUpdateTagPosition(JsonWriter.Serialize(tagUpdate));
             }
             mFocusGameObject = null;
         }
@@ -640,8 +640,8 @@ public class StateOfAddTag : State
                 }
                 Vector3 angle = Vector3.zero;
 
-                Pose3D p = Cardboard.SDK.HeadPose;
-                angle = p.Orientation.eulerAngles;
+                Pose3D headPose = Cardboard.SDK.HeadPose;
+                angle = headPose.Orientation.eulerAngles;
 
                 // This branch runs when the head pose looks straight up or down with no roll. In
                 // that case the fov-per-pixel factors are paired the other way round from the
@@ -773,8 +773,8 @@ public class StateOfAddTag : State
 
             Vector3 angle = Vector3.zero;
 
-            Pose3D p = Cardboard.SDK.HeadPose;
-            angle = p.Orientation.eulerAngles;
+            Pose3D headPose = Cardboard.SDK.HeadPose;
+            angle = headPose.Orientation.eulerAngles;
 
 
 

@@ -343,9 +343,9 @@ public class StateOfPlayVideo : State
 
     public void playRecodeProcess()
     {
-        RecordDataList mrecordDataList = FrameworkManager.Instance.mVideoFramework.mRecordDataList;
+        RecordDataList recordDataList = FrameworkManager.Instance.mVideoFramework.mRecordDataList;
         // Plays all clips once from the first to the last; assumes the list is not empty.
-        FrameworkManager.Instance.StartCoroutine(PlayClipProcess(mrecordDataList.GetByIndex(0), mrecordDataList.GetByIndex(mrecordDataList.Count - 1), false));
+        FrameworkManager.Instance.StartCoroutine(PlayClipProcess(recordDataList.GetByIndex(0), recordDataList.GetByIndex(recordDataList.Count - 1), false));
     }
 
     public StateMachine.StateName mPrevStateName;
@@ -386,16 +386,16 @@ public class StateOfPlayVideo : State
                 FrameworkManager.Instance.mVideoFramework.mRecordDataList.Count == 0)
             {
                 StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
-                Sticker mSticker;
+                Sticker sticker;
                 for (int ni = 0; ni < stickerManager.sortedStickers.Count; ++ni )
                 {
-                    mSticker = stickerManager.GetSicker(stickerManager.sortedStickers[ni]);
-                    if (mSticker != null)
+                    sticker = stickerManager.GetSicker(stickerManager.sortedStickers[ni]);
+                    if (sticker != null)
                     {
-                        AnimationControl.setBeginFrame(mSticker.characters[Character.Position.RIGHT], 0);
-                        if (mSticker.isMultiCharacter)
+                        AnimationControl.setBeginFrame(sticker.characters[Character.Position.RIGHT], 0);
+                        if (sticker.isMultiCharacter)
                         {
-                            AnimationControl.setBeginFrame(mSticker.characters[Character.Position.LEFT], 0);
+                            AnimationControl.setBeginFrame(sticker.characters[Character.Position.LEFT], 0);
                         }
                     }
                 }
@@ -408,9 +408,9 @@ public class StateOfPlayVideo : State
                 if (videoFramework.mRecordDataList.Count == 0)
                 {
                     data = new RecordData(0, 0, false);
-                    FrameDataProperty.DefaultProperty pp = (FrameDataProperty.DefaultProperty)data.mPropertys[0];
+                    FrameDataProperty.DefaultProperty defaultProperty = (FrameDataProperty.DefaultProperty)data.mPropertys[0];
                     videoFramework.mRecordDataList.add(data);
-                    data.mLastBackGround = pp.mScenePath;
+                    data.mLastBackGround = defaultProperty.mScenePath;
                 }
                 
                 // mDefaultMaxFrame overrides the single-clip limit whenever it is not zero; the
@@ -442,16 +442,16 @@ public class StateOfPlayVideo : State
                 FrameworkManager.Instance.mVideoFramework.mRecordDataList.Count == 0)
             {
                 StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
-                Sticker mSticker;
+                Sticker sticker;
                 for (int ni = 0; ni < stickerManager.sortedStickers.Count; ++ni)
                 {
-                    mSticker = stickerManager.GetSicker(stickerManager.sortedStickers[ni]);
-                    if (mSticker != null)
+                    sticker = stickerManager.GetSicker(stickerManager.sortedStickers[ni]);
+                    if (sticker != null)
                     {
-                        AnimationControl.setBeginFrame(mSticker.characters[Character.Position.RIGHT], 0);
-                        if (mSticker.isMultiCharacter)
+                        AnimationControl.setBeginFrame(sticker.characters[Character.Position.RIGHT], 0);
+                        if (sticker.isMultiCharacter)
                         {
-                            AnimationControl.setBeginFrame(mSticker.characters[Character.Position.LEFT], 0);
+                            AnimationControl.setBeginFrame(sticker.characters[Character.Position.LEFT], 0);
                         }
                     }
                 }
@@ -466,9 +466,9 @@ public class StateOfPlayVideo : State
                     // The VR variant passes an extra true flag to the blank record, unlike the
                     // merge-mode branch.
                     data = new RecordData(0, 0, false, true);
-                    FrameDataProperty.DefaultProperty pp = (FrameDataProperty.DefaultProperty)data.mPropertys[0];
+                    FrameDataProperty.DefaultProperty defaultProperty = (FrameDataProperty.DefaultProperty)data.mPropertys[0];
                     videoFramework.mRecordDataList.add(data);
-                    data.mLastBackGround = pp.mScenePath;
+                    data.mLastBackGround = defaultProperty.mScenePath;
                 }
                 
 
@@ -594,9 +594,9 @@ public class StateOfPlayVideo : State
             // y = 经度方向上
             Pose3D head = Cardboard.SDK.HeadPose;
             Vector3 camere = mVrEditCamera.transform.eulerAngles;
-            float tmp = Mathf.Deg2Rad * camere.z;
-            float z1 = Mathf.Cos(tmp);
-            float z2 = Mathf.Sin(tmp);
+            float cameraRoll = Mathf.Deg2Rad * camere.z;
+            float z1 = Mathf.Cos(cameraRoll);
+            float z2 = Mathf.Sin(cameraRoll);
             float wz1 = fOffsetX * z1 + fOffsetY * z2;
             float wz2 = fOffsetY * z1 - fOffsetX * z2; 
             float fovY = mVrEditCamera.fieldOfView;
