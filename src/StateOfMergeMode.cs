@@ -470,9 +470,9 @@ public class StateOfMergeMode : State
 			this.stickerManager = FrameworkManager.Instance.mStickerFramework;
 			FrameworkManager.Instance.StartCoroutine (OnWaitForMergeVideoInit ());
 			
-			GameObject obj = GameObject.Find (ResourceManager.TRASH_BUTTON);
-			if (obj != null) {
-				MeshRenderer renderer = obj.GetComponent<MeshRenderer>();
+			GameObject trashButton = GameObject.Find (ResourceManager.TRASH_BUTTON);
+			if (trashButton != null) {
+				MeshRenderer renderer = trashButton.GetComponent<MeshRenderer>();
 				renderer.enabled = true;
 			}
 		}
@@ -1126,8 +1126,8 @@ public class StateOfMergeMode : State
 		if (FrameworkManager.Instance.mVideoFramework.mIsRecord) {
 			
 			if (mHitObject != null && mHitObject.name.ToLower ().StartsWith ("text")) {
-				Vector3 o = FrameworkManager.Instance.mVideoFramework.mTextProperty.mTextObject.transform.localPosition;
-				FrameworkManager.Instance.mVideoFramework.mTextProperty.SetPos (o);
+				Vector3 textPos = FrameworkManager.Instance.mVideoFramework.mTextProperty.mTextObject.transform.localPosition;
+				FrameworkManager.Instance.mVideoFramework.mTextProperty.SetPos (textPos);
 			}
 			else {
 				
@@ -1143,8 +1143,8 @@ public class StateOfMergeMode : State
 			XcodeToUnity.OnPauseVideoBackGround (false);
 		} else {
 			
-			Vector3 pos0 = FrameworkManager.Instance.mVideoFramework.mTextProperty.mTextObject.transform.localPosition;
-			FrameworkManager.Instance.mVideoFramework.mTextProperty.SetPos (pos0);
+			Vector3 textPos = FrameworkManager.Instance.mVideoFramework.mTextProperty.mTextObject.transform.localPosition;
+			FrameworkManager.Instance.mVideoFramework.mTextProperty.SetPos (textPos);
 			StateData data = FrameworkManager.Instance.mResourceManager.mStateData;
 			// The text JSON is refreshed only while saving is enabled.
 			if (data.isSave) {

@@ -35,18 +35,18 @@ public class StateOfRecordEditor : State
             }
         }
 
-        bool res = false;
+        bool allReady = false;
         // Waits, one frame per check, until every clip reports its video property file ready.
-        while (!res)
+        while (!allReady)
         {
-            res = true;
+            allReady = true;
             for (int ni = 0; ni < propertylist.Count; ++ni)
             {
-                res &= propertylist[ni].OnCheckVideoPropertyFileOk();
+                allReady &= propertylist[ni].OnCheckVideoPropertyFileOk();
             }
             yield return new WaitForEndOfFrame();
         }
-        List<string> mArrayList = new List<string>();
+        List<string> capturePaths = new List<string>();
         SceneManager sceneManager = FrameworkManager.Instance.mSceneManager;
         while (beginIndex < propertylist.Count)
         {
@@ -64,18 +64,18 @@ public class StateOfRecordEditor : State
 
             // The active render texture is swapped for the read and restored afterwards so other
             // rendering is unaffected.
-            RenderTexture temp = RenderTexture.active;
+            RenderTexture previousActive = RenderTexture.active;
             RenderTexture.active = sceneManager.mSecondCamera.targetTexture;
             sceneManager.mDrawCanvas.ReadPixels(new Rect(0, 0, 640, 640), 0, 0);
             sceneManager.mDrawCanvas.Apply();
-            RenderTexture.active = temp;
+            RenderTexture.active = previousActive;
 
             File.WriteAllBytes(list.GetByIndex(beginIndex).mCaptureFilePath, sceneManager.mDrawCanvas.EncodeToPNG());
-            mArrayList.Add(list.GetByIndex(beginIndex).mCaptureFilePath);
+            capturePaths.Add(list.GetByIndex(beginIndex).mCaptureFilePath);
             ++beginIndex;
         }
 
-        XcodeToUnity.OnCreateScreenShotReady(JsonWriter.Serialize(mArrayList));
+        XcodeToUnity.OnCreateScreenShotReady(JsonWriter.Serialize(capturePaths));
 
         // After all captures the editor returns to the first clip.
         mVideoFramework.SetClip(mVideoFramework.mRecordDataList.GetByIndex(0).mRecordDataId);

@@ -211,10 +211,10 @@ public class StateOfStore : State
         }
         // Every pick, including one that toggles an effect off, replaces the recorded choice with
         // this item.
-        VideoFramework mVideoFramework = FrameworkManager.Instance.mVideoFramework;
-        mVideoFramework.clearChoice();
-        mVideoFramework.setChoice(characterId, animationid, animationpkgid, true);
-        mVideoFramework.choiceExport();
+        VideoFramework videoFramework = FrameworkManager.Instance.mVideoFramework;
+        videoFramework.clearChoice();
+        videoFramework.setChoice(characterId, animationid, animationpkgid, true);
+        videoFramework.choiceExport();
     }
 
     private void OnWaitCharacterReady()
