@@ -157,14 +157,14 @@ public class StateOfMultiVideo : State
 				}
 				// UI mode defaults to 2. It becomes 1 if any user's first animation row has type
 				// "1".
-				int type = 2;
+				int uiMode = 2;
 				foreach (User user in mCharacterManager.mUsers.Values)
 				{
 					// mAnimationDatas[0] is assumed to exist for every user; an empty list would
 					// throw here.
 					if (user.mFocusCharacter.mAnimationDatas [0].ContainsKey ("type") && user.mFocusCharacter.mAnimationDatas [0] ["type"].ToString ().Equals ("1"))
 					{
-						type = 1;
+						uiMode = 1;
 						break;
 					}
 				}
@@ -197,7 +197,7 @@ public class StateOfMultiVideo : State
 				rightuser.mFocusCharacter.ResumeItems ();
 				FrameworkManager.Instance.mResourceManager.mStateData.Save ();
 				Log.E ("reset character texture!!!! end");
-				XcodeToUnity.OnSetUIMode (type);
+				XcodeToUnity.OnSetUIMode (uiMode);
 				// OnUnity3dReady is sent to the host only on the first full initialisation.
 				if (!mStateInfo.isInit)
 				{
@@ -354,8 +354,8 @@ public class StateOfMultiVideo : State
 			return;
 		}
 
-		IDictionary blob = (IDictionary)userData;
-		string userId = (string)blob ["user_id"];
+		IDictionary userInfo = (IDictionary)userData;
+		string userId = (string)userInfo ["user_id"];
 		mLastPlayAnimationUserId = userId;
 		bool bTargetUser = userId.Equals ("2");
 		int animationId = int.Parse (data [0] ["id"]);

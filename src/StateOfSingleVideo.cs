@@ -245,12 +245,12 @@ public class StateOfSingleVideo : State
 			return;
 		}
 
-		IDictionary blob = (IDictionary)userData;
-		string userId = (string)blob ["user_id"];
+		IDictionary userInfo = (IDictionary)userData;
+		string userId = (string)userInfo ["user_id"];
 		bool bTargetUser = userId.Equals ("2");
 		// A character id that differs from the loaded one rebuilds the character. The play is then
 		// retried from the creation callback.
-		int npcCharacterId = (int)blob ["character_id"];
+		int npcCharacterId = (int)userInfo ["character_id"];
 		int animationId = int.Parse (data [0] ["id"]);
 		Character character = mCharacterManager.mUsers.ContainsKey (userId) ? mCharacterManager.mUsers [userId].mFocusCharacter : null;
 		if (character != null)
@@ -258,7 +258,7 @@ public class StateOfSingleVideo : State
 			character.mLastAnimationId = animationId;
 		}
 
-		bool bIsHistory = (bool)blob ["is_history"];
+		bool bIsHistory = (bool)userInfo ["is_history"];
 		// History playback is skipped for a character on the left.
 		if (bIsHistory)
 		{
