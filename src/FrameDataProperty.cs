@@ -1819,8 +1819,7 @@ public class FrameDataProperty
         {
             base.ReadJson(ref jsonobject, list, data);
             string[] poss;
-            string pos = jsonobject["pos"].ToString();
-            poss = pos.Split(new char[] { ',' });
+            poss = jsonobject["pos"].ToString().Split(new char[] { ',' });
             mPos.Set(float.Parse(poss[0]), float.Parse(poss[1]), float.Parse(poss[2]));
         }
 
