@@ -36,7 +36,7 @@ public class StateOfVrEditor : State
 	private float backGroundAngle = 0;
 	private bool isLockMin = false;
 	private bool isLockMax = false;
-	private ScreenOrientation mKeep;
+	private ScreenOrientation mLastOrientation;
 
 	public GameObject mFocusGameObject = null;
 	public Vector3 mSceneAngle;
@@ -305,7 +305,7 @@ public class StateOfVrEditor : State
 		{
 			return;
 		}
-		Vector3 v = gameobject.transform.localEulerAngles;
+		Vector3 headEuler = gameobject.transform.localEulerAngles;
 		if (ErrorHandle.mGyroscope == false)
 		{
 			gameobject.transform.localEulerAngles = new Vector3 (0, 0, -90);
@@ -317,19 +317,19 @@ public class StateOfVrEditor : State
 		{
 			// Roll lock comes from the video framework for the current z; it is reapplied at the
 			// end of this branch so the user cannot tilt the head off the strip.
-			float lockY = FrameworkManager.Instance.mVideoFramework.getlockSceneAngle (v.z);
+			float lockY = FrameworkManager.Instance.mVideoFramework.getlockSceneAngle (headEuler.z);
 			if (FrameworkManager.Instance.mVideoFramework.vrSceneAngle < 360f)
 			{
 				if (lastTimeAngle == Vector3.zero)
 				{
 					lastTimeAngle = gameobject.transform.localEulerAngles;
 				}
-				float sceanA = FrameworkManager.Instance.mVideoFramework.vrCameraAngle;
-				sceanA = sceanA + gameobject.transform.eulerAngles.y;
+				float viewCentre = FrameworkManager.Instance.mVideoFramework.vrCameraAngle;
+				viewCentre = viewCentre + gameobject.transform.eulerAngles.y;
 				// Only values above 360 are wrapped. Negative values are not.
-				while (sceanA > 360)
+				while (viewCentre > 360)
 				{
-					sceanA -= 360f;
+					viewCentre -= 360f;
 				}
 				backGroundAngle = FrameworkManager.Instance.mVideoFramework.vrSceneAngle;
 
@@ -360,10 +360,10 @@ public class StateOfVrEditor : State
 				float lockSceneLeft = sceneAngleY - backGroundAngle * 0.5f;
 
 
-				// Edges of the camera view around sceanA. Right is the centre minus half the FOV,
+				// Edges of the camera view around viewCentre. Right is the centre minus half the FOV,
 				// left is the centre plus half, which is the yaw sign this method uses.
-				float cameraRight = sceanA - (cameraAngle * 0.5f);
-				float cameraLeft = sceanA + (cameraAngle * 0.5f);
+				float cameraRight = viewCentre - (cameraAngle * 0.5f);
+				float cameraLeft = viewCentre + (cameraAngle * 0.5f);
 
 				if (addAngle != 0)
 				{
@@ -411,7 +411,7 @@ public class StateOfVrEditor : State
 						Vector3 downDegree = Utility.degreeToVector (cameraLeft);
 						Vector3 upDegree = Utility.degreeToVector (lockSceneRight);
 						Vector3 downUpCross = Vector3.Cross (downDegree, upDegree);
-						float result1 = downUpCross.y;
+						float edgeCross = downUpCross.y;
 						float downUpangle = Utility.dot (downDegree, upDegree);
 
 						// Past 180 degrees the y of the cross product reports the wrong turning
@@ -420,11 +420,11 @@ public class StateOfVrEditor : State
 						    && downUpangle > ErrorHandle.mVrCameraFov) 
 						{
 							
-							result1 = downUpCross.y * -1;
+							edgeCross = downUpCross.y * -1;
 
 						}
 						isLockMin = false;
-						if (result1 > 0)
+						if (edgeCross > 0)
 						{
 							isLockMax = true;
 						}
@@ -436,17 +436,17 @@ public class StateOfVrEditor : State
 						Vector3 upDegree = Utility.degreeToVector (lockSceneLeft);
 						Vector3 downUpCross = Vector3.Cross (downDegree, upDegree);
 						float downUpangle = Utility.dot (downDegree, upDegree);
-						float result2 = downUpCross.y;
+						float edgeCross = downUpCross.y;
 
 						if (Utility.check_angle_more180 (downDegree, upDegree) == true 
 						    && downUpangle > 1.0f) 
 						{
-							result2 = downUpCross.y * -1;
+							edgeCross = downUpCross.y * -1;
 
 						}
 
 						isLockMax = false;
-						if (result2 > 0)
+						if (edgeCross > 0)
 						{
 							isLockMin = true;
 						}
@@ -514,7 +514,7 @@ public class StateOfVrEditor : State
 		else
 		{
 			backGroundAngle = 0;
-			float lockY = FrameworkManager.Instance.mVideoFramework.getlockSceneAngle (v.z);
+			float lockY = FrameworkManager.Instance.mVideoFramework.getlockSceneAngle (headEuler.z);
 			gameobject.transform.localEulerAngles = new Vector3 (gameobject.transform.localEulerAngles.x,
 				gameobject.transform.localEulerAngles.y, lockY);
 		}
@@ -524,7 +524,7 @@ public class StateOfVrEditor : State
 	public void onUpdate()
 	{
 		//TIP: 設定刪除桶座標
-		Vector3 v3 = vrEditCamera.WorldToScreenPoint (trash_button.transform.position);
+		Vector3 trashScreenPos = vrEditCamera.WorldToScreenPoint (trash_button.transform.position);
 		Vector3 EditView = vrEditCamera.ViewportToScreenPoint (Vector3.one);
 		Vector3 zero = vrEditCamera.ViewportToScreenPoint (Vector3.zero);
 		float new_x,new_y;
@@ -589,8 +589,8 @@ public class StateOfVrEditor : State
 			vrEditCamera.transform.localEulerAngles = ErrorHandle.mVRZ270;
 			break;
 		}
-		// mKeep is assigned here and read nowhere else in this class.
-		mKeep = Screen.orientation;
+		// mLastOrientation is assigned here and read nowhere else in this class.
+		mLastOrientation = Screen.orientation;
 
 	}
 
@@ -787,7 +787,7 @@ public class StateOfVrEditor : State
 
 
 			Pose3D headPose = Cardboard.SDK.HeadPose;
-			Vector3 mHeaderPose = ErrorHandle.mGyroscope ? headPose.Orientation.eulerAngles : Vector3.zero;
+			Vector3 headAngles = ErrorHandle.mGyroscope ? headPose.Orientation.eulerAngles : Vector3.zero;
 			bool isUp = false;
 			if (Input.deviceOrientation == DeviceOrientation.LandscapeLeft
 				|| Input.deviceOrientation == DeviceOrientation.LandscapeRight)
@@ -812,9 +812,9 @@ public class StateOfVrEditor : State
 					clickTime.Stop ();
 				}
 
-				if (mHeaderPose.x >= 89.99 && mHeaderPose.z == 0)
+				if (headAngles.x >= 89.99 && headAngles.z == 0)
 				{
-					float degree = mHeaderPose.z * Mathf.Deg2Rad;
+					float degree = headAngles.z * Mathf.Deg2Rad;
 					float cosA = Mathf.Cos (degree);
 					float sinA = Mathf.Sin (degree);
 					float result_x = xMove * cosA + yMove * sinA;
@@ -854,14 +854,14 @@ public class StateOfVrEditor : State
 					}
 					
 				}
-				else if (mHeaderPose.x == 270 && mFocusEulAngle.z == 0)
+				else if (headAngles.x == 270 && mFocusEulAngle.z == 0)
 				{
 					//do nothing
 				}
 				else
 				{
 
-					float degree = mHeaderPose.z * Mathf.Deg2Rad;
+					float degree = headAngles.z * Mathf.Deg2Rad;
 					float cosA = Mathf.Cos (degree);
 					float sinA = Mathf.Sin (degree);
 					float result_x = xMove * cosA + yMove * sinA;
@@ -914,7 +914,7 @@ public class StateOfVrEditor : State
 			}
 			else
 			{
-				float degree = mHeaderPose.z * Mathf.Deg2Rad;
+				float degree = headAngles.z * Mathf.Deg2Rad;
 				float cosA = Mathf.Cos (degree);
 				float sinA = Mathf.Sin (degree);
 
@@ -966,12 +966,12 @@ public class StateOfVrEditor : State
 					//lock SceneAngle , backGroundAngle = cylinder angle
 					backGroundAngle = FrameworkManager.Instance.mVideoFramework.vrSceneAngle;
 					//only rotation with vrScene y
-					float v3y = vrScene.transform.localEulerAngles.y;
+					float sceneAngleY = vrScene.transform.localEulerAngles.y;
 					//calculation with focus camera means shooting zone
-					float cameraAngleRight = v3y + (backGroundAngle * 0.5f) + heightAngle ;
+					float cameraAngleRight = sceneAngleY + (backGroundAngle * 0.5f) + heightAngle ;
 					float axisYAngleRight = axisY + (vrEditCamera.fieldOfView * 0.5f);
 
-					float cameraAngleLeft = v3y - (backGroundAngle * 0.5f) + heightAngle;
+					float cameraAngleLeft = sceneAngleY - (backGroundAngle * 0.5f) + heightAngle;
 					float axisYAngleLeft = axisY - (vrEditCamera.fieldOfView * 0.5f);
 
 					if (axisYAngleRight > 360)
@@ -1002,15 +1002,15 @@ public class StateOfVrEditor : State
 						Vector3 upDegree = Utility.degreeToVector (cameraAngleRight);
 						Vector3 downUpCross = Vector3.Cross (downDegree, upDegree);
 						float downUpangle = Utility.dot (downDegree, upDegree);
-						float result = downUpCross.y;
+						float edgeCross = downUpCross.y;
 						if (Utility.check_angle_more180 (downDegree, upDegree) == true 
 							&& downUpangle > ErrorHandle.mVrCameraFov) 
 						{
-							result = downUpCross.y * -1;
+							edgeCross = downUpCross.y * -1;
 
 						}
 
-						if (result > 0)
+						if (edgeCross > 0)
 						{
 							return;
 
@@ -1022,15 +1022,15 @@ public class StateOfVrEditor : State
 						Vector3 upDegree = Utility.degreeToVector (cameraAngleLeft);
 						Vector3 downUpCross = Vector3.Cross (downDegree, upDegree);
 						float downUpangle = Utility.dot (downDegree, upDegree);
-						float result = downUpCross.y;
+						float edgeCross = downUpCross.y;
 						if (Utility.check_angle_more180 (downDegree, upDegree) == true 
 							&& downUpangle > 1.0f) 
 						{
-							result = downUpCross.y * -1;
+							edgeCross = downUpCross.y * -1;
 
 						}
 						isLockMax = false;
-						if (result > 0)
+						if (edgeCross > 0)
 						{
 
 							return;
@@ -1058,7 +1058,7 @@ public class StateOfVrEditor : State
 				}
 				// The scene is turned only while the combined pitch stays outside the 80..330
 				// band.
-				if (mSceneAngle.x + widthAngle + mHeaderPose.x > 330 || mSceneAngle.x + widthAngle + mHeaderPose.x < 80)
+				if (mSceneAngle.x + widthAngle + headAngles.x > 330 || mSceneAngle.x + widthAngle + headAngles.x < 80)
 				{
 					vrScene.transform.localEulerAngles = new Vector3 (mSceneAngle.x, mSceneAngle.y + heightAngle, mSceneAngle.z);
 				}
@@ -1205,8 +1205,8 @@ public class StateOfVrEditor : State
 			{
 				// Character names are split on '_'. Parts 1 and 2 form the key, so a name needs at
 				// least three parts.
-				string[] temp1 = Utility.getChatacterName (hitObject).Split ('_');
-				string key =  temp1 [1] + "_" + temp1 [2];
+				string[] nameParts = Utility.getChatacterName (hitObject).Split ('_');
+				string key =  nameParts [1] + "_" + nameParts [2];
 
 				XcodeToUnity.OnSingleClick (key);
 			}
@@ -1236,19 +1236,19 @@ public class StateOfVrEditor : State
 			if (sticker != null)
 			{
 				//rebase for multi character  2014/5/21
-				VideoFramework instance = FrameworkManager.Instance.mVideoFramework;
-				instance.clearChoice ();
+				VideoFramework videoFramework = FrameworkManager.Instance.mVideoFramework;
+				videoFramework.clearChoice ();
 				if (sticker.isMultiCharacter)
 				{
-					instance.setChoice (sticker.characters[Character.Position.RIGHT], true);
-					instance.setChoice (sticker.characters[Character.Position.LEFT], true);
+					videoFramework.setChoice (sticker.characters[Character.Position.RIGHT], true);
+					videoFramework.setChoice (sticker.characters[Character.Position.LEFT], true);
 
 				}
 				else 
 				{
-					instance.setChoice (sticker.focusCharacter,true);
+					videoFramework.setChoice (sticker.focusCharacter,true);
 				}
-				instance.choiceExport();
+				videoFramework.choiceExport();
 				XcodeToUnity.OnLongClick(sticker.focusCharacter.characterId);
 
 				if (trash_button != null)
