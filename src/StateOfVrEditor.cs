@@ -542,8 +542,7 @@ public class StateOfVrEditor : State
 		// is scaled by the edit view's longer side, and the ray is sampled 4.5 units out. Example:
 		// a 1280-wide view gives an inset of 88 by 120 px.
 		Ray ray = vrEditCamera.ScreenPointToRay (new Vector3 (new_x, EditView.y - new_y));
-		Vector3 reuslt = ray.GetPoint (4.5f);
-		trash_button.transform.position = reuslt;
+		trash_button.transform.position = ray.GetPoint (4.5f);
 		//TIP: 設定UI旋轉
 		switch (Screen.orientation)
 		{
@@ -1188,10 +1187,7 @@ public class StateOfVrEditor : State
 	public RaycastHit[] hitAllObject(Vector3 viewPos)
 	{
 		Ray ray = vrEditCamera.ViewportPointToRay (viewPos);
-		RaycastHit[] hit;
-		hit = Physics.RaycastAll (ray);
-
-		return hit;
+		return Physics.RaycastAll (ray);
 	}
 
 
