@@ -238,7 +238,7 @@ public class StateOfVrPlayMode : State
 			// because setVrMode uses all of them.
 			setVrMode (mVrScreenMode);
 
-			XcodeToUnity.OnState (15);
+			XcodeToUnity.OnState ((int)StateMachine.StateName.VRPLAY_MODE);
 			XcodeToUnity.OnUnity3dReady ();
 
 			// Same remove-then-add pattern for the per-frame update, so onUpdate runs once per

@@ -1804,7 +1804,7 @@ public class VideoFramework : Framework
         FrameworkManager.Instance.mStickerFramework.onStickerChange();
         XcodeToUnity.OnLoadResourceReady(string.Empty);
         XcodeToUnity.OnUnity3dReady();
-        XcodeToUnity.OnState(13);
+        XcodeToUnity.OnState((int)StateMachine.StateName.UIMERGE_MODE);
         mSetWorkFolder = false;
     }
 
