@@ -508,20 +508,20 @@ public class StateOfVrPlayMode : State
         // not support
     }
 
-	public void setVRList(string[] array)
+	public void setVRList(string[] ids)
 	{
-		Log.E ("mIdlist = " + mVrIdList.Count + ":" + array.Length);
+		Log.E ("mIdlist = " + mVrIdList.Count + ":" + ids.Length);
 		mGetVrlist = false;
 		// An empty batch marks the list as finished, so getVrList makes no further requests.
-		if (array.Length == 0) 
+		if (ids.Length == 0) 
 		{
 			mVrlistFinish = true;
 		}
 		// Ids are appended, not replaced, so the list grows page by page; the same id sent twice
 		// is stored twice.
-		for (int i = 0; i < array.Length; i++) 
+		for (int i = 0; i < ids.Length; i++) 
 		{
-			mVrIdList.Add (array [i]);
+			mVrIdList.Add (ids [i]);
 		}
 	}
 
@@ -815,11 +815,11 @@ public class StateOfVrPlayMode : State
 		{
 			return;
 		}
-		Vector3 pospos = Camera.main.ScreenToViewportPoint (pos);
-        Vector3 moveto = mVrMainCamera.ViewportToScreenPoint(pospos);
-        float mdis_X = moveto.x - mFocusPos.x;
-        float mdis_Y = -(moveto.y - mFocusPos.y);
-        Vector3 vec = mVrMainCamera.ViewportToScreenPoint(Vector3.one);
+		Vector3 viewPos = Camera.main.ScreenToViewportPoint (pos);
+        Vector3 moveto = mVrMainCamera.ViewportToScreenPoint(viewPos);
+        float moveX = moveto.x - mFocusPos.x;
+        float moveY = -(moveto.y - mFocusPos.y);
+        Vector3 viewSize = mVrMainCamera.ViewportToScreenPoint(Vector3.one);
 		Log.E ("OnEventTouchMov:" + moveto + ":" + mFocusPos + ":" + Camera.main.gameObject.name);
 		movDistance = Vector3.Distance (mFocusPos, moveto);
 		// A drag of more than 13 pixels marks the touch as a swipe, so lifting the finger does not
@@ -836,18 +836,18 @@ public class StateOfVrPlayMode : State
 		float cosVal = Mathf.Cos (tempMainAngleZ);
 		float sinVal = Mathf.Sin (tempMainAngleZ);
 		// 矫正坐标方向
-		float txdis = mdis_X * cosVal + mdis_Y * sinVal;
-		float tydis = mdis_Y * cosVal - mdis_X * sinVal;
+		float correctedX = moveX * cosVal + moveY * sinVal;
+		float correctedY = moveY * cosVal - moveX * sinVal;
         
 		float fov = mVrMainCamera.fieldOfView;
-		float tfov = Utility.getCurrentScreenFov (mVrMainCamera);
+		float horizontalFov = Utility.getCurrentScreenFov (mVrMainCamera);
 		// Degrees per pixel: a 60 degree view across 1080 pixels turns the scene about 0.056
 		// degrees per pixel of drag.
-		float current_diff_x = tfov / vec.x;
-		float current_diff_y = fov / vec.y;
-		float txx = current_diff_x * txdis;
-		float tyy = current_diff_y * tydis;
-		float mVrEditCameraEulerY = mSceneAngle.x + txx + headerangle.x;
+		float current_diff_x = horizontalFov / viewSize.x;
+		float current_diff_y = fov / viewSize.y;
+		float angleX = current_diff_x * correctedX;
+		float angleY = current_diff_y * correctedY;
+		float combinedPitch = mSceneAngle.x + angleX + headerangle.x;
 		if (mBackgroundModel == VR_BGMODEL.VR_CYLINDER) 
 		{
 			// The limits apply only to a partial panorama, wider than the camera view and less
@@ -855,76 +855,76 @@ public class StateOfVrPlayMode : State
 			if(FrameworkManager.Instance.mVideoFramework.vrSceneAngle != 0 && FrameworkManager.Instance.mVideoFramework.vrSceneAngle < 360f 
 				&& FrameworkManager.Instance.mVideoFramework.vrSceneAngle > mVrMainCamera.fieldOfView)
 			{
-				float cameratAngle = FrameworkManager.Instance.mVideoFramework.vrCameraAngle;
-				cameratAngle += ErrorHandle.mGyroscope ? Cardboard.SDK.HeadPose.Orientation.eulerAngles.y : 0;
-				if (cameratAngle > 360f) {
-					cameratAngle -= 360f;
+				float cameraAngle = FrameworkManager.Instance.mVideoFramework.vrCameraAngle;
+				cameraAngle += ErrorHandle.mGyroscope ? Cardboard.SDK.HeadPose.Orientation.eulerAngles.y : 0;
+				if (cameraAngle > 360f) {
+					cameraAngle -= 360f;
 				}
                 mBackgroundAngle = FrameworkManager.Instance.mVideoFramework.vrSceneAngle;
-                float c_mFieldOfView = Utility.getCurrentScreenFov(mVrMainCamera);
+                float visibleFov = Utility.getCurrentScreenFov(mVrMainCamera);
                 if (mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_FULLSCREEN)
                 {
                     // In fullscreen, a panorama narrower than the visible field of view is not
                     // turned by drag at all.
-                    if (mBackgroundAngle < c_mFieldOfView)
+                    if (mBackgroundAngle < visibleFov)
                     {
                         return;
                     }
-					mBackgroundAngle -= (c_mFieldOfView - mVrMainCamera.fieldOfView);
+					mBackgroundAngle -= (visibleFov - mVrMainCamera.fieldOfView);
                 }
-				float oldangle = mVrScene.transform.localEulerAngles.y ;
-				float maxValue;
-				float minValue;
-				float mFieldOfView = mVrEditCamera.fieldOfView;
-				// bga and minValue are the panorama's two edges after this move, and minMinvalue
-				// and maxValue are the view's edges; all four are brought into 0..360 before they
-				// are compared.
-				float bga = oldangle + mBackgroundAngle * 0.5f + txx;
+				float sceneYaw = mVrScene.transform.localEulerAngles.y ;
+				float viewUpperEdge;
+				float sceneLowerEdge;
+				float editFov = mVrEditCamera.fieldOfView;
+				// sceneUpperEdge and sceneLowerEdge are the panorama's two edges after this move, and
+				// viewLowerEdge and viewUpperEdge are the view's edges; all four are brought into
+				// 0..360 before they are compared.
+				float sceneUpperEdge = sceneYaw + mBackgroundAngle * 0.5f + angleX;
 				if (mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_HOME) {
-					bga = oldangle + mBackgroundAngle * 0.5f + tyy;
+					sceneUpperEdge = sceneYaw + mBackgroundAngle * 0.5f + angleY;
 				}
-				maxValue = cameratAngle + mFieldOfView * 0.5f;
-				minValue = oldangle - mBackgroundAngle * 0.5f + txx;
+				viewUpperEdge = cameraAngle + editFov * 0.5f;
+				sceneLowerEdge = sceneYaw - mBackgroundAngle * 0.5f + angleX;
 				if (mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_HOME) {
-					minValue = oldangle - mBackgroundAngle * 0.5f + tyy;
+					sceneLowerEdge = sceneYaw - mBackgroundAngle * 0.5f + angleY;
 				}
-				float minMinvalue = cameratAngle - mFieldOfView * 0.5f;
-				if (maxValue > 360) {
-					maxValue -= 360;
+				float viewLowerEdge = cameraAngle - editFov * 0.5f;
+				if (viewUpperEdge > 360) {
+					viewUpperEdge -= 360;
 				}
-				if (maxValue < 0) {
-					maxValue += 360;
+				if (viewUpperEdge < 0) {
+					viewUpperEdge += 360;
 				}
-				if (minMinvalue < 0) {
-					minMinvalue += 360;
+				if (viewLowerEdge < 0) {
+					viewLowerEdge += 360;
 				} 
-				if (minMinvalue > 360)
+				if (viewLowerEdge > 360)
                 {
-                    minMinvalue -= 360;
+                    viewLowerEdge -= 360;
                 }
-                if (bga > 360)
+                if (sceneUpperEdge > 360)
                 {
-                    bga -= 360;
+                    sceneUpperEdge -= 360;
                 }
-				if (bga < 0) {
-					bga += 360;
+				if (sceneUpperEdge < 0) {
+					sceneUpperEdge += 360;
 				}
-				if (minValue > 360)
+				if (sceneLowerEdge > 360)
                 {
-                    minValue -= 360;
+                    sceneLowerEdge -= 360;
                 }
-                if (minValue < 0)
+                if (sceneLowerEdge < 0)
                 {
-					minValue = 360 + minValue;
+					sceneLowerEdge = 360 + sceneLowerEdge;
                 }
                 // If either panorama edge would enter the view, the move is dropped and the touch
                 // origin is reset to the current finger position, so the scene stays at its edge.
-                if (minMinvalue < maxValue)
+                if (viewLowerEdge < viewUpperEdge)
                 {
-                    if ((minMinvalue <= minValue && minValue <= maxValue) || (minMinvalue <= bga && bga <= maxValue))
+                    if ((viewLowerEdge <= sceneLowerEdge && sceneLowerEdge <= viewUpperEdge) || (viewLowerEdge <= sceneUpperEdge && sceneUpperEdge <= viewUpperEdge))
                     {
 						mFocusPos = moveto;
-						mSceneAngle.y = oldangle;
+						mSceneAngle.y = sceneYaw;
                         return;
                     }
                 }
@@ -932,20 +932,20 @@ public class StateOfVrPlayMode : State
 				{
 					// The view wraps past 0 degrees here, so the test runs separately on the two
 					// parts, up to 360 and from 0.
-					if ((minValue > minMinvalue && minValue < 360) || (bga > minMinvalue && bga < 360) || (minValue < maxValue && minValue >= 0) || (bga < maxValue && bga >= 0))
+					if ((sceneLowerEdge > viewLowerEdge && sceneLowerEdge < 360) || (sceneUpperEdge > viewLowerEdge && sceneUpperEdge < 360) || (sceneLowerEdge < viewUpperEdge && sceneLowerEdge >= 0) || (sceneUpperEdge < viewUpperEdge && sceneUpperEdge >= 0))
 					{
 						mFocusPos = moveto;
-						mSceneAngle.y = oldangle;
+						mSceneAngle.y = sceneYaw;
                         return;
 					}
 				}
                // The scene only turns while the combined pitch value is above 330 or below 80.
-               if ((mVrEditCameraEulerY > 330 || mVrEditCameraEulerY < 80))
+               if ((combinedPitch > 330 || combinedPitch < 80))
                 {
 					if (mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_HOME) {
-						mVrScene.transform.localEulerAngles = new Vector3 (mSceneAngle.x, mSceneAngle.y + tyy, mSceneAngle.z);
+						mVrScene.transform.localEulerAngles = new Vector3 (mSceneAngle.x, mSceneAngle.y + angleY, mSceneAngle.z);
 					} else {
-						mVrScene.transform.localEulerAngles = new Vector3 (mSceneAngle.x, mSceneAngle.y + txx, mSceneAngle.z);
+						mVrScene.transform.localEulerAngles = new Vector3 (mSceneAngle.x, mSceneAngle.y + angleX, mSceneAngle.z);
 					}
                 }
 			}
@@ -954,13 +954,13 @@ public class StateOfVrPlayMode : State
 		if (mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_HOME) 
 		{
 			Log.E ("set vrScene = " + mVrScene.transform.localEulerAngles);
-			mVrScene.transform.localEulerAngles = new Vector3 (mSceneAngle.x, mSceneAngle.y + tyy, mSceneAngle.z);
+			mVrScene.transform.localEulerAngles = new Vector3 (mSceneAngle.x, mSceneAngle.y + angleY, mSceneAngle.z);
 		} 
 		else 
 		{
-			if ((mVrEditCameraEulerY > 330 || mVrEditCameraEulerY < 80))
+			if ((combinedPitch > 330 || combinedPitch < 80))
             {
-                mVrScene.transform.localEulerAngles = new Vector3(mSceneAngle.x, mSceneAngle.y + txx, mSceneAngle.z);
+                mVrScene.transform.localEulerAngles = new Vector3(mSceneAngle.x, mSceneAngle.y + angleX, mSceneAngle.z);
 
 				Log.E("set vrScene = " + mVrScene.transform.localEulerAngles);
             }
@@ -975,22 +975,22 @@ public class StateOfVrPlayMode : State
 		}
         if (mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_FULLSCREEN || mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_HOME)
         {
-			Vector3 viewand = Camera.main.ScreenToViewportPoint (pos);
+			Vector3 viewPos = Camera.main.ScreenToViewportPoint (pos);
 
 			if(mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_HOME)
 			{
 				// The in-app view is rotated 90 degrees, so viewport x and y are swapped and one
 				// is mirrored before the ray is cast.
-				viewand = new Vector3(1 -viewand.y, viewand.x, 0);
+				viewPos = new Vector3(1 -viewPos.y, viewPos.x, 0);
 			}
 			if (!mIsDisableTag) {
-				Ray ray = mVrMainCamera.ViewportPointToRay (viewand);
-				RaycastHit[] list = Physics.RaycastAll (ray, Mathf.Infinity);
-				for (int i = 0; i < list.Length; i++) {
+				Ray ray = mVrMainCamera.ViewportPointToRay (viewPos);
+				RaycastHit[] hits = Physics.RaycastAll (ray, Mathf.Infinity);
+				for (int i = 0; i < hits.Length; i++) {
 					// Only hits under vrScene count; the walk up the parents stops at the first
 					// object tagged "tag", and only the first such hit is reported.
-					if (list [i].transform.root.name.Equals ("vrScene")) {
-						Transform tag = list [i].transform;
+					if (hits [i].transform.root.name.Equals ("vrScene")) {
+						Transform tag = hits [i].transform;
 						Debug.LogError ("hit object = " + tag.name);
 						while (tag != null && !tag.tag.Equals ("tag")) {
 							tag = tag.parent;
@@ -1012,7 +1012,7 @@ public class StateOfVrPlayMode : State
 
     public void onVrPlayUpdateHeader(GameObject gameobject)
     {
-        Vector3 eular = gameobject.transform.localEulerAngles;
+        Vector3 headEuler = gameobject.transform.localEulerAngles;
         // Without a gyroscope the head is held at a fixed pose every update.
         if (!ErrorHandle.mGyroscope)
         {
@@ -1020,7 +1020,7 @@ public class StateOfVrPlayMode : State
             gameobject.transform.localScale = Vector3.one;
             return;
         }
-		float tempAngle = FrameworkManager.Instance.mVideoFramework.getlockSceneAngle (eular.z);
+		float lockedRoll = FrameworkManager.Instance.mVideoFramework.getlockSceneAngle (headEuler.z);
 
         if (mBackgroundModel == VR_BGMODEL.VR_CYLINDER && FrameworkManager.Instance.mVideoFramework.vrSceneAngle != 0)
         {
@@ -1036,90 +1036,90 @@ public class StateOfVrPlayMode : State
                     mIsResetLastHeadAngle = false;
                     return;
                 }
-                float cameratAngle = FrameworkManager.Instance.mVideoFramework.vrCameraAngle;
-                cameratAngle += gameobject.transform.eulerAngles.y;
-                while (cameratAngle > 360f)
+                float cameraAngle = FrameworkManager.Instance.mVideoFramework.vrCameraAngle;
+                cameraAngle += gameobject.transform.eulerAngles.y;
+                while (cameraAngle > 360f)
                 {
-                    cameratAngle -= 360f;
+                    cameraAngle -= 360f;
                 }
 
                 mBackgroundAngle = FrameworkManager.Instance.mVideoFramework.vrSceneAngle;
-                float c_mFieldOfView = Utility.getCurrentScreenFov(mVrMainCamera);
+                float visibleFov = Utility.getCurrentScreenFov(mVrMainCamera);
 
                 if (mVrScreenMode == VR_SCREEN_MODE.VR_SCREEN_MODE_FULLSCREEN)
                 {
-                    if (mBackgroundAngle < c_mFieldOfView)
+                    if (mBackgroundAngle < visibleFov)
                     {
                         FrameworkManager.Instance.mVideoFramework.resetSceneAngle();
                         Vector3 euler = gameobject.transform.localEulerAngles;
-                        gameobject.transform.localEulerAngles = new Vector3(ErrorHandle.mLocakCameraAngleX, euler.y, tempAngle);
+                        gameobject.transform.localEulerAngles = new Vector3(ErrorHandle.mLocakCameraAngleX, euler.y, lockedRoll);
                         mLastHeaderAngle = euler;
                         return;
                     }
-					mBackgroundAngle -= (c_mFieldOfView - mVrMainCamera.fieldOfView);
+					mBackgroundAngle -= (visibleFov - mVrMainCamera.fieldOfView);
                 }
-                float theoldangle = mVrScene.transform.localEulerAngles.y;
-                float mFieldOfView = mVrEditCamera.fieldOfView;
+                float sceneYaw = mVrScene.transform.localEulerAngles.y;
+                float editFov = mVrEditCamera.fieldOfView;
                 // Head turn since the last update; a wrap such as 350 to 10 degrees gives -340,
                 // which becomes +20 below.
-                float mdis = gameobject.transform.localEulerAngles.y - mLastHeaderAngle.y;
-                Vector3 theOldAngle = mVrScene.transform.localEulerAngles;
-				float max = theoldangle + mBackgroundAngle * 0.5f;
-				float min = theoldangle - mBackgroundAngle * 0.5f;
-				float mMax = cameratAngle - mFieldOfView * 0.5f;
-				float mMin = cameratAngle + mFieldOfView * 0.5f;
-                if (mdis != 0)
+                float headTurn = gameobject.transform.localEulerAngles.y - mLastHeaderAngle.y;
+                Vector3 sceneEuler = mVrScene.transform.localEulerAngles;
+				float sceneUpperEdge = sceneYaw + mBackgroundAngle * 0.5f;
+				float sceneLowerEdge = sceneYaw - mBackgroundAngle * 0.5f;
+				float viewLowerEdge = cameraAngle - editFov * 0.5f;
+				float viewUpperEdge = cameraAngle + editFov * 0.5f;
+                if (headTurn != 0)
                 {
-                    if (max > 360)
+                    if (sceneUpperEdge > 360)
                     {
-                        max -= 360;
+                        sceneUpperEdge -= 360;
                     }
-                    if (max < 0)
+                    if (sceneUpperEdge < 0)
                     {
-                        max = 360f + max;
+                        sceneUpperEdge = 360f + sceneUpperEdge;
                     }
-                    if (mMax > 360)
+                    if (viewLowerEdge > 360)
                     {
-                        mMax -= 360;
+                        viewLowerEdge -= 360;
                     }
-                    if (mMax < 0)
+                    if (viewLowerEdge < 0)
                     {
-                        mMax = 360f + mMax;
+                        viewLowerEdge = 360f + viewLowerEdge;
                     }
-                    if (mMin > 360)
+                    if (viewUpperEdge > 360)
                     {
-                        mMin -= 360;
+                        viewUpperEdge -= 360;
                     }
-                    if (mMin < 0)
+                    if (viewUpperEdge < 0)
                     {
-                        mMin = 360f + mMin;
+                        viewUpperEdge = 360f + viewUpperEdge;
                     }
-					if (min > 360)
+					if (sceneLowerEdge > 360)
 					{
-						min -= 360;
+						sceneLowerEdge -= 360;
 					}
-					if (min < 0)
+					if (sceneLowerEdge < 0)
 					{
-						min = 360f + min;
+						sceneLowerEdge = 360f + sceneLowerEdge;
 					}
 
-					if (mdis < -180) // 当方向向左 即增加
+					if (headTurn < -180) // 当方向向左 即增加
 					{
-						mdis += 360;
+						headTurn += 360;
 
 					} 
-					else if (mdis > 180)
+					else if (headTurn > 180)
 					{
-						mdis -= 360;
+						headTurn -= 360;
 					}
 					// The sign of the cross product's y shows which side of the panorama edge the
 					// view edge is on; crossing it sets a lock for the direction the head is
 					// turning and clears the other lock.
-					if (mdis > 0) 
+					if (headTurn > 0) 
 					{
-						Vector3 minport = Utility.degreeToVector (mMin);
-						Vector3 maxPort = Utility.degreeToVector (max);
-						Vector3 crossVal = Vector3.Cross (minport, maxPort);
+						Vector3 viewEdgeDir = Utility.degreeToVector (viewUpperEdge);
+						Vector3 sceneEdgeDir = Utility.degreeToVector (sceneUpperEdge);
+						Vector3 crossVal = Vector3.Cross (viewEdgeDir, sceneEdgeDir);
 						float clockVal = crossVal.y;
 						mIsLockMin = false;
 						if (clockVal > 0) 
@@ -1127,11 +1127,11 @@ public class StateOfVrPlayMode : State
 							mIsLockMax = true;
 						}
 					}
-					else if (mdis < 0) 
+					else if (headTurn < 0) 
 					{
-						Vector3 minport = Utility.degreeToVector (mMax);
-						Vector3 maxPort = Utility.degreeToVector (min);
-						Vector3 crossVal = Vector3.Cross (minport, maxPort);
+						Vector3 viewEdgeDir = Utility.degreeToVector (viewLowerEdge);
+						Vector3 sceneEdgeDir = Utility.degreeToVector (sceneLowerEdge);
+						Vector3 crossVal = Vector3.Cross (viewEdgeDir, sceneEdgeDir);
 						float clockVal = crossVal.y;
 						mIsLockMax = false;
 						if (clockVal < 0) 
@@ -1143,26 +1143,26 @@ public class StateOfVrPlayMode : State
 					{
 						// While locked, the scene turns along with the head, so the panorama edge
 						// stays fixed at the edge of the view.
-						mVrScene.transform.localEulerAngles = new Vector3 (theOldAngle.x, theOldAngle.y + mdis, theOldAngle.z);
-						mLastHeaderAngle.y = theOldAngle.y + mdis;
+						mVrScene.transform.localEulerAngles = new Vector3 (sceneEuler.x, sceneEuler.y + headTurn, sceneEuler.z);
+						mLastHeaderAngle.y = sceneEuler.y + headTurn;
 					} 
 					else 
 					{
-						float maxAngle = mMax;
+						float maxAngle = viewLowerEdge;
 						float oldMaxAngle = mBackgroundAngle / 2;
-						if (min > max) {
-							if ((mMin < min && mMin > max) || (mMax < min && mMax > max)) {
-								if (mdis > 0) {
-									maxAngle = mMin;
+						if (sceneLowerEdge > sceneUpperEdge) {
+							if ((viewUpperEdge < sceneLowerEdge && viewUpperEdge > sceneUpperEdge) || (viewLowerEdge < sceneLowerEdge && viewLowerEdge > sceneUpperEdge)) {
+								if (headTurn > 0) {
+									maxAngle = viewUpperEdge;
 									oldMaxAngle = -mBackgroundAngle / 2;
 								}
 								mLastHeaderAngle.y = maxAngle + oldMaxAngle;
 							}
 						} else {
-							if (mMin > max || mMin < min || mMax > max || mMax < min) {
-									if(mdis > 0)
+							if (viewUpperEdge > sceneUpperEdge || viewUpperEdge < sceneLowerEdge || viewLowerEdge > sceneUpperEdge || viewLowerEdge < sceneLowerEdge) {
+									if(headTurn > 0)
 									{
-										maxAngle = mMin;
+										maxAngle = viewUpperEdge;
 										oldMaxAngle = -mBackgroundAngle / 2;
 									}
 
@@ -1176,7 +1176,7 @@ public class StateOfVrPlayMode : State
             }
             // Pitch is forced to mLocakCameraAngleX and roll to the locked scene angle; only the
             // yaw follows the head.
-            gameobject.transform.localEulerAngles = new Vector3(ErrorHandle.mLocakCameraAngleX, gameobject.transform.localEulerAngles.y, tempAngle);
+            gameobject.transform.localEulerAngles = new Vector3(ErrorHandle.mLocakCameraAngleX, gameobject.transform.localEulerAngles.y, lockedRoll);
             mLastHeaderAngle = gameobject.transform.localEulerAngles;
         }
         else
@@ -1219,8 +1219,8 @@ public class StateOfVrPlayMode : State
 				modelFile = "Prefabs/VRLowCylinder";
 			}
 		}
-		Object prefabs1 = Resources.Load (modelFile);
-		mVrBackground = Object.Instantiate (prefabs1) as GameObject;
+		Object modelPrefab = Resources.Load (modelFile);
+		mVrBackground = Object.Instantiate (modelPrefab) as GameObject;
 		mVrBackground.transform.parent = mVrScene.transform;
 		mVrBackground.transform.localEulerAngles = Vector3.zero;
 		texture = (Texture2D)FrameworkManager.Instance.mResourceManager.GetValue (ResourceManager.VRVIDEOTEXTURE);
