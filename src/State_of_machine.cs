@@ -76,16 +76,16 @@ public abstract class State
     /// </summary>
     public virtual void EquipAccessorySet(string characterId, string ids, string pkgids)
     {
-        StickerManager sticker = FrameworkManager.Instance.mStickerFramework;
+        StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
         Character character = null;
         // In CHANGE_PHOTO the right-hand character is always used and characterId is ignored.
         if (FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME == StateMachine.StateName.CHANGE_PHOTO)
         {
-            character = sticker.GetRightCharacter();
+            character = stickerManager.GetRightCharacter();
         }
         else
         {
-            character = sticker.GetCharacterFromCharacterId(characterId);
+            character = stickerManager.GetCharacterFromCharacterId(characterId);
         }
         if (character != null)
         {
@@ -136,15 +136,15 @@ public abstract class State
             StateData data = FrameworkManager.Instance.mResourceManager.mStateData;
             data.mCustomBackGroundPath = imagePath;
             data.Save();
-            SceneManager temp = FrameworkManager.Instance.mSceneManager;
+            SceneManager sceneManager = FrameworkManager.Instance.mSceneManager;
             // An end of -1 goes with start and current 0 on both the VBG and send counters, so the
             // new background plays from its first frame.
-            temp.mVBGStartTime = 0;
-            temp.mVBGEndTime = -1;
-            temp.mVBGFrame = 0;
-            temp.sendBeginFrame = 0;
-            temp.sendEndFrame = -1;
-            temp.sendCurrentFrame = 0;
+            sceneManager.mVBGStartTime = 0;
+            sceneManager.mVBGEndTime = -1;
+            sceneManager.mVBGFrame = 0;
+            sceneManager.sendBeginFrame = 0;
+            sceneManager.sendEndFrame = -1;
+            sceneManager.sendCurrentFrame = 0;
             // A single recorded clip was made against the old background, so it is cleared.
             // Multi-clip lists are kept.
             if (FrameworkManager.Instance.mVideoFramework.mRecordDataList.mIsSingleClip)
@@ -161,13 +161,13 @@ public abstract class State
             StateData data = FrameworkManager.Instance.mResourceManager.mVRStateData;
             data.mCustomBackGroundPath = imagePath;
             data.Save();
-            SceneManager temp = FrameworkManager.Instance.mSceneManager;
-            temp.mVBGStartTime = 0;
-            temp.mVBGEndTime = -1;
-            temp.mVBGFrame = 0;
-            temp.sendBeginFrame = 0;
-            temp.sendEndFrame = -1;
-            temp.sendCurrentFrame = 0;
+            SceneManager sceneManager = FrameworkManager.Instance.mSceneManager;
+            sceneManager.mVBGStartTime = 0;
+            sceneManager.mVBGEndTime = -1;
+            sceneManager.mVBGFrame = 0;
+            sceneManager.sendBeginFrame = 0;
+            sceneManager.sendEndFrame = -1;
+            sceneManager.sendCurrentFrame = 0;
             if (FrameworkManager.Instance.mVideoFramework.mRecordDataList.mIsSingleClip)
             {
                 FrameworkManager.Instance.mVideoFramework.mRecordDataList.Clear();
@@ -221,34 +221,34 @@ public abstract class State
     /// </summary>
     public void OutAnimationChoiceExport(Sticker sticker)
     {
-        VideoFramework mVideoFramework = FrameworkManager.Instance.mVideoFramework;
+        VideoFramework videoFramework = FrameworkManager.Instance.mVideoFramework;
 
-        mVideoFramework.clearChoice();
+        videoFramework.clearChoice();
         StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
 
 
         Character focusCharacter = sticker.focusCharacter;
         if (sticker.animationCategory == 1)
         {
-            mVideoFramework.setChoice(sticker.characters[Character.Position.LEFT], true);
-            mVideoFramework.setChoice(sticker.characters[Character.Position.RIGHT], true);
+            videoFramework.setChoice(sticker.characters[Character.Position.LEFT], true);
+            videoFramework.setChoice(sticker.characters[Character.Position.RIGHT], true);
         }
         else if (sticker.animationCategory == 0)
         {
-            mVideoFramework.setChoice(focusCharacter, true);
+            videoFramework.setChoice(focusCharacter, true);
         }
         else
         {
-            mVideoFramework.setChoice(focusCharacter, true);
+            videoFramework.setChoice(focusCharacter, true);
         }
 
-        Character mCharacterEnv = stickerManager.GetEnvCharacter();
-        Character mCharacterFilter = stickerManager.GetFilterCharacter();
+        Character envCharacter = stickerManager.GetEnvCharacter();
+        Character filterCharacter = stickerManager.GetFilterCharacter();
 
-        mVideoFramework.setChoice(mCharacterEnv, mCharacterEnv.IsVisible);
-        mVideoFramework.setChoice(mCharacterFilter, mCharacterFilter.IsVisible);
+        videoFramework.setChoice(envCharacter, envCharacter.IsVisible);
+        videoFramework.setChoice(filterCharacter, filterCharacter.IsVisible);
 
-        mVideoFramework.choiceExport();
+        videoFramework.choiceExport();
     }
 
     /// <summary>
@@ -269,7 +269,7 @@ public abstract class State
         {
             if (type == 2)
             {
-                Character mCharacterEnv = stickerManager.GetEnvCharacter();
+                Character envCharacter = stickerManager.GetEnvCharacter();
                 StateData data = FrameworkManager.Instance.mResourceManager.mStateData;
                 if (STATE_NAME.Equals(StateMachine.StateName.VR_EDITOR_MODE))
                 {
@@ -277,9 +277,9 @@ public abstract class State
                 }
                 // Choosing the animation that is already loaded hides the layer. Nothing is saved
                 // in that case, so the stored mEnvVisible keeps its old value.
-                if (mCharacterEnv.mAnimationId.Equals(animationid) && mCharacterEnv.mAnimationPkgId.Equals(animationpkgid))
+                if (envCharacter.mAnimationId.Equals(animationid) && envCharacter.mAnimationPkgId.Equals(animationpkgid))
                 {
-                    mCharacterEnv.Show(false);
+                    envCharacter.Show(false);
                 }
                 else
                 {
@@ -294,15 +294,15 @@ public abstract class State
             }
             else if (type == 3)
             {
-                Character mCharacterFilter = stickerManager.GetFilterCharacter();
+                Character filterCharacter = stickerManager.GetFilterCharacter();
                 StateData data = FrameworkManager.Instance.mResourceManager.mStateData;
                 if (STATE_NAME.Equals(StateMachine.StateName.VR_EDITOR_MODE))
                 {
                     data = FrameworkManager.Instance.mResourceManager.mVRStateData;
                 }
-                if (mCharacterFilter.mAnimationId.Equals(animationid) && mCharacterFilter.mAnimationPkgId.Equals(animationpkgid))
+                if (filterCharacter.mAnimationId.Equals(animationid) && filterCharacter.mAnimationPkgId.Equals(animationpkgid))
                 {
-                    mCharacterFilter.Show(false);
+                    filterCharacter.Show(false);
                 }
                 else
                 {
@@ -325,17 +325,17 @@ public abstract class State
                 if (characterId.Length > 0)
                 {
                     stickId = characterId.Split('_')[0];
-                    Sticker tsticker = stickerManager.GetSicker(stickId);
-                    if (tsticker != null)
+                    Sticker existingSticker = stickerManager.GetSicker(stickId);
+                    if (existingSticker != null)
                     {
 
                         // If the category matches and the type is not 4, the existing sticker is
                         // reused and the method returns. In every other case the old sticker is
                         // removed and rebuilt below under the same id.
-                        if (type != 4 && tsticker.animationCategory.Equals(type))
+                        if (type != 4 && existingSticker.animationCategory.Equals(type))
                         {
-                            tsticker.PlayAnimation(characterId, animationid, animationpkgid, type);
-                            OutAnimationChoiceExport(tsticker);
+                            existingSticker.PlayAnimation(characterId, animationid, animationpkgid, type);
+                            OutAnimationChoiceExport(existingSticker);
                             Log.E("isSave = " + isSave);
                             if (isSave)
                             {
@@ -350,7 +350,7 @@ public abstract class State
                             }
                             return;
                         }
-                        stickerManager.RemoveSticker(tsticker.stickerId);
+                        stickerManager.RemoveSticker(existingSticker.stickerId);
                     }
                 }
                 else
@@ -389,16 +389,16 @@ public abstract class State
     {
         if (STATE_NAME.Equals(StateMachine.StateName.CHANGE_PHOTO))
         {
-            StickerManager sticker = FrameworkManager.Instance.mStickerFramework;
-            Character mCharacter = sticker.GetRightCharacter();
-            mCharacter.EquiptWithPKGId(id, pkgid, false);
+            StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
+            Character character = stickerManager.GetRightCharacter();
+            character.EquiptWithPKGId(id, pkgid, false);
             string ids;
             string pkgids;
-            mCharacter.Avatar.GetEquipItems(out ids, out pkgids);
-            mCharacter = FrameworkManager.Instance.mStickerFramework.GetCharacterFromCharacterId(characterId);
-            if (mCharacter != null)
+            character.Avatar.GetEquipItems(out ids, out pkgids);
+            character = FrameworkManager.Instance.mStickerFramework.GetCharacterFromCharacterId(characterId);
+            if (character != null)
             {
-                mCharacter.EquiptWithPKGId(id, pkgid, STATE_NAME.Equals(StateMachine.StateName.UIMERGE_MODE) || STATE_NAME.Equals(StateMachine.StateName.CHANGE_PHOTO));
+                character.EquiptWithPKGId(id, pkgid, STATE_NAME.Equals(StateMachine.StateName.UIMERGE_MODE) || STATE_NAME.Equals(StateMachine.StateName.CHANGE_PHOTO));
             }
             XcodeToUnity.RefreshAccessoryStatus(STATE_NAME.Equals(StateMachine.StateName.UIMERGE_MODE) || STATE_NAME.Equals(StateMachine.StateName.CHANGE_PHOTO), pkgids, ids, characterId);
         }
@@ -412,16 +412,16 @@ public abstract class State
     {
         if (STATE_NAME.Equals(StateMachine.StateName.CHANGE_PHOTO))
         {
-            StickerManager sticker = FrameworkManager.Instance.mStickerFramework;
-            Character mCharacter = sticker.GetRightCharacter();
-            mCharacter.UnEquip(id, pkgid, false);
+            StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
+            Character character = stickerManager.GetRightCharacter();
+            character.UnEquip(id, pkgid, false);
             string ids;
             string pkgids;
-            mCharacter.Avatar.GetEquipItems(out ids, out pkgids);
-            mCharacter = FrameworkManager.Instance.mStickerFramework.GetCharacterFromCharacterId(characterId);
-            if (mCharacter != null)
+            character.Avatar.GetEquipItems(out ids, out pkgids);
+            character = FrameworkManager.Instance.mStickerFramework.GetCharacterFromCharacterId(characterId);
+            if (character != null)
             {
-                mCharacter.EquiptWithPKGIds(ids, pkgids, STATE_NAME.Equals(StateMachine.StateName.UIMERGE_MODE) || STATE_NAME.Equals(StateMachine.StateName.CHANGE_PHOTO));
+                character.EquiptWithPKGIds(ids, pkgids, STATE_NAME.Equals(StateMachine.StateName.UIMERGE_MODE) || STATE_NAME.Equals(StateMachine.StateName.CHANGE_PHOTO));
             }
             XcodeToUnity.RefreshAccessoryStatus(STATE_NAME.Equals(StateMachine.StateName.UIMERGE_MODE) || STATE_NAME.Equals(StateMachine.StateName.CHANGE_PHOTO), pkgids, ids, characterId);
         }
