@@ -365,7 +365,7 @@ public class Sticker
 						if (c1.isReady () && c2.isReady ()) {
 							if (mInitData != null) {
 									// "frame" is required whenever init data is present.
-									mFrame = (float)float.Parse (mInitData ["frame"].ToString ());
+									mFrame = float.Parse (mInitData ["frame"].ToString ());
 							}
 							// Categories 5 and 6 skip setting the begin frame on the characters.
 							if(animationCategory.Equals(6) || animationCategory.Equals(5)){
@@ -404,7 +404,7 @@ public class Sticker
 				} else if (characters.Count == 1 && !isMultiCharacter) {
 						if (characters [Character.Position.RIGHT].isReady ()) {
 								if (mInitData != null) {
-										mFrame = (float)float.Parse (mInitData ["frame"].ToString ());
+										mFrame = float.Parse (mInitData ["frame"].ToString ());
 								}
 			
 				// Category 5 seeks the movie texture instead of the animation.
@@ -940,7 +940,7 @@ public class Sticker
 				focusCharacter.movieTexture.Pause = true;
 				double id = focusCharacter.movieTexture.PlayPosition;
 				// At 30 fps a frame maps to seconds, e.g. frame 45 becomes 1.5 seconds of movie.
-				float playNow = Sticker.step * (float)frame;
+				float playNow = Sticker.step * frame;
 				
 				focusCharacter.movieTexture.PlayPosition = playNow;
 				
