@@ -140,15 +140,15 @@ public class Sticker
 							if(FrameworkManager.Instance.mVideoFramework.mIsVr){
 								multiPlayerPivot.transform.localScale = Vector3.one;
 								//vr mode fix rotation
-								GameObject pivot2 = new GameObject();
-								pivot2.name = "position";
+								GameObject positionNode = new GameObject();
+								positionNode.name = "position";
 								// In VR the characters hang under a child "position" node pushed
 								// out along z; ToJson and the multi scale accessors rely on this
 								// node being child 0 of the pivot.
-								pivot2.transform.localPosition = new Vector3(0,0,ErrorHandle.mChaeckDistance);
+								positionNode.transform.localPosition = new Vector3(0,0,ErrorHandle.mChaeckDistance);
 
-								pivot2.transform.parent = multiPlayerPivot.transform;
-								pivot2.transform.localEulerAngles = new Vector3(12.12147f,0,0);
+								positionNode.transform.parent = multiPlayerPivot.transform;
+								positionNode.transform.localEulerAngles = new Vector3(12.12147f,0,0);
 								// Saved "scal", "rot", "pos" and "multiname" are read with the
 								// indexer, so restored multi data must contain all four keys or
 								// this throws.
@@ -157,13 +157,13 @@ public class Sticker
 								multiPlayerPivot.transform.localPosition = Utility.ParserToVector3(mInitData["pos"].ToString());
 								multiPlayerPivot.name = mInitData["multiname"].ToString();
 	
-								c1.mGameObject.transform.parent = pivot2.transform;
-								c2.mGameObject.transform.parent = pivot2.transform;
+								c1.mGameObject.transform.parent = positionNode.transform;
+								c2.mGameObject.transform.parent = positionNode.transform;
 
 								// "mscale" is optional and only written when the pivot has a
 								// child; it restores the VR inner node scale.
 								if(mInitData.ContainsKey("mscale")){
-									pivot2.transform.localScale = Utility.ParserToVector3(mInitData["mscale"].ToString());
+									positionNode.transform.localScale = Utility.ParserToVector3(mInitData["mscale"].ToString());
 								}
 							}else{
 								multiPlayerPivot.transform.localScale =  Utility.ParserToVector3(mInitData["scal"].ToString());
@@ -181,17 +181,17 @@ public class Sticker
 								multiPlayerPivot.transform.localScale = Vector3.one;
 
 								//vr mode fix the rotation;
-								GameObject pivot2 = new GameObject();
-								pivot2.name = "position";
-								pivot2.transform.localPosition = new Vector3(0,0,ErrorHandle.mChaeckDistance);
+								GameObject positionNode = new GameObject();
+								positionNode.name = "position";
+								positionNode.transform.localPosition = new Vector3(0,0,ErrorHandle.mChaeckDistance);
 								Vector3 mainEuler =  stateEditor.vrMainCamera.transform.eulerAngles;
-								pivot2.transform.parent = multiPlayerPivot.transform;
+								positionNode.transform.parent = multiPlayerPivot.transform;
 
 								// Faces the pivot back toward the camera: pitch is negated and yaw
 								// turned by 180 degrees so the sticker ends up in front of the
 								// viewer.
 								multiPlayerPivot.transform.localEulerAngles = new Vector3 (-mainEuler.x, mainEuler.y - 180,0 );
-								pivot2.transform.localEulerAngles = ErrorHandle.mVrFixRot;
+								positionNode.transform.localEulerAngles = ErrorHandle.mVrFixRot;
 								// Unity returns euler x in 0..360. Pitch between 50 and 100 is
 								// clamped to 50 and between 180 and 300 to 300, limiting tilt to
 								// about 50 degrees either way; e.g. 75 becomes 50, 250 becomes
@@ -210,10 +210,10 @@ public class Sticker
 								
 								
 								multiPlayerPivot.transform.localScale = Vector3.one;
-								pivot2.transform.localScale = new Vector3(ErrorHandle.mVRScaleNormalRatio,ErrorHandle.mVRScaleNormalRatio,ErrorHandle.mVRScaleNormalRatio);
+								positionNode.transform.localScale = new Vector3(ErrorHandle.mVRScaleNormalRatio,ErrorHandle.mVRScaleNormalRatio,ErrorHandle.mVRScaleNormalRatio);
 								
-								c1.mGameObject.transform.parent = pivot2.transform;
-								c2.mGameObject.transform.parent = pivot2.transform;
+								c1.mGameObject.transform.parent = positionNode.transform;
+								c2.mGameObject.transform.parent = positionNode.transform;
 								multiPlayerPivot.name = "MultiPlayerPivot_" + this.stickerId;
 							}else{
 								// getIndex picks one of several preset spawn slots so successive
@@ -519,8 +519,8 @@ public class Sticker
 						// The character id must contain an underscore; the part after the first
 						// one names the position. The other character plays the same clip as the
 						// passive mirror.
-						var str = characterId.Split ('_') [1];
-						Character.Position position = (Character.Position)System.Enum.Parse (typeof(Character.Position), str);
+						var positionName = characterId.Split ('_') [1];
+						Character.Position position = (Character.Position)System.Enum.Parse (typeof(Character.Position), positionName);
 						Character c = null;
 						Character c2 = null;
 								c = characters [position];
@@ -630,9 +630,9 @@ public class Sticker
 								mFrameAddress.Add (int.Parse (valuePair.Key), frameAdd);
 						}
 				} else {
-						Dictionary<int,List<float>> obj = data ["frameaddress"] as Dictionary<int,List<float>>;
-						if (obj != null) {
-								foreach (KeyValuePair<int,List<float>> valuePair in obj) {
+						Dictionary<int,List<float>> listMap = data ["frameaddress"] as Dictionary<int,List<float>>;
+						if (listMap != null) {
+								foreach (KeyValuePair<int,List<float>> valuePair in listMap) {
 										mFrameAddress.Add (valuePair.Key, valuePair.Value);
 								}
 						} else {
@@ -848,10 +848,10 @@ public class Sticker
 						Vector3 oldScale = focusCharacter.mGameObject.transform.localScale;
 						// The inner position x is mirrored too, so an offset child stays on the
 						// same screen side.
-						Vector3 checkFlipZ = focusCharacter.GameObject.transform.localPosition;
+						Vector3 oldPosition = focusCharacter.GameObject.transform.localPosition;
 						focusCharacter.mGameObject.transform.localScale = new Vector3 (oldScale.x * -1, oldScale.y, oldScale.z);
 						focusCharacter.GameObject.transform.localEulerAngles = new Vector3(euler.x,360-euler.y,euler.z);
-						focusCharacter.GameObject.transform.localPosition = new Vector3(checkFlipZ.x * -1,checkFlipZ.y,checkFlipZ.z);
+						focusCharacter.GameObject.transform.localPosition = new Vector3(oldPosition.x * -1,oldPosition.y,oldPosition.z);
 
 						focusCharacter.resetAvatar();
 						focusCharacter.resetEffect();
@@ -938,13 +938,13 @@ public class Sticker
 				double duration = focusCharacter.movieTexture.Duration;
 				focusCharacter.movieTexture.SeekKeyFrame = true;
 				focusCharacter.movieTexture.Pause = true;
-				double id = focusCharacter.movieTexture.PlayPosition;
+				double previousPosition = focusCharacter.movieTexture.PlayPosition;
 				// At 30 fps a frame maps to seconds, e.g. frame 45 becomes 1.5 seconds of movie.
 				float playNow = Sticker.step * frame;
 				
 				focusCharacter.movieTexture.PlayPosition = playNow;
 				
-				Log.E ("focusCharacter.movieTexture.PlayPosition = " + playNow +":"+id);
+				Log.E ("focusCharacter.movieTexture.PlayPosition = " + playNow +":"+previousPosition);
 				
 			}
 		}
