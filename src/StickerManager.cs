@@ -28,8 +28,8 @@ public class StickerManager : Framework
 	/// </summary>
 	public string AddSticker(string guidString, string animationId,string animationPkgId, int animationCategory, Sticker.OnCreateFinish finishCallBack)
 	{
-		bool flag = animationCategory == 0 || animationCategory == 1;
-		Sticker sticker = new Sticker(guidString, animationId, animationPkgId, animationCategory, animationCategory == 1, flag, flag, finishCallBack);
+		bool needFaceAndAvatar = animationCategory == 0 || animationCategory == 1;
+		Sticker sticker = new Sticker(guidString, animationId, animationPkgId, animationCategory, animationCategory == 1, needFaceAndAvatar, needFaceAndAvatar, finishCallBack);
 		stickers.Add(guidString, sticker);
 		// Inserted at the front so the new sticker becomes index 0, the slot RemoveSticker and
 		// SetFocus treat as the focused one.
@@ -479,13 +479,13 @@ public class StickerManager : Framework
 		{
 			// The direct cast works only when "sticks" holds an array of dictionaries, which is
 			// the form ToJson writes.
-			IDictionary<string, object>[] stickers = (IDictionary<string, object>[])dataMap["sticks"];
-			if(stickers != null)
+			IDictionary<string, object>[] stickerDatas = (IDictionary<string, object>[])dataMap["sticks"];
+			if(stickerDatas != null)
 			{
 				List<string> orbitStickerIds = new List<string>();
-				for(int i = 0;i < stickers.Length; i++)
+				for(int i = 0;i < stickerDatas.Length; i++)
 				{
-					orbitStickerIds.Add(Sticker.getStickerId(stickers[i]));
+					orbitStickerIds.Add(Sticker.getStickerId(stickerDatas[i]));
 				}
 				
 				// Iterates a copy, because RemoveSticker changes sortedStickers.
@@ -500,16 +500,16 @@ public class StickerManager : Framework
 				
 				string id = string.Empty;
 				Sticker sticker;
-				for(int i = 0;i < stickers.Length; i++)
+				for(int i = 0;i < stickerDatas.Length; i++)
 				{
-					id = Sticker.getStickerId(stickers[i]);
+					id = Sticker.getStickerId(stickerDatas[i]);
 					sticker = GetSicker(id);
 					if(sticker != null)
 					{
-						sticker.FromJson(stickers[i]);
+						sticker.FromJson(stickerDatas[i]);
 					}else
 					{
-						sticker = new Sticker(stickers[i]);
+						sticker = new Sticker(stickerDatas[i]);
 						this.stickers.Add(sticker.stickerId, sticker);
 						sortedStickers.Add(sticker.stickerId);
 					}
