@@ -228,12 +228,12 @@ public abstract class State
 
 
         Character focusCharacter = sticker.focusCharacter;
-        if (sticker.animationCategory == 1)
+        if (sticker.animationCategory == (int)ANIMATION_TYPE.ANIM_MULIT)
         {
             videoFramework.setChoice(sticker.characters[Character.Position.LEFT], true);
             videoFramework.setChoice(sticker.characters[Character.Position.RIGHT], true);
         }
-        else if (sticker.animationCategory == 0)
+        else if (sticker.animationCategory == (int)ANIMATION_TYPE.ANIM_SINGLE)
         {
             videoFramework.setChoice(focusCharacter, true);
         }
@@ -267,7 +267,7 @@ public abstract class State
         }
         else
         {
-            if (type == 2)
+            if (type == (int)ANIMATION_TYPE.ANIM_ENV)
             {
                 Character envCharacter = stickerManager.GetEnvCharacter();
                 StateData data = FrameworkManager.Instance.mResourceManager.mStateData;
@@ -292,7 +292,7 @@ public abstract class State
                 }
                 OutAnimationChoiceExport(stickerManager.GetSicker("env"));
             }
-            else if (type == 3)
+            else if (type == (int)ANIMATION_TYPE.ANIM_TRANS)
             {
                 Character filterCharacter = stickerManager.GetFilterCharacter();
                 StateData data = FrameworkManager.Instance.mResourceManager.mStateData;
@@ -332,7 +332,7 @@ public abstract class State
                         // If the category matches and the type is not 4, the existing sticker is
                         // reused and the method returns. In every other case the old sticker is
                         // removed and rebuilt below under the same id.
-                        if (type != 4 && existingSticker.animationCategory.Equals(type))
+                        if (type != (int)ANIMATION_TYPE.ANIM_OTHER && existingSticker.animationCategory.Equals(type))
                         {
                             existingSticker.PlayAnimation(characterId, animationid, animationpkgid, type);
                             OutAnimationChoiceExport(existingSticker);

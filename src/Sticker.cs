@@ -286,7 +286,7 @@ public class Sticker
 							c.GameObject.transform.localPosition = Vector3.zero;
 							c.GameObject.transform.localEulerAngles = Vector3.zero;
 							isChildInVR = false;
-						}else if(this.animationCategory == 4 || this.animationCategory.Equals(5) || this.animationCategory.Equals(6)){
+						}else if(this.animationCategory == (int)ANIMATION_TYPE.ANIM_OTHER || this.animationCategory.Equals((int)ANIMATION_TYPE.ANIM_VIDEO) || this.animationCategory.Equals((int)ANIMATION_TYPE.ANIM_IMAGE)){
 							if(FrameworkManager.Instance.mVideoFramework.mIsVr){
 								StateOfVrEditor stateEditor = (StateOfVrEditor)FrameworkManager.Instance.mStateMachine.getState (StateMachine.StateName.VR_EDITOR_MODE);
 								Log.E("main camera = "+Camera.main.name);
@@ -368,7 +368,7 @@ public class Sticker
 									mFrame = float.Parse (mInitData ["frame"].ToString ());
 							}
 							// Categories 5 and 6 skip setting the begin frame on the characters.
-							if(animationCategory.Equals(6) || animationCategory.Equals(5)){
+							if(animationCategory.Equals((int)ANIMATION_TYPE.ANIM_IMAGE) || animationCategory.Equals((int)ANIMATION_TYPE.ANIM_VIDEO)){
 								
 							}else{
 								AnimationControl.setBeginFrame (c2, mFrame);
@@ -408,7 +408,7 @@ public class Sticker
 								}
 			
 				// Category 5 seeks the movie texture instead of the animation.
-				if(animationCategory.Equals(5)){
+				if(animationCategory.Equals((int)ANIMATION_TYPE.ANIM_VIDEO)){
 					focusCharacter.movieTexture.PlayPosition = mFrame;
 				}else{
 					AnimationControl.setBeginFrame (characters [Character.Position.RIGHT], mFrame);
@@ -421,7 +421,7 @@ public class Sticker
 						// Categories 0 and 1 get an actual flip when saved flip is "1"; other
 						// categories only record the flag, because their saved transform already
 						// holds the flipped values.
-						if (animationCategory == 0 || animationCategory == 1) {
+						if (animationCategory == (int)ANIMATION_TYPE.ANIM_SINGLE || animationCategory == (int)ANIMATION_TYPE.ANIM_MULIT) {
 							if (mInitData ["flip"].Equals ("1")) {
 								flip ();
 							}
@@ -466,7 +466,7 @@ public class Sticker
 												Character character = characters [Character.Position.RIGHT];
 												// Categories 0 to 3 start an animation; anything
 												// else is only shown.
-												if(character.mAnimationCategory == 0 || character.mAnimationCategory == 1 || character.mAnimationCategory == 2 || character.mAnimationCategory == 3){
+												if(character.mAnimationCategory == (int)ANIMATION_TYPE.ANIM_SINGLE || character.mAnimationCategory == (int)ANIMATION_TYPE.ANIM_MULIT || character.mAnimationCategory == (int)ANIMATION_TYPE.ANIM_ENV || character.mAnimationCategory == (int)ANIMATION_TYPE.ANIM_TRANS){
 													character.PlayAnimation (info.animationId, info.animationPkgId, info.animationType,false);
 												}else{
 													character.Show(true);
@@ -509,12 +509,12 @@ public class Sticker
 		{
 				animationCategory = type;
 				switch (type) {
-				case 0:
-				case 2:
-				case 3:
+				case (int)ANIMATION_TYPE.ANIM_SINGLE:
+				case (int)ANIMATION_TYPE.ANIM_ENV:
+				case (int)ANIMATION_TYPE.ANIM_TRANS:
 						focusCharacter.PlayAnimation (animationId, animationPkgId, type,false);
 						break;
-				case 1:
+				case (int)ANIMATION_TYPE.ANIM_MULIT:
 						Log.E ("characterid = " + characterId);
 						// The character id must contain an underscore; the part after the first
 						// one names the position. The other character plays the same clip as the
@@ -533,7 +533,7 @@ public class Sticker
 						c.PlayAnimation (animationId, animationPkgId, type,false);
 						c2.PlayAnimation (animationId, animationPkgId, type,true);
 						break;
-				case 4:
+				case (int)ANIMATION_TYPE.ANIM_OTHER:
 						focusCharacter.PlayAnimation (animationId, animationPkgId, type,false);
 						break;
 				}
@@ -840,7 +840,7 @@ public class Sticker
 					}
 				}else{
 					Vector3 euler = focusCharacter.GameObject.transform.localEulerAngles;
-					if(animationCategory == 4){
+					if(animationCategory == (int)ANIMATION_TYPE.ANIM_OTHER){
 						Vector3 oldScale = focusCharacter.GameObject.transform.localScale;
 						focusCharacter.GameObject.transform.localScale = new Vector3 (oldScale.x * -1, oldScale.y, oldScale.z);
 						focusCharacter.GameObject.transform.localEulerAngles = new Vector3(euler.x,360-euler.y,euler.z);
@@ -934,7 +934,7 @@ public class Sticker
 						scale = new Vector3 (addList [6], addList [7], addList [8]);
 				}
 	
-			if (FrameworkManager.Instance.mVideoFramework.mIsMakeVideo && animationCategory.Equals(5)) {
+			if (FrameworkManager.Instance.mVideoFramework.mIsMakeVideo && animationCategory.Equals((int)ANIMATION_TYPE.ANIM_VIDEO)) {
 				double duration = focusCharacter.movieTexture.Duration;
 				focusCharacter.movieTexture.SeekKeyFrame = true;
 				focusCharacter.movieTexture.Pause = true;

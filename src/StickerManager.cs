@@ -28,8 +28,8 @@ public class StickerManager : Framework
 	/// </summary>
 	public string AddSticker(string guidString, string animationId,string animationPkgId, int animationCategory, Sticker.OnCreateFinish finishCallBack)
 	{
-		bool needFaceAndAvatar = animationCategory == 0 || animationCategory == 1;
-		Sticker sticker = new Sticker(guidString, animationId, animationPkgId, animationCategory, animationCategory == 1, needFaceAndAvatar, needFaceAndAvatar, finishCallBack);
+		bool needFaceAndAvatar = animationCategory == (int)ANIMATION_TYPE.ANIM_SINGLE || animationCategory == (int)ANIMATION_TYPE.ANIM_MULIT;
+		Sticker sticker = new Sticker(guidString, animationId, animationPkgId, animationCategory, animationCategory == (int)ANIMATION_TYPE.ANIM_MULIT, needFaceAndAvatar, needFaceAndAvatar, finishCallBack);
 		stickers.Add(guidString, sticker);
 		// Inserted at the front so the new sticker becomes index 0, the slot RemoveSticker and
 		// SetFocus treat as the focused one.
@@ -62,7 +62,7 @@ public class StickerManager : Framework
 		currentStoreStickerId = storeStickerId;
 		
 	
-		Sticker sticker = new Sticker(storeStickerId, animationId, animationPkgId, animationCategory, animationCategory == 1, true, true, null);
+		Sticker sticker = new Sticker(storeStickerId, animationId, animationPkgId, animationCategory, animationCategory == (int)ANIMATION_TYPE.ANIM_MULIT, true, true, null);
 		stickers.Add(storeStickerId, sticker);
 		
 		XcodeToUnity.OnFocusCharacter(storeStickerId + "_RIGHT");
@@ -98,7 +98,7 @@ public class StickerManager : Framework
 		Sticker envSticker = null;
 		if(!stickers.TryGetValue("env", out envSticker))
 		{
-			envSticker = new Sticker("env", string.Empty, string.Empty, 2, false, false, false, null);
+			envSticker = new Sticker("env", string.Empty, string.Empty, (int)ANIMATION_TYPE.ANIM_ENV, false, false, false, null);
 			stickers.Add("env", envSticker);
 		}
 		
@@ -111,7 +111,7 @@ public class StickerManager : Framework
 	    Sticker filterSticker = null;
 		if(!stickers.TryGetValue("filter", out filterSticker))
 		{
-			filterSticker = new Sticker("filter", string.Empty, string.Empty, 3, false, false, false, null);
+			filterSticker = new Sticker("filter", string.Empty, string.Empty, (int)ANIMATION_TYPE.ANIM_TRANS, false, false, false, null);
 			stickers.Add("filter", filterSticker);
 		}
         return "filter";
@@ -154,7 +154,7 @@ public class StickerManager : Framework
     {
 		string animationId = string.Empty;
 		string animationPkgId = string.Empty;
-		int animationType = 2;
+		int animationType = (int)ANIMATION_TYPE.ANIM_ENV;
         
 		Sticker envSticker = null;
 		if(!stickers.TryGetValue("storeEnv", out envSticker))
@@ -170,7 +170,7 @@ public class StickerManager : Framework
     {
 		string animationId = string.Empty;
 		string animationPkgId = string.Empty;
-		int animationType = 3;
+		int animationType = (int)ANIMATION_TYPE.ANIM_TRANS;
         
 		Sticker filterSticker = null;
 		if(!stickers.TryGetValue("storeFilter", out filterSticker))
