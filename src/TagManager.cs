@@ -33,8 +33,8 @@ public class TagManager : Framework {
 		GameObject root = new GameObject(key);
 		root.tag = "tag";
 		
-		GameObject obj = (GameObject)Object.Instantiate(mTagResouce);
-		obj.transform.parent = root.transform;
+		GameObject tagInstance = (GameObject)Object.Instantiate(mTagResouce);
+		tagInstance.transform.parent = root.transform;
 	
 		GameObject vrScene = GameObject.Find("vrScene");
 		root.transform.parent = vrScene.transform;
@@ -78,17 +78,17 @@ public class TagManager : Framework {
 
 		if(mPretag == null)
 		{
-			GameObject obj = new GameObject("pre_tag");
-			obj.tag = "tag";
+			GameObject preTag = new GameObject("pre_tag");
+			preTag.tag = "tag";
 			
 			GameObject root = (GameObject)Object.Instantiate(mPreTagResource);
-			root.transform.parent = obj.transform;
+			root.transform.parent = preTag.transform;
 			// The yaw is turned 180° and the pitch flipped so the marker faces back toward the
 			// camera. For example, a camera at (10, 30, 0) gives (-10, 210, 0).
-			obj.transform.localEulerAngles = new Vector3(-cameraEuler.x, cameraEuler.y + 180.0f, 0.0f);
-			obj.transform.parent = vrScene.transform;
+			preTag.transform.localEulerAngles = new Vector3(-cameraEuler.x, cameraEuler.y + 180.0f, 0.0f);
+			preTag.transform.parent = vrScene.transform;
 			
-			mPretag = obj;
+			mPretag = preTag;
 		}
 		
 		// Detached before being re-parented under vrScene, so the camera-facing angles are applied
@@ -132,8 +132,8 @@ public class TagManager : Framework {
 		GameObject root = new GameObject(tagid);
 		root.tag = "tag";
 		
-		GameObject obj = (GameObject)Object.Instantiate(mTagResouce);
-		obj.transform.parent = root.transform;
+		GameObject tagInstance = (GameObject)Object.Instantiate(mTagResouce);
+		tagInstance.transform.parent = root.transform;
 		
 		StateOfAddTag state = (StateOfAddTag)FrameworkManager.Instance.mStateMachine.getState(StateMachine.StateName.ADD_TAG);
 		Vector3 cameraEuler = state.mMainCamera.transform.eulerAngles;
@@ -233,8 +233,8 @@ public class TagManager : Framework {
 		{
 			// The side buttons are looked up only here, so addPreTag relies on Init having run
 			// first.
-			GameObject obj = new GameObject("pre_tag");
-			obj.tag = "tag";
+			GameObject preTag = new GameObject("pre_tag");
+			preTag.tag = "tag";
 			
 			GameObject root = (GameObject)Object.Instantiate(mPreTagResource);
 			mPostLeft = root.transform.FindChild("post_left").gameObject;
@@ -242,16 +242,16 @@ public class TagManager : Framework {
 			mWebLeft = root.transform.FindChild("web_left").gameObject;
 			mWebRight = root.transform.FindChild("web_right").gameObject;
 						   
-			root.transform.parent = obj.transform;
+			root.transform.parent = preTag.transform;
 			
 			StateOfAddTag state = (StateOfAddTag)FrameworkManager.Instance.mStateMachine.getState(StateMachine.StateName.ADD_TAG);
 			Vector3 cameraEuler = state.mMainCamera.transform.eulerAngles;
-			obj.transform.localEulerAngles = new Vector3(-cameraEuler.x, cameraEuler.y + 180.0f, 0.0f);
+			preTag.transform.localEulerAngles = new Vector3(-cameraEuler.x, cameraEuler.y + 180.0f, 0.0f);
 			
 			GameObject vrScene = GameObject.Find("vrScene");
-			obj.transform.parent = vrScene.transform;
+			preTag.transform.parent = vrScene.transform;
 			
-			mPretag = obj;
+			mPretag = preTag;
 		}
 		
 		Utility.SetGameObjectLayer(mPretag, LayerMask.NameToLayer("Hide"));		
@@ -325,10 +325,10 @@ public class TagManager : Framework {
 			}
 		}
 		mLastSelectTag = gameObject;
-		Animation[] animations1 = mLastSelectTag.GetComponentsInChildren<Animation>();
-		for(int i = 0;i < animations1.Length; i++){
+		Animation[] selectedAnimations = mLastSelectTag.GetComponentsInChildren<Animation>();
+		for(int i = 0;i < selectedAnimations.Length; i++){
 			
-			animations1[i].Play();
+			selectedAnimations[i].Play();
 		}
 	}
 
@@ -359,8 +359,8 @@ public class TagManager : Framework {
 		GameObject root = new GameObject(tagid);
 		root.tag = "tag";
 		
-		GameObject obj = (GameObject)Object.Instantiate(mTagResouce);
-		obj.transform.parent = root.transform;
+		GameObject tagInstance = (GameObject)Object.Instantiate(mTagResouce);
+		tagInstance.transform.parent = root.transform;
 		
 		StateOfAddTag state = (StateOfAddTag)FrameworkManager.Instance.mStateMachine.getState(StateMachine.StateName.ADD_TAG);
 		GameObject vrScene = GameObject.Find("vrScene");
