@@ -108,8 +108,8 @@ public class User
 
     public void ResetCharacterTexture(string filename)
     {
-        ResourceManager mResourceManager = FrameworkManager.Instance.mResourceManager;
-        mResourceManager.LoadTexture(filename, delegate(bool isSuccess, Texture texture, object userData)
+        ResourceManager resourceManager = FrameworkManager.Instance.mResourceManager;
+        resourceManager.LoadTexture(filename, delegate(bool isSuccess, Texture texture, object userData)
         {
             if (isSuccess)
             {
