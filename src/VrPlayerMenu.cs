@@ -34,8 +34,8 @@ public class VrPlayerMenu : UI
 		{
 			// Page count is the ceiling of count / 4, four thumbnails per page: 9 ids give 2 full
 			// pages plus 1 partial, so 3; 8 ids give 2.
-			var num = ((mVrPlayState.mVrIdList.Count & 3) > 0) ? 1 : 0;
-			return mVrPlayState.mVrIdList.Count / 4 + num;
+			var partialPage = ((mVrPlayState.mVrIdList.Count & 3) > 0) ? 1 : 0;
+			return mVrPlayState.mVrIdList.Count / 4 + partialPage;
 		}
 	}
 
@@ -136,16 +136,16 @@ public class VrPlayerMenu : UI
 		mMenu.transform.localEulerAngles = new Vector3(0f, localEulerAngles.y, 0f);
 		updateImage();
 		var transform = mMenu.transform.GetChild(0);
-		var component = transform.GetComponent<Canvas>();
+		var canvas = transform.GetComponent<Canvas>();
 		if (mVrPlayState.mBackgroundModel == VR_BGMODEL.VR_CYLINDER)
 		{
-			component.transform.localScale = new Vector3(0.3f, 0.3f, 1f);
-			Debug.LogError("canvas scale = " + component.transform.localScale);
+			canvas.transform.localScale = new Vector3(0.3f, 0.3f, 1f);
+			Debug.LogError("canvas scale = " + canvas.transform.localScale);
 		}
 		else
 		{
-			component.transform.localScale = Vector3.one;
-			Debug.LogError("canvas scale = " + component.transform.localScale);
+			canvas.transform.localScale = Vector3.one;
+			Debug.LogError("canvas scale = " + canvas.transform.localScale);
 		}
 	}
 
@@ -158,10 +158,10 @@ public class VrPlayerMenu : UI
 	{
 		if (mVrPlayState.mVrIdList.Count != 0)
 		{
-			var num = mVrPlayState.mVrIdList.IndexOf(pageid);
-			if (num >= 0)
+			var idIndex = mVrPlayState.mVrIdList.IndexOf(pageid);
+			if (idIndex >= 0)
 			{
-				currentPageId = num >> 2;
+				currentPageId = idIndex >> 2;
 			}
 			updateImage();
 		}
@@ -191,23 +191,23 @@ public class VrPlayerMenu : UI
 	public void updateImage()
 	{
 		// Index of the first id on the current page, four per page: page 2 starts at 8.
-		var num = currentPageId * 4;
+		var startIndex = currentPageId * 4;
 		if (mButtons.Count != 0)
 		{
 			for (var i = 0; i < mButtons.Count; i++)
 			{
-				Log.E("Index = " + i + " startIndex = " + num + ":" + mVrPlayState.mVrIdList.Count);
+				Log.E("Index = " + i + " startIndex = " + startIndex + ":" + mVrPlayState.mVrIdList.Count);
 				// Each slot starts hidden; a slot past the end of the list stays hidden.
 				mButtons[i].gameObject.SetActive(false);
-				if (num + i < mVrPlayState.mVrIdList.Count)
+				if (startIndex + i < mVrPlayState.mVrIdList.Count)
 				{
-					var thumburl = mVrPlayState.getThumburl(mVrPlayState.mVrIdList[num + i]);
+					var thumburl = mVrPlayState.getThumburl(mVrPlayState.mVrIdList[startIndex + i]);
 					// A slot whose url is unchanged is just shown again, with no reload.
 					if (mButtons[i] == null || !mButtons[i].thumb.Equals(thumburl))
 					{
 						mButtons[i].thumb = thumburl;
-						mButtons[i].videoid = mVrPlayState.mVrIdList[num + i];
-						mButtons[i].mVideoIdIndex = num + i;
+						mButtons[i].videoid = mVrPlayState.mVrIdList[startIndex + i];
+						mButtons[i].mVideoIdIndex = startIndex + i;
 						ImageData imageData;
 						imageData.url = mButtons[i].thumb;
 						imageData.button = mButtons[i];

@@ -47,9 +47,9 @@ public class VrVideoMenu : UI
 	{
 		var localEulerAngles = mVideoMenu.transform.localEulerAngles;
 		mVideoMenu.transform.LookAt(mVideoMenu.transform.position + mVrPlayState.mVrMainCamera.transform.rotation * Vector3.forward, mVrPlayState.mVrMainCamera.transform.rotation * Vector3.up);
-		var localEulerAngles2 = mVideoMenu.transform.localEulerAngles;
+		var lookAtEuler = mVideoMenu.transform.localEulerAngles;
 		// Faces the camera's yaw with a fixed 70 degree tilt, whatever the current head pitch.
-		mVideoMenu.transform.localEulerAngles = new Vector3(70f, localEulerAngles2.y, 0f);
+		mVideoMenu.transform.localEulerAngles = new Vector3(70f, lookAtEuler.y, 0f);
 	}
 
 	private void onUpdate()
