@@ -282,7 +282,7 @@ public class VideoFramework : Framework
         vrCardboardHeadAngle = ErrorHandle.mGyroscope ? Cardboard.SDK.HeadPose.Orientation.eulerAngles.y : 0;
 
         
-        float temp = vrCardboardHeadAngle - 180.0f;
+        float sceneYaw = vrCardboardHeadAngle - 180.0f;
 
         Debug.LogError("Reset Scene Angle:" + angle);
 
@@ -292,7 +292,7 @@ public class VideoFramework : Framework
             state.setVrSceneModel(VR_BGMODEL.VR_SPHERE);
             vrSceneAngle = angle;
             // The sphere is shown at head yaw + 90 and does not use the cylinder camera offset.
-            temp = vrCardboardHeadAngle + 90;
+            sceneYaw = vrCardboardHeadAngle + 90;
             vrCameraAngle = 0;
         }
         else
@@ -320,19 +320,19 @@ public class VideoFramework : Framework
                 }
             }
 
-            temp = vrCardboardHeadAngle + vrCameraAngle;
+            sceneYaw = vrCardboardHeadAngle + vrCameraAngle;
         }
 
-        while (temp > 360)
+        while (sceneYaw > 360)
         {
-            temp -= 360;
+            sceneYaw -= 360;
         }
-        state.mVrScene.transform.localEulerAngles = new Vector3(0, temp, 0);
+        state.mVrScene.transform.localEulerAngles = new Vector3(0, sceneYaw, 0);
         Log.E("resetSceneAngle 2 vrScene :" + state.mVrScene.transform.localEulerAngles);
         // Tells the play state to take mLastHeaderAngle as its new reference instead of measuring
         // from the old one.
         state.mIsResetLastHeadAngle = true;
-        state.mLastHeaderAngle.y = temp;
+        state.mLastHeaderAngle.y = sceneYaw;
         Log.E("resetScene!!!!");
     }
 
@@ -1261,10 +1261,10 @@ public class VideoFramework : Framework
             {
                 if (!mKeyFrames.ContainsKey(property.mFrame))
                 {
-                    List<FrameDataProperty> list = new List<FrameDataProperty>();
-                    list.Add(property);
+                    List<FrameDataProperty> frameProperties = new List<FrameDataProperty>();
+                    frameProperties.Add(property);
 
-                    mKeyFrames.Add(property.mFrame, list);
+                    mKeyFrames.Add(property.mFrame, frameProperties);
                     mIndexFrames.Add(property.mFrame);
                 }
                 else
@@ -1676,9 +1676,9 @@ public class VideoFramework : Framework
 
     }
 
-    public IEnumerator onInitRecordDataList(RecordDataList list)
+    public IEnumerator onInitRecordDataList(RecordDataList recordDataList)
     {
-        while (!list.checkReady())
+        while (!recordDataList.checkReady())
         {
             Application.targetFrameRate = 30;
             yield return new WaitForEndOfFrame();
@@ -1751,13 +1751,13 @@ public class VideoFramework : Framework
     /// </summary>
     public void onLoadResourceFolder(bool isDraft, string folder)
     {
-        RecordDataList list = new RecordDataList();
-        list.mIsDraft = isDraft;
+        RecordDataList recordDataList = new RecordDataList();
+        recordDataList.mIsDraft = isDraft;
         string autoSavePath = FrameworkManager.Instance.mResourceManager.getAutoSaveFolder();
-        list.SetResourceFolder(autoSavePath);
-        list.MakeOrder();
-        FrameworkManager.Instance.mVideoFramework.mRecordDataList = list;
-        FrameworkManager.Instance.StartCoroutine(onInitRecordDataList(list));
+        recordDataList.SetResourceFolder(autoSavePath);
+        recordDataList.MakeOrder();
+        FrameworkManager.Instance.mVideoFramework.mRecordDataList = recordDataList;
+        FrameworkManager.Instance.StartCoroutine(onInitRecordDataList(recordDataList));
         XcodeToUnity.OnSetScene(0, BackGroundPath);
         XcodeToUnity.OnUpdateAutoSaveMusic(FrameworkManager.Instance.mVideoFramework.mRecordDataList.mResource.mute, FrameworkManager.Instance.mVideoFramework.mRecordDataList.mResource.musId);
         XcodeToUnity.OnGetVideoClipInfo(FrameworkManager.Instance.mVideoFramework.mRecordDataList.ToString());
@@ -1774,12 +1774,12 @@ public class VideoFramework : Framework
             SceneManager sceneManager = FrameworkManager.Instance.mSceneManager;
             sceneManager.SetVideoBackGround(stateData.customBackGroundPath, stateData.mVBGBeginFrame, stateData.mVBGEndFrame, stateData.vbgFrame);
 
-            VBGControl _vbgControl = FrameworkManager.Instance.mSceneManager.mVbgControl;
+            VBGControl vbgControl = FrameworkManager.Instance.mSceneManager.mVbgControl;
             // The video background has to be created before its saved pause state and frame are
             // applied.
-            _vbgControl.isPause = stateData.isVBGPause;
-            _vbgControl.mRecordFrame = stateData.mVBGRecordFrame;
-            _vbgControl.Seek(stateData.vbgFrame);
+            vbgControl.isPause = stateData.isVBGPause;
+            vbgControl.mRecordFrame = stateData.mVBGRecordFrame;
+            vbgControl.Seek(stateData.vbgFrame);
 
             XcodeToUnity.OnPauseVideoBackGround(false);
             if (!stateData.isVBGPause)
@@ -1850,10 +1850,10 @@ public class VideoFramework : Framework
                 // equality check does not stop the reload.
                 if (FrameworkManager.Instance.mVideoFramework.mRecordDataList.Count == 0)
                 {
-                    string temp = mCurrentFolder;
+                    string folderToReload = mCurrentFolder;
                     mCurrentFolder = string.Empty;
 
-                    SetResourceFolder(false, temp, mIsVr);
+                    SetResourceFolder(false, folderToReload, mIsVr);
                 }
                 else
                 {
@@ -1944,11 +1944,11 @@ public class VideoFramework : Framework
                 FrameworkManager.Instance.mResourceManager.clearTextureCache();
                 mRecordDataList.Clear();
 
-                RecordDataList list = new RecordDataList();
-                list.mIsDraft = isDraft;
-                list.SetResourceFolder(path);
-                list.MakeOrder();
-                FrameworkManager.Instance.mVideoFramework.mRecordDataList = list;
+                RecordDataList recordDataList = new RecordDataList();
+                recordDataList.mIsDraft = isDraft;
+                recordDataList.SetResourceFolder(path);
+                recordDataList.MakeOrder();
+                FrameworkManager.Instance.mVideoFramework.mRecordDataList = recordDataList;
                 FrameworkManager.Instance.StartCoroutine(OnChcekReady(isDraft, path, mIsVr));
             }
             else
@@ -2105,29 +2105,29 @@ public class VideoFramework : Framework
 
         Log.E("OnCreateAndroidClipShot begin");
 
-        GameObject TempCamera = FrameworkManager.Instance.mSceneManager.mSecondCamera.gameObject;
+        GameObject captureCamera = FrameworkManager.Instance.mSceneManager.mSecondCamera.gameObject;
 
         State state = FrameworkManager.Instance.mStateMachine.CurrentState;
         if (state.STATE_NAME.Equals(StateMachine.StateName.VR_EDITOR_MODE)
             || (state.STATE_NAME.Equals(StateMachine.StateName.PLAY_VIDEO) && ((StateOfPlayVideo)state).mPrevStateName.Equals(StateMachine.StateName.VR_EDITOR_MODE)))
         {
             isNeedToDelete = true;
-            TempCamera = GameObject.Instantiate<GameObject>(FrameworkManager.Instance.mSceneManager.mSecondCamera.gameObject);
+            captureCamera = GameObject.Instantiate<GameObject>(FrameworkManager.Instance.mSceneManager.mSecondCamera.gameObject);
 
-            TempCamera.transform.localPosition = Vector3.zero;
+            captureCamera.transform.localPosition = Vector3.zero;
 
             StateOfVrEditor vrEditor = (StateOfVrEditor)FrameworkManager.Instance.mStateMachine.getState(StateMachine.StateName.VR_EDITOR_MODE);
-            TempCamera.transform.localEulerAngles = new Vector3(0, vrCardboardHeadAngle, 0);
+            captureCamera.transform.localEulerAngles = new Vector3(0, vrCardboardHeadAngle, 0);
             StateOfVrEditor editmode = (StateOfVrEditor)FrameworkManager.Instance.mStateMachine.getState(StateMachine.StateName.VR_EDITOR_MODE);
-            TempCamera.transform.parent = vrEditor.vrScene.transform;
-            TempCamera.transform.parent = null;
-            TempCamera.GetComponent<Camera>().targetTexture = FrameworkManager.Instance.mSceneManager.mSecondCamera.targetTexture;
-            TempCamera.GetComponent<Camera>().fieldOfView = 50;
-            TempCamera.GetComponent<Camera>().farClipPlane = 10 * 25000.0f;
+            captureCamera.transform.parent = vrEditor.vrScene.transform;
+            captureCamera.transform.parent = null;
+            captureCamera.GetComponent<Camera>().targetTexture = FrameworkManager.Instance.mSceneManager.mSecondCamera.targetTexture;
+            captureCamera.GetComponent<Camera>().fieldOfView = 50;
+            captureCamera.GetComponent<Camera>().farClipPlane = 10 * 25000.0f;
 
-            int layer = TempCamera.GetComponent<Camera>().cullingMask;
+            int cullingMask = captureCamera.GetComponent<Camera>().cullingMask;
             // Adds the "vr" layer so the 360 background shows in the thumbnail.
-            TempCamera.GetComponent<Camera>().cullingMask = layer | 1 << LayerMask.NameToLayer("vr");
+            captureCamera.GetComponent<Camera>().cullingMask = cullingMask | 1 << LayerMask.NameToLayer("vr");
         }
 
         bool isAddHeaderEvernt = false;
@@ -2138,7 +2138,7 @@ public class VideoFramework : Framework
 
         mIsFramePause = true;
         data.mCaptureFilePath = FrameworkManager.Instance.mResourceManager.getAutoSaveFolder() + "/" + data.mRecordDataId + ".png";
-        Antialiasing effect = TempCamera.GetComponent<Antialiasing>();
+        Antialiasing effect = captureCamera.GetComponent<Antialiasing>();
 
         FrameDataProperty.DefaultProperty defaultProperty;
         // A clip without properties gets a default property here so it can still be executed.
@@ -2209,11 +2209,11 @@ public class VideoFramework : Framework
         defaultProperty.mCallBack = () =>
         {
             mTextProperty.ShowCaption(false);
-            Antialiasing antialiasing = TempCamera.GetComponent<Antialiasing>();
+            Antialiasing antialiasing = captureCamera.GetComponent<Antialiasing>();
             antialiasing.mCallBack = (target) =>
             {
                 antialiasing.mCallBack = null;
-                RenderTexture temp = RenderTexture.active;
+                RenderTexture previousActive = RenderTexture.active;
                 RenderTexture.active = target;
 
                 // Writes only the first render, so an existing thumbnail is never replaced.
@@ -2221,7 +2221,7 @@ public class VideoFramework : Framework
                 {
                     sceneManager.mDrawCanvas.ReadPixels(new Rect(0, 0, 640, 640), 0, 0);
                     sceneManager.mDrawCanvas.Apply();
-                    RenderTexture.active = temp;
+                    RenderTexture.active = previousActive;
                     System.IO.File.WriteAllBytes(data.mCaptureFilePath, sceneManager.mDrawCanvas.EncodeToPNG()); //save to file
                 }
 
@@ -2241,7 +2241,7 @@ public class VideoFramework : Framework
                 XcodeToUnity.OnCaptureImageFinish(data.mCaptureFilePath);
                 if (isNeedToDelete)
                 {
-                    GameObject.Destroy(TempCamera);
+                    GameObject.Destroy(captureCamera);
                 }
                 Application.targetFrameRate = mFrameRate;
                 XcodeToUnity.OnSetVideoVolume(1);
