@@ -737,9 +737,7 @@ public class VideoFramework : Framework
 
             }
 
-            string sceneValue = value;
-
-            mScenePath = sceneValue.Replace("//", "/");
+            mScenePath = value.Replace("//", "/");
 
 
 
@@ -2349,8 +2347,7 @@ public class VideoFramework : Framework
 
     public void choiceExport()
     {
-        string export_data = JsonFx.Json.JsonWriter.Serialize(mAnimationChoice).ToString();
-        XcodeToUnity.SetAnimationChoice(export_data);
+        XcodeToUnity.SetAnimationChoice(JsonFx.Json.JsonWriter.Serialize(mAnimationChoice).ToString());
     }
 
     public void SetVideoBackGround(string filename, int beginFrame, int endFrame)

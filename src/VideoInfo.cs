@@ -30,8 +30,7 @@ public class VideoInfo
 		Log.E ("toJson = " + mFile);
 		// Every value is written as a string; rect is "x,y,width,height", so a Rect at 10,20 sized
 		// 300x200 gives "10,20,300,200".
-		string json = JsonWriter.Serialize(new Dictionary<string, string>() {{"rect", "" + mArea.x + "," + mArea.y + "," + mArea.size.x + "," + mArea.size.y}, {"file", mFile}, {"videosize", "" + mVideoSize.x + "," + mVideoSize.y}, {"frame", "" + mVideoBegin + "," + mVideoEnd}, {"videobegin", "" + mVideoBegin}, {"videoend", "" + mVideoEnd}});
-		return json;
+		return JsonWriter.Serialize(new Dictionary<string, string>() {{"rect", "" + mArea.x + "," + mArea.y + "," + mArea.size.x + "," + mArea.size.y}, {"file", mFile}, {"videosize", "" + mVideoSize.x + "," + mVideoSize.y}, {"frame", "" + mVideoBegin + "," + mVideoEnd}, {"videobegin", "" + mVideoBegin}, {"videoend", "" + mVideoEnd}});
 	}
 
 	public void init(string jsonString)
