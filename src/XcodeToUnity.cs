@@ -241,12 +241,12 @@ public class XcodeToUnity: MonoBehaviour {
                 
                 RefreshAccessoryStatus(true, ids, pkgids, character.characterId);
                 string facedata = character.mCharacterFaceData;
-                Sticker mSticker = null;
+                Sticker sticker = null;
                 for (int x = 0; x < FrameworkManager.Instance.mStickerFramework.sortedStickers.Count; x++)
                 {
-                    mSticker = FrameworkManager.Instance.mStickerFramework.GetSicker(FrameworkManager.Instance.mStickerFramework.sortedStickers[x]);
+                    sticker = FrameworkManager.Instance.mStickerFramework.GetSicker(FrameworkManager.Instance.mStickerFramework.sortedStickers[x]);
                     // update other faces
-                    foreach (KeyValuePair<Character.Position, Character>  item in mSticker.characters)
+                    foreach (KeyValuePair<Character.Position, Character>  item in sticker.characters)
                     {
                         Log.E("facedata = " + item.Value.mCharacterFaceData + ":" + facedata + ":" + item.Value.needFace);
                         // Copies the accessory to other characters that share this character's
@@ -386,9 +386,9 @@ public class XcodeToUnity: MonoBehaviour {
         json.Add("isvr", "0");
         Instance.GetResetState(JsonWriter.Serialize(json));
 
-        IDictionary<string, object> json2 = new Dictionary<string, object>();
-        json2.Add("isvr", "1");
-        Instance.GetResetState(JsonWriter.Serialize(json2));
+        IDictionary<string, object> vrJson = new Dictionary<string, object>();
+        vrJson.Add("isvr", "1");
+        Instance.GetResetState(JsonWriter.Serialize(vrJson));
         FrameworkManager.Instance.mSceneManager.InitSceneManager();
         Log.E("end init scenemanager");
         OnUnity3dReady();
@@ -452,35 +452,35 @@ public class XcodeToUnity: MonoBehaviour {
 
             if (parameters.Contains(ResourceManager.DEFAULT_ANIMTION))
             {
-                IDictionary<string, object> accessory = (IDictionary<string, object>)parameters[ResourceManager.DEFAULT_ANIMTION];
-                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_ANIMATION_ID, accessory[ResourceManager.ID].ToString());
-                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_ANIMATION_PKGID, accessory[ResourceManager.PKGID].ToString());
-                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_ANIMATION_TYPE, accessory[ResourceManager.TYPE].ToString());
+                IDictionary<string, object> defaultAnimation = (IDictionary<string, object>)parameters[ResourceManager.DEFAULT_ANIMTION];
+                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_ANIMATION_ID, defaultAnimation[ResourceManager.ID].ToString());
+                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_ANIMATION_PKGID, defaultAnimation[ResourceManager.PKGID].ToString());
+                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_ANIMATION_TYPE, defaultAnimation[ResourceManager.TYPE].ToString());
             }
 
             if (parameters.Contains(ResourceManager.DEFAULT_MODEL))
             {
-                IDictionary<string, object> accessory = (IDictionary<string, object>)parameters[ResourceManager.DEFAULT_MODEL];
-                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_MODEL_ID, accessory[ResourceManager.ID].ToString());
-                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_MODEL_PKGID, accessory[ResourceManager.PKGID].ToString());
+                IDictionary<string, object> defaultModel = (IDictionary<string, object>)parameters[ResourceManager.DEFAULT_MODEL];
+                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_MODEL_ID, defaultModel[ResourceManager.ID].ToString());
+                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_MODEL_PKGID, defaultModel[ResourceManager.PKGID].ToString());
             }
             if (parameters.Contains(ResourceManager.DEFAULT_PHOTO_ANIMATION))
             {
-                IDictionary<string, object> accessory = (IDictionary<string, object>)parameters[ResourceManager.DEFAULT_PHOTO_ANIMATION];
-                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_PHOTO_ANIMATION_IDS, accessory[ResourceManager.IDS].ToString().Split(','));
-                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_PHOTO_ANIMATION_PKGIDS, accessory[ResourceManager.PKGIDS].ToString().Split(','));
+                IDictionary<string, object> defaultPhotoAnimation = (IDictionary<string, object>)parameters[ResourceManager.DEFAULT_PHOTO_ANIMATION];
+                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_PHOTO_ANIMATION_IDS, defaultPhotoAnimation[ResourceManager.IDS].ToString().Split(','));
+                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_PHOTO_ANIMATION_PKGIDS, defaultPhotoAnimation[ResourceManager.PKGIDS].ToString().Split(','));
             }
             if (parameters.Contains(ResourceManager.DEFAULT_ENV))
             {
-                IDictionary<string, object> accessory = (IDictionary<string, object>)parameters[ResourceManager.DEFAULT_ENV];
-                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_ENV_MODEL, accessory[ResourceManager.ID].ToString());
-                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_ENV_PKGID, accessory[ResourceManager.PKGID].ToString());
+                IDictionary<string, object> defaultEnv = (IDictionary<string, object>)parameters[ResourceManager.DEFAULT_ENV];
+                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_ENV_MODEL, defaultEnv[ResourceManager.ID].ToString());
+                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_ENV_PKGID, defaultEnv[ResourceManager.PKGID].ToString());
             }
             if (parameters.Contains(ResourceManager.DEFAULT_FILTER))
             {
-                IDictionary<string, object> accessory = (IDictionary<string, object>)parameters[ResourceManager.DEFAULT_FILTER];
-                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_FILTER_MODEL, accessory[ResourceManager.ID].ToString());
-                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_FILTER_PKGID, accessory[ResourceManager.PKGID].ToString());
+                IDictionary<string, object> defaultFilter = (IDictionary<string, object>)parameters[ResourceManager.DEFAULT_FILTER];
+                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_FILTER_MODEL, defaultFilter[ResourceManager.ID].ToString());
+                FrameworkManager.Instance.mResourceManager.SetValue(ResourceManager.DEFAULT_FILTER_PKGID, defaultFilter[ResourceManager.PKGID].ToString());
             }
             if (parameters.Contains("class"))
             {
@@ -524,38 +524,38 @@ public class XcodeToUnity: MonoBehaviour {
         Log.E("[ Unity ] SetBackGraound: " + jsonString);
         System.Collections.IDictionary parameter = JsonReader.Deserialize(jsonString) as System.Collections.IDictionary;
         string path = parameter["bgpath"].ToString();
-        int mode = 1;
-        int twi = 2048;
-        int thei = 1024;
-        string bg_model = string.Empty;
+        int modelId = 1;
+        int width = 2048;
+        int height = 1024;
+        string background = string.Empty;
         if(parameter.Contains("vrbgtype"))
         {
-            mode = int.Parse(parameter["vrbgtype"].ToString());
+            modelId = int.Parse(parameter["vrbgtype"].ToString());
         }
         if (parameter.Contains("width"))
         {
-            twi = int.Parse(parameter["width"].ToString());
+            width = int.Parse(parameter["width"].ToString());
         }
         if (parameter.Contains("height"))
         {
-            thei = int.Parse(parameter["height"].ToString());
+            height = int.Parse(parameter["height"].ToString());
         }
         if (parameter.Contains("background"))
         {
-            bg_model = parameter["background"].ToString();
+            background = parameter["background"].ToString();
         }
         if (parameter.Contains("isclear") && parameter["isclear"].ToString().Equals("1"))
         {
             FrameworkManager.Instance.mStickerFramework.clear();
         }
-        VR_BGMODEL model = Utility.getVRModelById(mode);
-        if (model == VR_BGMODEL.VR_CYLINDER && bg_model.Length > 0)
+        VR_BGMODEL model = Utility.getVRModelById(modelId);
+        if (model == VR_BGMODEL.VR_CYLINDER && background.Length > 0)
         {
-            FrameworkManager.Instance.mStateMachine.CurrentState.SetBackGround(path, bg_model, model, twi, thei);
+            FrameworkManager.Instance.mStateMachine.CurrentState.SetBackGround(path, background, model, width, height);
         }
         else
         {
-            FrameworkManager.Instance.mStateMachine.CurrentState.SetBackGround(path, model, twi, thei);
+            FrameworkManager.Instance.mStateMachine.CurrentState.SetBackGround(path, model, width, height);
         }
 
        
@@ -875,21 +875,21 @@ public class XcodeToUnity: MonoBehaviour {
         FrameworkManager.Instance.mVideoFramework.mCurrentFrame = 0;
         // Assumes at least one clip exists and that its first property is a DefaultProperty, or
         // the index or the cast throws.
-        FrameDataProperty.DefaultProperty d = (FrameDataProperty.DefaultProperty)FrameworkManager.Instance.mVideoFramework.mRecordDataList.GetByIndex(0).mPropertys[0];
-        d.isWaitFirstFrame = true;
+        FrameDataProperty.DefaultProperty defaultProperty = (FrameDataProperty.DefaultProperty)FrameworkManager.Instance.mVideoFramework.mRecordDataList.GetByIndex(0).mPropertys[0];
+        defaultProperty.isWaitFirstFrame = true;
         OnSetVideoVolume(0);
         // The callback keeps the first frame held while the merge UI is current. It clears itself
         // on the first call in any other state.
-        d.mCallBack = ()=> {
+        defaultProperty.mCallBack = ()=> {
             if (FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME.Equals(StateMachine.StateName.UIMERGE_MODE))
             {
                 return;
             }
-            d.isWaitFirstFrame = false;
-            d.mCallBack = null;
+            defaultProperty.isWaitFirstFrame = false;
+            defaultProperty.mCallBack = null;
         };
         FrameworkManager.Instance.mVideoFramework.mResetFrame = true;
-        d.Execute();
+        defaultProperty.Execute();
     }
     public void SetCurrentMovieClipArray(string jsonString) 
     {
@@ -965,13 +965,13 @@ public class XcodeToUnity: MonoBehaviour {
         string faceData = parameters["facedata"].ToString();
         
         FrameworkManager.Instance.mResourceManager.mFaceTextureControl.reloadFace(Character.FaceType.LocalFace, faceData);
-        string s_name = FrameworkManager.Instance.mResourceManager.mFaceTextureControl.GetPath(Character.FaceType.LocalFace, faceData);
-        Texture2D t_t2d = (Texture2D)FrameworkManager.Instance.mResourceManager.mFaceTextureControl.GetTexture(Character.FaceType.LocalFace, faceData);
+        string facePath = FrameworkManager.Instance.mResourceManager.mFaceTextureControl.GetPath(Character.FaceType.LocalFace, faceData);
+        Texture2D faceTexture = (Texture2D)FrameworkManager.Instance.mResourceManager.mFaceTextureControl.GetTexture(Character.FaceType.LocalFace, faceData);
 
-        FrameworkManager.Instance.mResourceManager.mFaceTextureControl.putFace(Character.FaceType.FILE_PATH, s_name, t_t2d);
+        FrameworkManager.Instance.mResourceManager.mFaceTextureControl.putFace(Character.FaceType.FILE_PATH, facePath, faceTexture);
        
-        StickerManager mStickerFramework = FrameworkManager.Instance.mStickerFramework;
-        Character character = mStickerFramework.GetCharacterFromCharacterId(characterId);
+        StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
+        Character character = stickerManager.GetCharacterFromCharacterId(characterId);
         
         if (character != null)
         {
@@ -989,18 +989,18 @@ public class XcodeToUnity: MonoBehaviour {
             return;
         }
         // update other faces
-        Texture t = character.faceTexture;
+        Texture characterFace = character.faceTexture;
         string md5 = character.mFaceMd5;
-        Sticker mSticker;
-        for (int x = 0; x < mStickerFramework.sortedStickers.Count; x++)
+        Sticker sticker;
+        for (int x = 0; x < stickerManager.sortedStickers.Count; x++)
         {
-            mSticker = mStickerFramework.GetSicker(mStickerFramework.sortedStickers[x]);
-            foreach (KeyValuePair<Character.Position, Character> item in mSticker.characters)
+            sticker = stickerManager.GetSicker(stickerManager.sortedStickers[x]);
+            foreach (KeyValuePair<Character.Position, Character> item in sticker.characters)
             {
                 if (item.Value.needFace && item.Value.mCharacterFaceData.Equals(faceData))
                 {
                     item.Value.mFaceMd5 = md5;
-                    item.Value.changeFace(t);
+                    item.Value.changeFace(characterFace);
                 }
             }
         }
@@ -1047,15 +1047,15 @@ public class XcodeToUnity: MonoBehaviour {
                 FrameworkManager.Instance.mResourceManager.mTextTextureManager.PutTexture(framework.mTextProperty.mFilePath, framework.mTextProperty.mTexture, framework.mTextProperty.mTextBounds.x, framework.mTextProperty.mTextBounds.y);
             }
             
-            StateData mStateData = FrameworkManager.Instance.mResourceManager.mStateData;
+            StateData stateData = FrameworkManager.Instance.mResourceManager.mStateData;
             // The VR editor keeps its own state data, separate from the normal editor.
             if (FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME.Equals(StateMachine.StateName.VR_EDITOR_MODE))
             {
-                mStateData = FrameworkManager.Instance.mResourceManager.mVRStateData;
+                stateData = FrameworkManager.Instance.mResourceManager.mVRStateData;
             }
 
-            mStateData.mTextJson = FrameworkManager.Instance.mVideoFramework.mTextProperty.ToJson();
-            mStateData.Save();
+            stateData.mTextJson = FrameworkManager.Instance.mVideoFramework.mTextProperty.ToJson();
+            stateData.Save();
         }
     }
 
@@ -1223,9 +1223,9 @@ public class XcodeToUnity: MonoBehaviour {
 
     public void ReleaseAllMemory(string jsonStringArray)
     {
-        ResourceManager mResourceManager = FrameworkManager.Instance.mResourceManager;
-        mResourceManager.mAssetBundleCache.clearAll();
-        mResourceManager.clearTextureCache();
+        ResourceManager resourceManager = FrameworkManager.Instance.mResourceManager;
+        resourceManager.mAssetBundleCache.clearAll();
+        resourceManager.clearTextureCache();
         FrameworkManager.Instance.UnloadUnusedAssets();
     }
 
@@ -1278,8 +1278,8 @@ public class XcodeToUnity: MonoBehaviour {
                 FrameworkManager.Instance.mVideoFramework.mTextProperty.SetClickBounds(width, height);
             }
         }
-        Texture2D txt = FrameworkManager.Instance.mResourceManager.LoadTexture(path, 512, 512, TextureFormat.RGBA32);
-        FrameworkManager.Instance.mResourceManager.mTextTextureManager.PutTexture(path, txt, width, height);
+        Texture2D textTexture = FrameworkManager.Instance.mResourceManager.LoadTexture(path, 512, 512, TextureFormat.RGBA32);
+        FrameworkManager.Instance.mResourceManager.mTextTextureManager.PutTexture(path, textTexture, width, height);
     }
     public void setBackgroundInfo(string jsonString) 
     {
@@ -1354,16 +1354,16 @@ public class XcodeToUnity: MonoBehaviour {
             FrameworkManager.Instance.mResourceManager.mStateData.UpdateCharacterData();
         }
         
-        GameObject b = (GameObject)FrameworkManager.Instance.mResourceManager.GetValue(ResourceManager.TRASH_BUTTON);
-        if (b != null)
+        GameObject trashButton = (GameObject)FrameworkManager.Instance.mResourceManager.GetValue(ResourceManager.TRASH_BUTTON);
+        if (trashButton != null)
         {
-            b.SendMessage("OnHide");
+            trashButton.SendMessage("OnHide");
         }
 
-        GameObject f = (GameObject)FrameworkManager.Instance.mResourceManager.GetValue(ResourceManager.FLIP_BUTTON);
-        if (f != null)
+        GameObject flipButton = (GameObject)FrameworkManager.Instance.mResourceManager.GetValue(ResourceManager.FLIP_BUTTON);
+        if (flipButton != null)
         {
-            f.SendMessage("OnHide");
+            flipButton.SendMessage("OnHide");
         }
 
         // The character data is saved again after onStickerChange so the stored state includes its
@@ -1388,15 +1388,15 @@ public class XcodeToUnity: MonoBehaviour {
         string userData = parameter["userData"].ToString();
         // The cast requires the deserializer to have produced a typed array of dictionaries for
         // "cmdlist". Any other shape throws InvalidCastException.
-        IDictionary<string, object>[] array = (IDictionary<string, object>[])parameter["cmdlist"];
-        string s;
-        for (int i = 0; i < array.Length; i++)
+        IDictionary<string, object>[] commands = (IDictionary<string, object>[])parameter["cmdlist"];
+        string cmdName;
+        for (int i = 0; i < commands.Length; i++)
         {
-            s = array[i]["cmd"].ToString();
+            cmdName = commands[i]["cmd"].ToString();
             // Commands run in list order and synchronously, each receiving its own "parameter"
             // value as a string. A name not present in mFuncMap throws KeyNotFoundException. That
             // aborts the remaining commands, and OnCmdFinish is not sent.
-            mFuncMap[s](array[i]["parameter"].ToString());
+            mFuncMap[cmdName](commands[i]["parameter"].ToString());
         }
         // userData is echoed back unchanged so the host can match this completion to its request.
         OnCmdFinish(userData);
@@ -1419,53 +1419,53 @@ public class XcodeToUnity: MonoBehaviour {
         {
             isVr = parameter["isvr"].ToString().Equals("1");
         }
-        ResourceManager r = FrameworkManager.Instance.mResourceManager;
+        ResourceManager resourceManager = FrameworkManager.Instance.mResourceManager;
        
         // The host is told that no reset is pending before the state is cleared.
         OnResetState(false, isVr);
-        StateData mStateData;
+        StateData stateData;
         if (isVr)
         {
-            mStateData = r.mVRStateData;
+            stateData = resourceManager.mVRStateData;
         }
         else
         {
-            mStateData = r.mStateData;
+            stateData = resourceManager.mStateData;
         }
         // enableSave forces the save below. The caller's previous isSave value is restored
         // afterwards.
-        bool state = mStateData.isSave;
+        bool previousIsSave = stateData.isSave;
         ErrorHandle.mCharacterPositionIndex = 1;
-        StickerManager mSticker = FrameworkManager.Instance.mStickerFramework;
-        mStateData.enableSave();
+        StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
+        stateData.enableSave();
         FrameworkManager.Instance.mVideoFramework.VideoRecordClear(true);
-        mStateData.isFirstTimeInit = true;
+        stateData.isFirstTimeInit = true;
         
-        Character envCharacter = mSticker.GetEnvCharacter();
-        Character filter = mSticker.GetFilterCharacter();
+        Character envCharacter = stickerManager.GetEnvCharacter();
+        Character filterCharacter = stickerManager.GetFilterCharacter();
         if (envCharacter != null)
         {
             envCharacter.Show(false);
         }
-        if (filter != null)
+        if (filterCharacter != null)
         {
-            filter.Show(false);
+            filterCharacter.Show(false);
         }
-        mStateData.mEnvVisible = false;
-        mStateData.mFilterVisible = false;
-        mStateData.customBackGroundPath = string.Empty;
-        mStateData.mBackGroundMask = string.Empty;
+        stateData.mEnvVisible = false;
+        stateData.mFilterVisible = false;
+        stateData.customBackGroundPath = string.Empty;
+        stateData.mBackGroundMask = string.Empty;
         FrameworkManager.Instance.mVideoFramework.mTextProperty.mText = string.Empty;
         FrameworkManager.Instance.mVideoFramework.mTextProperty.isTextVisible = false;
         FrameworkManager.Instance.mVideoFramework.mTextProperty.SetPos(Vector3.zero);
         FrameworkManager.Instance.mStickerFramework.clear();
 
-        mStateData.UpdateCharacterData();
-        mStateData.mKeepJsonData = string.Empty;
+        stateData.UpdateCharacterData();
+        stateData.mKeepJsonData = string.Empty;
         
-        mStateData.mTextJson = FrameworkManager.Instance.mVideoFramework.mTextProperty.ToJson();
-        mStateData.Save();
-        mStateData.isSave = state;
+        stateData.mTextJson = FrameworkManager.Instance.mVideoFramework.mTextProperty.ToJson();
+        stateData.Save();
+        stateData.isSave = previousIsSave;
         if (FrameworkManager.Instance.mStateMachine.CurrentState != null)
         {
             
@@ -1482,8 +1482,8 @@ public class XcodeToUnity: MonoBehaviour {
         Character character = FrameworkManager.Instance.mStickerFramework.GetCharacterFromCharacterId(userId);
         if (character != null)
         {
-            Sticker mSticker = FrameworkManager.Instance.mStickerFramework.GetSicker(character.stickerId);
-            mSticker.flip();
+            Sticker sticker = FrameworkManager.Instance.mStickerFramework.GetSicker(character.stickerId);
+            sticker.flip();
 
             if (FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME.Equals(StateMachine.StateName.VR_EDITOR_MODE))
             {
@@ -1524,10 +1524,10 @@ public class XcodeToUnity: MonoBehaviour {
         Log.E("is Vr mode:" + isVr.ToString());
         if (isVr)
         {
-            StateData mStateData = FrameworkManager.Instance.mResourceManager.mVRStateData;
-            if ((!mStateData.mCustomBackGroundPath.Equals(ErrorHandle.getErrorScenePath(ErrorHandle.mVrDefaultPic)) || mStateData.mEnvAnimationPkgId.Length > 0 || StickerManager.GetStickCountFromJson(mStateData.characterData) > 0 || mStateData.mBackGroundMask.Length > 0))
+            StateData stateData = FrameworkManager.Instance.mResourceManager.mVRStateData;
+            if ((!stateData.mCustomBackGroundPath.Equals(ErrorHandle.getErrorScenePath(ErrorHandle.mVrDefaultPic)) || stateData.mEnvAnimationPkgId.Length > 0 || StickerManager.GetStickCountFromJson(stateData.characterData) > 0 || stateData.mBackGroundMask.Length > 0))
             {
-                Log.E("data = " + ( !mStateData.mCustomBackGroundPath.Equals(ErrorHandle.getErrorScenePath(ErrorHandle.mVrDefaultPic)))  + ":" + (mStateData.mEnvAnimationPkgId.Length > 0) + "::" +  StickerManager.GetStickCountFromJson(mStateData.characterData) + ":" + (mStateData.mBackGroundMask.Length > 0));
+                Log.E("data = " + ( !stateData.mCustomBackGroundPath.Equals(ErrorHandle.getErrorScenePath(ErrorHandle.mVrDefaultPic)))  + ":" + (stateData.mEnvAnimationPkgId.Length > 0) + "::" +  StickerManager.GetStickCountFromJson(stateData.characterData) + ":" + (stateData.mBackGroundMask.Length > 0));
                 
                 OnResetState(true, isVr);
                 return;
@@ -1536,11 +1536,11 @@ public class XcodeToUnity: MonoBehaviour {
         else
         {
             Log.E("State 1");
-            StateData mStateData = FrameworkManager.Instance.mResourceManager.mStateData;
+            StateData stateData = FrameworkManager.Instance.mResourceManager.mStateData;
             Log.E("State 2");
-            if ((!mStateData.mCustomBackGroundPath.Equals(ErrorHandle.getErrorScenePath(ErrorHandle.mMainDefaultPic)) || mStateData.mEnvAnimationPkgId.Length > 0 || StickerManager.GetStickCountFromJson(mStateData.characterData) > 0 || mStateData.mBackGroundMask.Length > 0))
+            if ((!stateData.mCustomBackGroundPath.Equals(ErrorHandle.getErrorScenePath(ErrorHandle.mMainDefaultPic)) || stateData.mEnvAnimationPkgId.Length > 0 || StickerManager.GetStickCountFromJson(stateData.characterData) > 0 || stateData.mBackGroundMask.Length > 0))
             {
-                Log.E("data = " + (!mStateData.mCustomBackGroundPath.Equals(ErrorHandle.getErrorScenePath(ErrorHandle.mMainDefaultPic))) + ":" + (mStateData.mEnvAnimationPkgId.Length > 0) + "::" +  StickerManager.GetStickCountFromJson(mStateData.characterData) + ":" + (mStateData.mBackGroundMask.Length > 0));
+                Log.E("data = " + (!stateData.mCustomBackGroundPath.Equals(ErrorHandle.getErrorScenePath(ErrorHandle.mMainDefaultPic))) + ":" + (stateData.mEnvAnimationPkgId.Length > 0) + "::" +  StickerManager.GetStickCountFromJson(stateData.characterData) + ":" + (stateData.mBackGroundMask.Length > 0));
                 
                 OnResetState(true, isVr);
                 Log.E("State 3");
@@ -1563,35 +1563,35 @@ public class XcodeToUnity: MonoBehaviour {
         {
             Log.E("ClearStickers execure..null :" + Application.targetFrameRate);
         }
-        ResourceManager r = FrameworkManager.Instance.mResourceManager;
-        StateData mStateData = FrameworkManager.Instance.mResourceManager.mStateData;
-        bool state = mStateData.isSave;
+        ResourceManager resourceManager = FrameworkManager.Instance.mResourceManager;
+        StateData stateData = FrameworkManager.Instance.mResourceManager.mStateData;
+        bool previousIsSave = stateData.isSave;
         ErrorHandle.mCharacterPositionIndex = 1;
-        StickerManager mSticker = FrameworkManager.Instance.mStickerFramework;
-        mStateData.enableSave();
+        StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
+        stateData.enableSave();
         FrameworkManager.Instance.mVideoFramework.VideoRecordClear(true);
-        mStateData.isFirstTimeInit = true;
+        stateData.isFirstTimeInit = true;
 
-        Character envCharacter = mSticker.GetEnvCharacter();
-        Character filter = mSticker.GetFilterCharacter();
+        Character envCharacter = stickerManager.GetEnvCharacter();
+        Character filterCharacter = stickerManager.GetFilterCharacter();
         if (envCharacter != null)
         {
             envCharacter.Show(false);
         }
-        if (filter != null)
+        if (filterCharacter != null)
         {
-            filter.Show(false);
+            filterCharacter.Show(false);
         }
-        mStateData.mEnvVisible = false;
-        mStateData.mFilterVisible = false;
+        stateData.mEnvVisible = false;
+        stateData.mFilterVisible = false;
         FrameworkManager.Instance.mStickerFramework.clear();
 
-        mStateData.mKeepJsonData = string.Empty;
-        mStateData.UpdateCharacterData();
+        stateData.mKeepJsonData = string.Empty;
+        stateData.UpdateCharacterData();
         
 
-        mStateData.Save();
-        mStateData.isSave = state;
+        stateData.Save();
+        stateData.isSave = previousIsSave;
         // Normal-mode data is cleared here, and ClearVREditorSticker then clears the VR data the
         // same way.
         ClearVREditorSticker();
@@ -1606,36 +1606,36 @@ public class XcodeToUnity: MonoBehaviour {
         {
             Log.E("ClearStickers execure..null :" + Application.targetFrameRate);
         }
-        ResourceManager r = FrameworkManager.Instance.mResourceManager;
-        StateData mStateData = FrameworkManager.Instance.mResourceManager.mVRStateData;
-        bool state = mStateData.isSave;
+        ResourceManager resourceManager = FrameworkManager.Instance.mResourceManager;
+        StateData stateData = FrameworkManager.Instance.mResourceManager.mVRStateData;
+        bool previousIsSave = stateData.isSave;
         ErrorHandle.mCharacterPositionIndex = 1;
-        StickerManager mSticker = FrameworkManager.Instance.mStickerFramework;
-        mStateData.enableSave();
+        StickerManager stickerManager = FrameworkManager.Instance.mStickerFramework;
+        stateData.enableSave();
         FrameworkManager.Instance.mVideoFramework.VideoRecordClear(true);
         FrameworkManager.Instance.mStickerFramework.clear();
-        mStateData.isFirstTimeInit = true;
+        stateData.isFirstTimeInit = true;
 
-        Character envCharacter = mSticker.GetEnvCharacter();
-        Character filter = mSticker.GetFilterCharacter();
+        Character envCharacter = stickerManager.GetEnvCharacter();
+        Character filterCharacter = stickerManager.GetFilterCharacter();
         if (envCharacter != null)
         {
             envCharacter.Show(false);
         }
-        if (filter != null)
+        if (filterCharacter != null)
         {
-            filter.Show(false);
+            filterCharacter.Show(false);
         }
-        mStateData.mEnvVisible = false;
-        mStateData.mFilterVisible = false;
+        stateData.mEnvVisible = false;
+        stateData.mFilterVisible = false;
         FrameworkManager.Instance.mStickerFramework.clear();
 
-        mStateData.mKeepJsonData = string.Empty;
-        mStateData.UpdateCharacterData();
+        stateData.mKeepJsonData = string.Empty;
+        stateData.UpdateCharacterData();
 
 
-        mStateData.Save();
-        mStateData.isSave = state;
+        stateData.Save();
+        stateData.isSave = previousIsSave;
         if (FrameworkManager.Instance.mStateMachine.CurrentState != null)
         {
             if (FrameworkManager.Instance.mStateMachine.CurrentState.STATE_NAME.Equals(StateMachine.StateName.UIMERGE_MODE))
@@ -1780,8 +1780,8 @@ public class XcodeToUnity: MonoBehaviour {
         int mode = int.Parse(parameter["orientation"].ToString());
         // "orientation" is a 0-based index: 0 portrait, 1 landscape left, 2 portrait upside down,
         // 3 landscape right. Values outside 0 to 3 throw.
-        ScreenOrientation[] so = { ScreenOrientation.Portrait, ScreenOrientation.LandscapeLeft, ScreenOrientation.PortraitUpsideDown, ScreenOrientation.LandscapeRight};
-        FrameworkManager.Instance.mVideoFramework.mUIOrientation = so[mode];
+        ScreenOrientation[] orientations = { ScreenOrientation.Portrait, ScreenOrientation.LandscapeLeft, ScreenOrientation.PortraitUpsideDown, ScreenOrientation.LandscapeRight};
+        FrameworkManager.Instance.mVideoFramework.mUIOrientation = orientations[mode];
         Log.E("setVrOrientation:" + jsonData);
     }
 
@@ -1833,8 +1833,8 @@ public class XcodeToUnity: MonoBehaviour {
         }
         else 
         {
-            IDictionary<string, object> objects = (IDictionary<string, object>)parameter["tags"];
-            FrameworkManager.Instance.mStateMachine.CurrentState.OnSetTags(postId, objects);
+            IDictionary<string, object> tags = (IDictionary<string, object>)parameter["tags"];
+            FrameworkManager.Instance.mStateMachine.CurrentState.OnSetTags(postId, tags);
         }
 
        
