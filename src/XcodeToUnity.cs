@@ -359,7 +359,7 @@ public class XcodeToUnity: MonoBehaviour {
                     int animationId = int.Parse(ids[index]) - 1;
                     string[] animationIdList = (string[])FrameworkManager.Instance.mResourceManager.GetValue(ResourceManager.DEFAULT_PHOTO_ANIMATION_IDS);
                     string[] animationPkgIds = (string[])FrameworkManager.Instance.mResourceManager.GetValue(ResourceManager.DEFAULT_PHOTO_ANIMATION_PKGIDS);
-                    int type = 0;
+                    int type = (int)ANIMATION_TYPE.ANIM_SINGLE;
                     character.PlayAnimation(animationIdList[animationId], animationPkgIds[animationId], type, false);
                 }
                
@@ -524,7 +524,7 @@ public class XcodeToUnity: MonoBehaviour {
         Log.E("[ Unity ] SetBackGraound: " + jsonString);
         System.Collections.IDictionary parameter = JsonReader.Deserialize(jsonString) as System.Collections.IDictionary;
         string path = parameter["bgpath"].ToString();
-        int modelId = 1;
+        int modelId = (int)VR_BGMODEL.VR_SPHERE;
         int width = 2048;
         int height = 1024;
         string background = string.Empty;
