@@ -45,9 +45,9 @@ public class VideoButton : ButtonControl
     {
         // The previous texture is destroyed before the new one is assigned, so this component owns
         // every texture passed in; do not pass a texture that is shared elsewhere.
-        Texture o = gameObject.GetComponent<RawImage>().texture;
-        if(o !=null){
-            Destroy(o);
+        Texture oldTexture = gameObject.GetComponent<RawImage>().texture;
+        if(oldTexture !=null){
+            Destroy(oldTexture);
         }
 		gameObject.GetComponent<RawImage>().texture = texture;
         Hashtable hash = new Hashtable();
