@@ -52,6 +52,24 @@ public class PlaceItemsTests
 		host.Step();
 	}
 
+	// Finger 0 down at at and finger 1 100 px below, moved 20 px apart each a frame, lifted.
+	static void Pinch(HostFixture host, Vector3 at, int moves)
+	{
+		host.Touch("began", at.x, at.y, 0);
+		host.Step();
+		host.Touch("began", at.x, at.y - 100, 1);
+		host.Step();
+		for (int i = 1; i <= moves; i++)
+		{
+			host.Touch("moved", at.x, at.y + 20 * i, 0);
+			host.Touch("moved", at.x, at.y - 100 - 20 * i, 1);
+			host.Step();
+		}
+		host.Touch("ended", at.x, at.y + 20 * moves, 0);
+		host.Touch("ended", at.x, at.y - 100 - 20 * moves, 1);
+		host.Step();
+	}
+
 	[Fact]
 	public void PlacedCharacterPlaysWithItsEffectIsTouchedFlippedAndRemoved()
 	{
@@ -250,19 +268,7 @@ public class PlaceItemsTests
 			Assert.True(OnScreen(c).x < at.x - 20 && OnScreen(c).y < at.y - 20);
 			Assert.Single(host.Calls("onSingleClick"));
 			float ratio = c.mScaleRatio;
-			host.Touch("began", to.x, to.y, 0);
-			host.Step();
-			host.Touch("began", to.x, to.y - 100, 1);
-			host.Step();
-			for (int i = 1; i <= 3; i++)
-			{
-				host.Touch("moved", to.x, to.y + 20 * i, 0);
-				host.Touch("moved", to.x, to.y - 100 - 20 * i, 1);
-				host.Step();
-			}
-			host.Touch("ended", to.x, to.y + 60, 0);
-			host.Touch("ended", to.x, to.y - 160, 1);
-			host.Step();
+			Pinch(host, to, 3);
 			Assert.Equal(ratio + 80 * 0.0025f, c.mScaleRatio, 3);
 
 			// Dropped on the flip button the sticker flips; dropped on the trash the host is asked to
@@ -282,17 +288,7 @@ public class PlaceItemsTests
 			// With no sticker left, a pinch that starts on the caption is taken without an error.
 			host.Send("SetTextWithFilename", new { filename = Path.Combine(HostFixture.Data("caption"), "text.png"), text_attrib = "{}", caption = "hi", width = "200", height = "50" });
 			host.Step();
-			Vector3 text = OnScreen(FrameworkManager.Instance.mVideoFramework.mTextProperty.mTextObject.transform.position);
-			host.Touch("began", text.x, text.y, 0);
-			host.Step();
-			host.Touch("began", text.x, text.y - 100, 1);
-			host.Step();
-			host.Touch("moved", text.x, text.y + 40, 0);
-			host.Touch("moved", text.x, text.y - 140, 1);
-			host.Step();
-			host.Touch("ended", text.x, text.y + 40, 0);
-			host.Touch("ended", text.x, text.y - 140, 1);
-			host.Step();
+			Pinch(host, OnScreen(FrameworkManager.Instance.mVideoFramework.mTextProperty.mTextObject.transform.position), 2);
 			Assert.Equal("Text", host.Last("onTouchDown")[0]);
 			host.AssertNoErrors();
 		}
