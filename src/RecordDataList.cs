@@ -137,6 +137,8 @@ public class RecordDataList
         {
             //샘플리스트 제외하고 다 삭제
             string [] cachefiles = Directory.GetFiles(FrameworkManager.CUSTOM_SCENE);
+            string[] keptNames = { ErrorHandle.mMainDefaultPic, ErrorHandle.mAnimationPic, ErrorHandle.mStorePic, ErrorHandle.mVrDefaultPic,
+                custombackground, path, mask, vrlistpath, vrbgpath, vrmask, vrcustombackground, vrstatebgpath };
             Log.E("mPicFile = " + ErrorHandle.mMainDefaultPic);
             Log.E("mPicFile = " + ErrorHandle.mAnimationPic);
             Log.E("mPicFile = " + FrameworkManager.Instance.mVideoFramework.BackGroundPath);
@@ -144,19 +146,7 @@ public class RecordDataList
             {
                 // Contains with an empty string is true for every file, so empty names are
                 // skipped and keep nothing.
-                if ((ErrorHandle.mMainDefaultPic.Length > 0 && cachefiles[i].Contains(ErrorHandle.mMainDefaultPic)) 
-                    || (ErrorHandle.mAnimationPic.Length > 0 && cachefiles[i].Contains(ErrorHandle.mAnimationPic)) 
-                    || (ErrorHandle.mStorePic.Length > 0 && cachefiles[i].Contains(ErrorHandle.mStorePic)) 
-                    || cachefiles[i].Contains(ErrorHandle.mVrDefaultPic)
-                    || (vrcustombackground.Length > 0 && cachefiles[i].Contains(vrcustombackground))
-                    || (vrstatebgpath.Length > 0 && cachefiles[i].Contains(vrstatebgpath))
-                    || (custombackground.Length > 0 && cachefiles[i].Contains(custombackground)) 
-                    || (path.Length > 0 && cachefiles[i].Contains(path)) 
-                    || (mask.Length > 0 && cachefiles[i].Contains(mask)) 
-                    || (vrlistpath.Length > 0 && cachefiles[i].Contains(vrlistpath))
-                    || (vrbgpath.Length > 0 && cachefiles[i].Contains(vrbgpath))
-                    || (vrmask.Length > 0 && cachefiles[i].Contains(vrmask))
-                    )
+                if (Array.Exists(keptNames, name => name.Length > 0 && cachefiles[i].Contains(name)))
                 {
                     continue;
                 }
