@@ -302,6 +302,8 @@ public class FrameDataProperty
                     int resmaskId = int.Parse(jsonobject["resmaskid"].ToString());
                     mSceneMaskPath = list.mResource.GetFileNameById(resmaskId);
                 }
+                // Paired with DecCustomBackGround in Destory, as in the constructor.
+                list.mResource.IncCustomBackGround(mScenePath);
             }
             Init();
         }
@@ -610,8 +612,8 @@ public class FrameDataProperty
         public override IDictionary<string, object> ToJson(ref RecordDataList recordDataList, ref RecordDataList.RecordDataListResource resource ,RecordData data)
         {
             IDictionary<string, object> json = base.ToJson(ref recordDataList, ref resource,data);
-            // Saves characterId, while the set variant saves stickerId. ReadJson resolves both
-            // through GetCharacterFromCharacterId.
+            // Saves characterId, as the set variant does. ReadJson resolves both through
+            // GetCharacterFromCharacterId.
             json.Add("uid", character.characterId);
             json.Add("id", id);
             json.Add("pkgid", pkgid);
@@ -659,7 +661,7 @@ public class FrameDataProperty
             IDictionary<string, object> json = base.ToJson(ref recordDataList, ref resource,data);
             json.Add("ids", ids);
             json.Add("pkgids", pkgids);
-            json.Add("uid", character.stickerId);
+            json.Add("uid", character.characterId);
             return json;
         }
 
@@ -1753,9 +1755,9 @@ public class FrameDataProperty
                     mSceneMaskPath = list.mResource.GetFileNameById(resmaskid);
                     Log.E("msceneMaskPath = " + mSceneMaskPath);
                 }
-                // Raises the use count of this background. Destory lowers it again.
-                list.mResource.IncCustomBackGround(mScenePath);
             }
+            // Raises the use count of this background. Destory lowers it again.
+            list.mResource.IncCustomBackGround(mScenePath);
             mTextProperty = new TextProperty((IDictionary<string, object>)jsonObject["text"], list);
             data.mCatpion = mTextProperty.mText;
             Init();

@@ -272,9 +272,13 @@ public class ClipTests
 				host.Step(8);
 				host.Send("Flip", new { characterId = Character });
 				flipFrame = Video.mRecordDataList.GetByIndex(0).mPropertys.Find(p => p.mKey == "fsp").mFrame;
+				host.Send("EquipAccessorySet", new { characterId = Character, ids = "hair01", pkgids = "p1" });
+				host.Send("SetBackGraound", new { bgpath = Path.Combine(HostFixture.Data("caption"), "bg.png") });
 				host.Step(5);
 				host.Send("StopRecordProcess", "{}");
 				host.Step(2);
+				// The default background and the one set while recording are each in use once.
+				Assert.Equal(new[] { 1, 1 }, Video.mRecordDataList.mResource.mCustomBackground.Values);
 				HostFixture.Copy(host.Folder, saved);
 			}
 			using (HostFixture host = new HostFixture(saved))
@@ -283,6 +287,9 @@ public class ClipTests
 				host.Step(5);
 				Assert.Equal(1, Video.mRecordDataList.Count);
 				Assert.Equal(flipFrame, Video.mRecordDataList.GetByIndex(0).mPropertys.Find(p => p.mKey == "fsp").mFrame);
+				FrameDataProperty.CharacterEquiptItemSetProperty set = (FrameDataProperty.CharacterEquiptItemSetProperty)Video.mRecordDataList.GetByIndex(0).mPropertys.Find(p => p.mKey == "ets");
+				Assert.Same(FrameworkManager.Instance.mStickerFramework.GetCharacterFromCharacterId(Character), set.character);
+				Assert.Equal(new[] { 1, 1 }, Video.mRecordDataList.mResource.mCustomBackground.Values);
 				host.AssertNoExceptions();
 			}
 		}
