@@ -15,16 +15,17 @@ public class TagManager : Framework {
 	public GameObject mWebLeft;
 	public GameObject mWebRight;
 	private Object mPreTagResource;
+	private Object mSavedTagResource;
 	
 	/// <summary>
-	/// mTagResouce is shared with the other addTag and addTagFromPreTag, which load
-	/// "Prefabs/touch_tag". Whichever prefab is loaded first is used by all three.
+	/// Uses "Prefabs/tag"; the other addTag and addTagFromPreTag share mTagResouce, which holds
+	/// "Prefabs/touch_tag".
 	/// </summary>
 	public void addTag(string key, IDictionary<string,object> tag)
 	{
-		if(mTagResouce == null)
+		if(mSavedTagResource == null)
 		{
-			mTagResouce = Resources.Load("Prefabs/tag");
+			mSavedTagResource = Resources.Load("Prefabs/tag");
 		}
 		
 		// The root object is named after the tag key, so removeTag can find it with
@@ -33,7 +34,7 @@ public class TagManager : Framework {
 		GameObject root = new GameObject(key);
 		root.tag = "tag";
 		
-		GameObject tagInstance = (GameObject)Object.Instantiate(mTagResouce);
+		GameObject tagInstance = (GameObject)Object.Instantiate(mSavedTagResource);
 		tagInstance.transform.parent = root.transform;
 	
 		GameObject vrScene = GameObject.Find("vrScene");

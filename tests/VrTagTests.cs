@@ -397,6 +397,8 @@ public class VrTagTests
 			host.Step(2);
 			Assert.Null(GameObject.Find("vrScene/" + web));
 			Assert.Equal(new Vector3(0, 60, 0), GameObject.Find("vrScene/b").transform.localEulerAngles);
+			// Set tags take the tag prefab even after touch tags were made.
+			Assert.NotNull(GameObject.Find("vrScene/b/tag(Clone)"));
 			host.Send("clearTags", "{}");
 			host.Step(2);
 			Assert.Empty(GameObject.FindGameObjectsWithTag("tag"));
