@@ -484,12 +484,12 @@ public class XcodeToUnity: MonoBehaviour {
             }
             if (parameters.Contains("class"))
             {
-                // mCls is created only when "class" is supplied. Every host callback in this class
-                // calls through mCls, including OnInitVrSurface a few lines below.
                 ANDROID_CLASS_NAME = parameters["class"].ToString();
                 Log.E("class name = " + ANDROID_CLASS_NAME);
-                mCls = new AndroidJavaClass(ANDROID_CLASS_NAME);
             }
+            // Without "class" the default class name is kept. Every host callback in this class
+            // calls through mCls, including OnInitVrSurface a few lines below.
+            mCls = new AndroidJavaClass(ANDROID_CLASS_NAME);
                 
             // The VR capture texture is created and registered before InitResource, and its native
             // texture id is handed to the host's VR surface.
