@@ -151,9 +151,9 @@ public class BubbleControl : Framework
     }
 
     /// <summary>
-    /// A single bubble takes precedence when present. Otherwise the target bubble is chosen by
-    /// comparing its name with "bubbleArrow_" + userId. Multi bubbles are named "bubbleText_", so
-    /// this branch normally falls through to mSelfBubble.
+    /// A single bubble takes precedence when present. Otherwise the target bubble is chosen when
+    /// its name is "bubbleText_" + userId, the name AddMultiBubble gives it, and mSelfBubble
+    /// otherwise.
     /// </summary>
     public void refreshBubble(string userId, string textPath, string helfPath)
     {
@@ -162,7 +162,7 @@ public class BubbleControl : Framework
         {
             bubble = this.mSingleBubble;
         }
-        else if (this.mTargetBubble.name.Equals("bubbleArrow_" + userId))
+        else if (this.mTargetBubble != null && this.mTargetBubble.name.Equals("bubbleText_" + userId))
         {
             bubble = this.mTargetBubble;
         }
